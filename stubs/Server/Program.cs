@@ -14,6 +14,14 @@ namespace Velvetec.Server
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
             builder.Logging.ClearProviders();
             var app = builder.Build();
+            // The app appends "&k=v" to a path with no "?": route on the path before the first "&", the rest is the query.
+            app.Use((ctx, next) =>
+            {
+                var p = ctx.Request.Path.Value; int i = p.IndexOf('&');
+                if (i > 0) { ctx.Request.Path = p[..i]; ctx.Request.QueryString = new QueryString("?" + p[(i + 1)..] + ctx.Request.QueryString.Value.Replace('?', '&')); }
+                return next();
+            });
+            app.UseRouting();
             var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             Routes.Account(app, store);
             Routes.Home(app, store);
