@@ -1,10 +1,78 @@
-// Stand-in for the school server (see Program.cs): the Home endpoints.
+// Stand-in for the school server (see Program.cs): the Home endpoints: the store's packages and
+// the payment gateway. The gateway is billing and can't be had here: its stand-in always ends
+// unpaid (the confirm page refreshes to the failure URL PaymentPage watches for, ".../faliure").
+// Only a test's own in-process call, Routes.MarkPaid(Routes.StoreOf(app), userId, packageCode),
+// marks a package paid; there is no HTTP route for it.
+using System.Net;
+using System.Text.Json.Nodes;
+
 namespace Velvetec.Server
 {
     public static partial class Routes
     {
         public static void Home(WebApplication app, Store store)
         {
+            ((IApplicationBuilder)app).Properties[nameof(Store)] = store;
+            app.MapGet("/master/Packagedetails", () => Accounts.Result(200, new JsonArray(store.Table("packages").Select(p => (JsonNode)new JsonObject
+            {
+                ["code"] = Accounts.S(p["code"]), ["amount"] = Accounts.S(p["amount"]), ["actual_amount"] = Accounts.S(p["actual_amount"]),
+                ["description"] = Accounts.S(p["description"]), ["lastdate"] = DateTime.Today.AddDays((int)p["days"]).ToString("yyyy-MM-dd")
+            }).ToArray())));
+            app.MapMethods("/index.php", new[] { "GET", "POST" }, (HttpRequest req) => Accounts.Gateway(store, req));
         }
+
+        /// <summary>The store a server built by ServerHost.Build serves (for tests).</summary>
+        public static Store StoreOf(WebApplication app) => (Store)((IApplicationBuilder)app).Properties[nameof(Store)];
+
+        /// <summary>What a real payment does: the package's days are added to the user's expiry (from today
+        /// if it has passed) and the user holds a full package. For tests only.</summary>
+        public static void MarkPaid(Store store, string userId, string package)
+        {
+            lock (store.Lock)
+            {
+                var u = Accounts.User(store, userId);
+                var p = store.Table("packages").OfType<JsonObject>().First(x => Accounts.S(x["code"]) == package);
+                var from = Accounts.Expired(u) ? DateTime.Today : DateTime.Parse(Accounts.S(u["expiry_date"]));
+                u["expiry_date"] = from.AddDays((int)p["days"]).ToString("yyyy-MM-dd");
+                u["package_type"] = "1";
+                store.Table("transactions").Add(new JsonObject { ["user_id"] = userId, ["package"] = package, ["amount"] = Accounts.S(p["amount"]), ["status"] = "paid", ["time"] = DateTime.Now.ToString("s") });
+            }
+        }
+    }
+
+    public static partial class Accounts
+    {
+        /// <summary>index.php?r=PaymentIntegration/confirmpayment (records an unpaid transaction, then the failure
+        /// page), PaymentIntegration/faliure, and paymentIntegration/pgResponse (cancels the last unpaid one).</summary>
+        internal static IResult Gateway(Store store, HttpRequest req)
+        {
+            var r = req.Query["r"].ToString().ToLowerInvariant();
+            lock (store.Lock)
+            {
+                var txns = store.Table("transactions");
+                if (r == "paymentintegration/confirmpayment")
+                {
+                    var p = store.Table("packages").OfType<JsonObject>().FirstOrDefault(x => S(x["code"]) == req.Query["package"].ToString());
+                    var u = User(store, req.Query["userid"].ToString());
+                    if (p == null || u == null) return Html("Payment", "Unknown user or package.", "faliure");
+                    txns.Add(new JsonObject { ["user_id"] = S(u["id"]), ["package"] = S(p["code"]), ["amount"] = S(p["amount"]), ["status"] = "unpaid", ["time"] = DateTime.Now.ToString("s") });
+                    return Html("Confirm payment", $"{S(u["name"])}: {S(p["description"])}, Rs. {S(p["amount"])}. Contacting the payment gateway...", "faliure");
+                }
+                if (r == "paymentintegration/faliure") return Html("Payment failed", "The payment was not completed.", null);
+                if (r == "paymentintegration/pgresponse")
+                {
+                    var t = txns.OfType<JsonObject>().LastOrDefault(x => S(x["status"]) == "unpaid");
+                    if (t != null) t["status"] = "cancelled";
+                    return Results.Text("{\"status\":\"failure\",\"message\":\"Transaction cancelled.\"}", "application/json");
+                }
+            }
+            return Results.NotFound();
+        }
+
+        /// <summary>A plain page; with next, it refreshes at once to index.php?r=PaymentIntegration/{next}.</summary>
+        static IResult Html(string title, string text, string next) => Results.Content(
+            "<html><head><title>" + WebUtility.HtmlEncode(title) + "</title>" +
+            (next == null ? "" : "<meta http-equiv=\"refresh\" content=\"0;url=/index.php?r=PaymentIntegration/" + next + "\">") +
+            "</head><body><h1>" + WebUtility.HtmlEncode(title) + "</h1><p>" + WebUtility.HtmlEncode(text) + "</p></body></html>", "text/html");
     }
 }
