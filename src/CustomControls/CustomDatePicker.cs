@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Velvetec.CustomControls
+{
+    /// <summary>
+    /// DatePicker used by the forms; it adds nothing.
+    /// </summary>
+    public class CustomDatePicker : DatePicker
+    {
+    }
+}

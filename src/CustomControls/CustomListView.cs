@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Velvetec.CustomControls
+{
+    /// <summary>
+    /// ListView used by the popups and pages; it adds nothing.
+    /// </summary>
+    public class CustomListView : ListView
+    {
+    }
+}

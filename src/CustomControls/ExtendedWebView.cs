@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Velvetec.CustomControls
+{
+    /// <summary>
+    /// WebView for question HTML; it adds nothing.
+    /// </summary>
+    public class ExtendedWebView : WebView
+    {
+    }
+}

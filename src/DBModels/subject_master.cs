@@ -1,0 +1,9 @@
+namespace Velvetec.DBModels
+{
+    /// <summary>
+    /// Row of subject_master; it is only read with "select *" and no column is used.
+    /// </summary>
+    public class subject_master
+    {
+    }
+}
