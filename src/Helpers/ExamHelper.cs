@@ -175,7 +175,7 @@ namespace Velvetec.Helpers
             }
             else
             {
-                item = mergedDBConn.Query<question_master>("select db2.question_master.question,db2.question_master._id,db2.question_master.question_type,db2.question_master.answer,db2.question_master.description,db2.question_master.option1,db2.question_master.option2,db2.question_master.option3,db2.question_master.option4,db2.question_master.language,db2.question_master.chapter_name,db2.question_master.subjectId,db2.question_master.chapterId,db2.question_master.topicId from db1.exam_questions_master inner join db2.question_master on db2.question_master._id = db1.exam_questions_master.question_id where db1.exam_questions_master.is_correct = 0 and level = " + leveid + " and db1.exam_questions_master.topic_id = " + topicId + " group by db1.exam_questions_master.question_id;");
+                item = mergedDBConn.Query<question_master>("select db2.question_master.question,db2.question_master._id,db2.question_master.question_type,db2.question_master.answer,db2.question_master.description,db2.question_master.option1,db2.question_master.option2,db2.question_master.option3,db2.question_master.option4,db2.question_master.language,db2.question_master.chapter_name,db2.question_master.subjectId,db2.question_master.chapterId,db2.question_master.topicId from db1.exam_questions_master inner join db2.question_master on db2.question_master._id = db1.exam_questions_master.question_id where db1.exam_questions_master.is_correct = 0 and db2.question_master.level = " + leveid + " and db1.exam_questions_master.topic_id = " + topicId + " group by db1.exam_questions_master.question_id;");
             }
             mergedDBConn.Close();
             return item;
