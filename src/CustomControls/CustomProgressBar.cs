@@ -3,16 +3,9 @@ using Xamarin.Forms;
 namespace Velvetec.CustomControls
 {
     /// <summary>
-    /// ProgressBar whose renderer tints the bar with ProgressColor.
+    /// ProgressBar whose renderer tints the bar with ProgressColor (inherited from ProgressBar).
     /// </summary>
     public class CustomProgressBar : ProgressBar
     {
-        public static readonly BindableProperty ProgressColorProperty = BindableProperty.Create(nameof(ProgressColor), typeof(Color), typeof(CustomProgressBar), Color.Default);
-
-        public Color ProgressColor
-        {
-            get { return (Color)GetValue(ProgressColorProperty); }
-            set { SetValue(ProgressColorProperty, value); }
-        }
     }
 }

@@ -53,7 +53,7 @@ namespace Velvetec.CustomControls
             set { SetValue(AutoScrollProperty, value); }
         }
 
-        public List<string> Children
+        public new List<string> Children
         {
             get { return children; }
             set
