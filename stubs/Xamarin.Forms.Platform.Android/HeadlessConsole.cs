@@ -82,6 +82,7 @@ namespace Xamarin.Forms.Platform.Android
         string Do(string command)
         {
             var (verb, rest) = Split(command);
+            rest = Unquote(rest);
             if (verb == "quit") { quit = true; return null; }
             if (verb == "back") { HeadlessPlatform.Activity?.OnBackPressed(); return null; }
             if (verb == "answer")
@@ -91,6 +92,7 @@ namespace Xamarin.Forms.Platform.Android
                 return "an alert is open: answer it first";
             var items = Scan(out _);
             var (name, value) = Split(rest);
+            value = Unquote(value);
             switch (verb)
             {
                 case "tap": return Tap(items, rest);
@@ -192,6 +194,9 @@ namespace Xamarin.Forms.Platform.Android
                     return (tap, () => tap.SendTapped(view));
             return (null, null);
         }
+
+        static string Unquote(string text) =>
+            text.Length >= 2 && text[0] == '"' && text[^1] == '"' && text.IndexOf('"', 1) == text.Length - 1 ? text[1..^1] : text;
 
         static (string, string) Split(string text)
         {
@@ -394,7 +399,7 @@ namespace Xamarin.Forms.Platform.Android
             if (page == null)
                 return "(no page)";
             var screen = new StringBuilder();
-            screen.AppendLine($"== {(page is PopupPage ? "Popup " : "")}{page.GetType().Name}: {page.Title} ==");
+            screen.AppendLine($"== {(page is PopupPage ? "Popup " : "")}{page.GetType().Name}{(string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title)} ==");
             foreach (var item in items.Where(i => i.Line != null))
                 screen.AppendLine(item.Line);
             var toolbar = items.Where(i => i.Element is ToolbarItem).Select(i => TextOf(i.Element)).ToList();

@@ -32,7 +32,7 @@ namespace Xamarin.Forms.Platform.Android
         static Application app;
         static int httpPending;
         static long lastActivity = Stopwatch.GetTimestamp();
-        static bool refreshing, again;
+        static bool initialized, refreshing, again;
         /// <summary>Alerts and action sheets waiting for an answer (AlertArguments / ActionSheetArguments), newest last.</summary>
         internal static readonly List<object> Alerts = new List<object>();
         internal static bool QuitRequested;
@@ -80,8 +80,9 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static void Init()
         {
-            if (Device.PlatformServices is Services)
+            if (initialized)
                 return;
+            initialized = true;
             Device.PlatformServices = new Services();
             Device.Info = new Info();
             Device.SetIdiom(TargetIdiom.Phone);
@@ -89,9 +90,9 @@ namespace Xamarin.Forms.Platform.Android
             DependencyService.Register<IDeserializer, PropertiesFile>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+            // A popup is a window of its own over the activity: no parent, so its back key is its own.
             PopupNavigation.Pushed += (s, popup) => OnUi(() =>
             {
-                if (popup.Parent == null) popup.Parent = app;
                 Enable(popup);
                 popup.SendAppearing();
             });
@@ -381,24 +382,42 @@ namespace Xamarin.Forms.Platform.Android
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
-        /// <summary>Modal pages over the main page; Android has no global push stack.</summary>
-        sealed class ModalNavigation : NavigationProxy
+        /// <summary>Modal pages over the main page (the application's navigation hands them here); Android has no global push stack.</summary>
+        sealed class ModalNavigation : INavigation
         {
-            protected override Task OnPushAsync(Page page, bool animated) =>
-                throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+            readonly List<Page> modals = new List<Page>();
 
-            protected override async Task OnPushModal(Page modal, bool animated)
+            public IReadOnlyList<Page> ModalStack => modals.ToList();
+            public IReadOnlyList<Page> NavigationStack => new List<Page>();
+            public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+            public Task<Page> PopModalAsync() => PopModalAsync(true);
+
+            public Task PushModalAsync(Page page, bool animated)
             {
-                await base.OnPushModal(modal, animated);
+                modals.Add(page);
                 Refresh();
+                return Task.CompletedTask;
             }
 
-            protected override async Task<Page> OnPopModal(bool animated)
+            public Task<Page> PopModalAsync(bool animated)
             {
-                var page = await base.OnPopModal(animated);
+                var page = modals.LastOrDefault();
+                if (page != null)
+                    modals.Remove(page);
                 Refresh();
-                return page;
+                return Task.FromResult(page);
             }
+
+            static InvalidOperationException Global(string what) =>
+                new InvalidOperationException(what + " is not supported globally on Android, please use a NavigationPage.");
+            public Task PushAsync(Page page) => throw Global("PushAsync");
+            public Task PushAsync(Page page, bool animated) => throw Global("PushAsync");
+            public Task<Page> PopAsync() => throw Global("PopAsync");
+            public Task<Page> PopAsync(bool animated) => throw Global("PopAsync");
+            public Task PopToRootAsync() => throw Global("PopToRootAsync");
+            public Task PopToRootAsync(bool animated) => throw Global("PopToRootAsync");
+            public void InsertPageBefore(Page page, Page before) => throw Global("InsertPageBefore");
+            public void RemovePage(Page page) => throw Global("RemovePage");
         }
 
         /// <summary>Application.Properties in DataFolder/properties.json: key to [type, invariant text].</summary>
