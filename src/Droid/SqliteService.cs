@@ -1,6 +1,4 @@
 using Android.Content;
-using Android.Database;
-using Android.Database.Sqlite;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -8,6 +6,8 @@ using Android.Widget;
 using ICSharpCode.SharpZipLib.Core;
 using System;
 using System.IO;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Velvetec.Droid.SqliteService))]
 
 namespace Velvetec.Droid
 {

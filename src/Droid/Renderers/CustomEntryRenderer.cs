@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Graphics.Drawables;
-using Android.Support.V4.Content;
 using Android.Text;
 using Velvetec.CustomControls;
 using Velvetec.Droid.Renderers;

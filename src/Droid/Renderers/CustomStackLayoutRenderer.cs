@@ -1,11 +1,9 @@
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Support.V4.Content;
 using Velvetec;
 using Velvetec.CustomControls;
 using Velvetec.Droid.Renderers;
-using Java.Net;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
