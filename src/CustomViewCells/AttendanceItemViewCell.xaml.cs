@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Velvetec.CustomViewCells
 {
-    [XamlCompilation(XamlCompilationOptions.Compiled)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AttendanceItemViewCell : ViewCell
     {
 

@@ -1,6 +1,5 @@
 namespace Velvetec.CustomViewCells
 {
-    using Velvetec.Renderer;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

@@ -4,10 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Velvetec.Models.SPPersonalinfo;
 using Velvetec.Models;
-using Velvetec.Models.SPExhibition;
 using Velvetec.Views;
-using Velvetec.Translate.Resources.i8n;
-using Velvetec.Controls;
 
 namespace Velvetec.DataTemplates
     {

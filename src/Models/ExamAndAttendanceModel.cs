@@ -1,4 +1,3 @@
-using Plugin.CurrentActivity;
 using System;
 using System.ComponentModel;
 using Xamarin.Forms;

@@ -1,10 +1,8 @@
 using Velvetec.Helpers;
-using Velvetec.ViewModels;
 using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Velvetec.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using Velvetec.Controls;
-using Velvetec.Entities;
 using Velvetec.Helpers;
-using Velvetec.Helpers.DB;
 using Velvetec.Models;
-using Velvetec.Resources;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using Velvetec.CustomControls;
 using Velvetec.Helpers;
-using Velvetec.Interfaces;
 using Velvetec.WebServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

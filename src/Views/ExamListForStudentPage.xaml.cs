@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velvetec.Helpers;
-using Velvetec.Models.ExamsSubjectsForStudentModel;
+using static Velvetec.Models.ExamsSubjectsForStudentModel;
 using Velvetec.WebServices;
 using Velvetec.Views;
 using Newtonsoft.Json;

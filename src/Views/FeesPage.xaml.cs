@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using Velvetec.Helpers;
-using Velvetec.Models.FeesModel;
+using static Velvetec.Models.FeesModel;
 using Velvetec.WebServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

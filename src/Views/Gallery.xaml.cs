@@ -6,7 +6,6 @@ using TK.CustomMap;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Velvetec.ViewModels;
 using Velvetec.WebServices;
 using Velvetec.Models;
 

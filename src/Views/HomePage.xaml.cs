@@ -6,7 +6,6 @@ using Velvetec;
 using Velvetec.Helpers;
 using System.Collections.Generic;
 using System.Linq;
-using Rg.Plugins.Popup.Extensions;
 using FFImageLoading.Forms;
 using Velvetec.CustomControls;
 

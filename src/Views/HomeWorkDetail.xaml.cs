@@ -11,7 +11,6 @@ using Velvetec.Helpers;
 using Velvetec.WebServices;
 using Velvetec.Models;
 using Velvetec.PopupPages;
-using Velvetec.Services;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

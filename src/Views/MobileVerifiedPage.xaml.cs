@@ -2,7 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using Velvetec.CustomControls;
 using Velvetec.Helpers;
-using Velvetec.Interfaces;
 using Xamarin.Forms.Xaml;
 using Velvetec.Models;
 using Newtonsoft.Json;

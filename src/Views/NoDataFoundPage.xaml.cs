@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using Velvetec.ModelsDto;
-using Velvetec.Services;
 using Xamarin.Forms.Xaml;
 
 namespace Velvetec.Views

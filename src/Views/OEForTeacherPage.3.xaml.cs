@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Velvetec.CustomControls;
 using Velvetec.Helpers;
-using Velvetec.ViewModels;
 using Plugin.Connectivity;
 using SkiaRate;
 using Xamarin.Forms;

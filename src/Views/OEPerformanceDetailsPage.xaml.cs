@@ -10,8 +10,8 @@ using Xamarin.Forms.Xaml;
 
 using Velvetec.Helpers;
 using Velvetec.Models;
-using Velvetec.Models.OEPerformanceModel;
-using Velvetec.Models.OESubwiseExamResultModel;
+using static Velvetec.Models.OEPerformanceModel;
+using static Velvetec.Models.OESubwiseExamResultModel;
 using Velvetec.PopupPages;
 using Velvetec.WebServices;
 

@@ -4,7 +4,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Velvetec.Helpers;
 using Velvetec.Models;
-using Velvetec.Models.OEPerformanceModel;
+using static Velvetec.Models.OEPerformanceModel;
 using Velvetec.WebServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

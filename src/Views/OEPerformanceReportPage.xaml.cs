@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Velvetec.Helpers;
 using Velvetec.Models;
-using Velvetec.Models.OEPerformanceModel;
+using static Velvetec.Models.OEPerformanceModel;
 using Velvetec.PopupPages;
 using Velvetec.WebServices;
 using Newtonsoft.Json;

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Velvetec.CustomControls;
 using Velvetec.Helpers;
-using Velvetec.Models.OEReviewModel;
+using static Velvetec.Models.OEReviewModel;
 using Velvetec.PopupPages;
 using Velvetec.WebServices;
 using Newtonsoft.Json;

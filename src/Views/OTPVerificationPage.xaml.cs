@@ -4,7 +4,6 @@ using Velvetec.Helpers;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Velvetec.Services;
 using Velvetec.WebServices;
 namespace Velvetec.Views
 {

@@ -5,12 +5,10 @@ using Velvetec.Views;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Velvetec.Helpers;
-using Velvetec.Responses;
 using Rg.Plugins.Popup.Services;
 using Velvetec.PopupPages;
 using System.Linq;
 using Velvetec.DBModels;
-using Velvetec.ResponseModels;
 
 namespace Velvetec.Views
 {

@@ -1,6 +1,4 @@
-using Velvetec.AutoGenClient;
 using Velvetec.DBModels;
-using Velvetec.DBServiceProvider;
 using Velvetec.Helpers;
 using Velvetec.Models;
 using Velvetec.PopupPages;

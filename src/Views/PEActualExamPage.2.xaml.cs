@@ -1,6 +1,5 @@
 using Velvetec.CustomControls;
 using Velvetec.DBModels;
-using Velvetec.OxyPlotCharts;
 using OxyPlot;
 using System;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Velvetec.CustomControls;
-using Velvetec.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace Velvetec.Views

@@ -1,11 +1,8 @@
 using System;
-using Velvetec.Pages;
 using TK.CustomMap;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Velvetec.DBModels;
-using Rg.Plugins.Popup.Extensions;
-using Velvetec.Popups;
 using FFImageLoading.Transformations;
 
 namespace Velvetec.Views

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Velvetec.Controls;
 using Velvetec.CustomControls;
 using Velvetec.DBModels;
 using Velvetec.Helpers;
-using Velvetec.Listner;
 using Velvetec.Models;
 using Velvetec.PopupPages;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

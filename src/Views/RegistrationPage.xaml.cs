@@ -1,10 +1,6 @@
-using Velvetec.Collection;
 using Velvetec.CustomControls;
 using Velvetec.Helpers;
-using Velvetec.Interfaces;
 using Velvetec.Models;
-using Velvetec.Services;
-using Velvetec.ViewModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Geolocator;

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Velvetec.Helpers;
-using Velvetec.Model;
 using OxyPlot.Xamarin.Forms;
-using Velvetec.Model.Enums;
 using Velvetec.CustomControls;
 using FFImageLoading.Forms;
 
