@@ -143,7 +143,21 @@ namespace Velvetec.Server
             };
         }
 
-        /// <summary>The student's online exams, from the OnlineExams area's store keys when it has any.</summary>
-        public static JsonArray OnlineExams(Store st, JsonNode u) => new JsonArray();
+        /// <summary>The online exams of the student's batch (the OnlineExams area's online_exams and exam_attempts),
+        /// marked by QuestionBank.Marks; a finished exam the student did not end is absent.</summary>
+        public static JsonArray OnlineExams(Store st, JsonNode u) => new JsonArray(Rows(st, "online_exams").Where(e => e["batch_ids"]?.AsArray().Any(b => S(b) == S(u["batch_id"])) == true).Select(e =>
+        {
+            var a = Rows(st, "exam_attempts").FirstOrDefault(x => S(x["exam_id"]) == S(e["id"]) && S(x["user_id"]) == S(u["id"]));
+            bool ended = S(a?["status"]) == "2";
+            var sum = QuestionBank.Summary(QuestionBank.Marks(st, e, ended ? a : null));
+            DateTime.TryParse(S(e["exam_date"]) + " " + S(e["end_time"]), Inv, DateTimeStyles.None, out var end);
+            string flag = S(e["is_publish"]) != "1" ? "drafted" : ended || DateTime.Now > end ? "completed" : a != null ? "started" : "published";
+            var b = Batch(st, S(u["batch_id"]));
+            return (JsonNode)new JsonObject
+            {
+                ["course"] = CourseName(st, b), ["batch"] = S(b?["batch_name"]), ["examDate"] = S(e["exam_date"]), ["startTime"] = S(e["start_time"]), ["endTime"] = S(e["end_time"]),
+                ["totalMarks"] = S(sum["totalMarks"]), ["get_marks"] = ended ? S(sum["get_marks"]) : "", ["flag"] = flag, ["absent"] = flag == "completed" && !ended ? 1 : 0
+            };
+        }).ToArray());
     }
 }
