@@ -15,13 +15,12 @@ namespace Android.Content
 
         static readonly object[] services = { new Android.App.Usage.UsageStatsManager(), new Android.App.AppOpsManager(), new Android.Views.InputMethods.InputMethodManager() };
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-        public virtual PM.ApplicationInfo ApplicationInfo => PM.PackageManager.Installed.ApplicationInfo;
+        public Context ApplicationContext => Android.App.Application.Context;
+        public PM.ApplicationInfo ApplicationInfo => PM.PackageManager.Installed.ApplicationInfo;
         public PM.PackageManager PackageManager { get; } = new PM.PackageManager();
         public Res.AssetManager Assets { get; } = new Res.AssetManager();
         public Res.Resources Resources { get; } = new Res.Resources();
         public ContentResolver ContentResolver { get; } = new ContentResolver();
-        public Java.IO.File FilesDir => new Java.IO.File(Android.App.Application.FilesPath);
 
         public object GetSystemService(string name) => name switch
         {
@@ -39,10 +38,8 @@ namespace Android.Content
 
     public class Intent
     {
-        public Intent(string action) { Action = action; }
-        public string Action { get; }
-        public ActivityFlags Flags { get; private set; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent(string action) { }
+        public Intent SetFlags(ActivityFlags flags) => this;
     }
 
     [System.Flags]
@@ -70,9 +67,9 @@ namespace Android.App
     /// and points System.Environment's MyDocuments there.</summary>
     public class Application : Android.Content.Context
     {
-        public static readonly string DeviceRoot = System.Environment.GetEnvironmentVariable("VELVETEC_DATA") is { Length: > 0 } d ? Path.GetFullPath(d)
+        internal static readonly string DeviceRoot = System.Environment.GetEnvironmentVariable("VELVETEC_DATA") is { Length: > 0 } d ? Path.GetFullPath(d)
             : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".velvetec");
-        internal static readonly string FilesPath = Path.Combine(DeviceRoot, "data", "files");
+        static readonly string FilesPath = Path.Combine(DeviceRoot, "data", "files");
         static readonly Application context;
 
         static Application()

@@ -28,7 +28,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; internal set; }
         public long FirstInstallTime { get; internal set; }
         public ApplicationInfo ApplicationInfo { get; internal set; }
     }
@@ -46,11 +45,11 @@ namespace Android.Content.PM
             if (!File.Exists(file))
                 File.WriteAllText(file, Java.Lang.JavaSystem.CurrentTimeMillis().ToString());
             var app = new ApplicationInfo { PackageName = package, Uid = 10000, Label = label };
-            return new PackageInfo { PackageName = package, FirstInstallTime = long.Parse(File.ReadAllText(file).Trim()), ApplicationInfo = app };
+            return new PackageInfo { FirstInstallTime = long.Parse(File.ReadAllText(file).Trim()), ApplicationInfo = app };
         }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
-            => packageName == Installed.PackageName ? Installed : throw new NameNotFoundException(packageName);
+            => packageName == Installed.ApplicationInfo.PackageName ? Installed : throw new NameNotFoundException(packageName);
 
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => GetPackageInfo(packageName, flags).ApplicationInfo;
 
@@ -76,9 +75,7 @@ namespace Android.Content.Res
 
     public class ColorStateList
     {
-        ColorStateList(Android.Graphics.Color color) { DefaultColor = color; }
-        public Android.Graphics.Color DefaultColor { get; }
-        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(color);
+        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList();
     }
 }
 
