@@ -45,6 +45,7 @@ namespace Velvetec
         public static bool IsFromAppUsagePermission;
 
         public static ExamReportHelper ExamReportDAUtil = new ExamReportHelper();
+        public static AppUsageHelper AppUsageUtil = new AppUsageHelper();
 
         public App()
         {

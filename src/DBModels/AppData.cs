@@ -1,4 +1,5 @@
 using System;
+using SQLite;
 
 namespace Velvetec.DBModels
 {
@@ -9,6 +10,8 @@ namespace Velvetec.DBModels
     /// </summary>
     public class AppData
     {
+        [PrimaryKey, AutoIncrement]
+        public int id { get; set; }
         public DateTime currentdate { get; set; }
         public string pkg_name { get; set; }
         public string app_name { get; set; }
@@ -25,6 +28,7 @@ namespace Velvetec.DBModels
     /// </summary>
     public class InstalledAppData
     {
+        [PrimaryKey]
         public string pkg_name { get; set; }
         public string app_fore_ground_time { get; set; }
         public string APP_FORE_GROUND_TIME_ONE { get; set; }
