@@ -1,7 +1,6 @@
 using Xamarin.Forms.Xaml;
 namespace Velvetec.Views
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("D:\\a\\1\\s\\Velvetec\\Velvetec\\Velvetec\\Views\\FeesPage.xaml")]
 	public partial class FeesPage : global::Xamarin.Forms.ContentPage
 	{
@@ -12,7 +11,7 @@ namespace Velvetec.Views
 		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
 		private void InitializeComponent()
 		{
-			if (global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider != null && global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider("Velvetec.Droid.Views.FeesPage.xaml") != null)
+			if (global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider != null && global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider(typeof(FeesPage).Assembly.GetName(), "Velvetec.Droid.Views.FeesPage.xaml") != null)
 			{
 				__InitComponentRuntime();
 				return;
@@ -276,6 +275,11 @@ scroll_content_stack.Children.Add(fees_structure_content_frame_stack);
 __root.Content = scroll_content_stack;
 		}
 
+		private void __InitComponentRuntime()
+		{
+			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(FeesPage));
+		}
+
 		/// <summary>
 		/// Gives each StaticResource lookup its context: the target property, the parent chain
 		/// walked outward to find the key, the page's name scope, and a XAML line/column used only
@@ -286,7 +290,7 @@ __root.Content = scroll_content_stack;
 		{
 			var serviceProvider = new global::Xamarin.Forms.Xaml.Internals.XamlServiceProvider();
 			serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.IProvideValueTarget), new global::Xamarin.Forms.Xaml.Internals.SimpleValueTargetProvider(parentValues, targetProperty));
-			serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.Internals.INameScopeProvider), new global::Xamarin.Forms.Xaml.Internals.NameScopeProvider { NameScope = nameScope });
+			serviceProvider.Add(typeof(global::Xamarin.Forms.Xaml.Internals.NameScopeProvider).GetInterface("INameScopeProvider"), new global::Xamarin.Forms.Xaml.Internals.NameScopeProvider { NameScope = nameScope });
 			var namespaceResolver = new global::Xamarin.Forms.Xaml.Internals.XmlNamespaceResolver();
 			namespaceResolver.Add("", "http://xamarin.com/schemas/2014/forms");
 			namespaceResolver.Add("x", "http://schemas.microsoft.com/winfx/2009/xaml");

@@ -16,6 +16,12 @@ namespace Velvetec.Views
         ObservableCollection<FeesResult> AllFeesList;
         ObservableCollection<FeesResult> PaidList;
         ObservableCollection<FeesResult> UnpaidList;
+        public static bool IsNeedWebCall;
+        readonly string MesFeeListWebCall = "FeeListWebCall";
+        StackLayout paid_container, unpaid_container, noRecordsContainer;
+        Label lblPaid_selection, lbl_unpaid;
+        BoxView line_paid_selection, line_unpaid;
+        ListView PaidUnpaidListview;
 
 
         /// <summary>
