@@ -14,18 +14,12 @@ using Xamarin.Forms.Xaml.Internals;
 using Xamarin.Forms.Internals;
 
 using AView = global::Android.Views.View;
-using AWebView = global::Android.Webkit.WebView;
-using AWebViewClient = global::Android.Webkit.WebViewClient;
-using AWebChromeClient = global::Android.Webkit.WebChromeClient;
 
 using Util =  Android.Util ;
-using Webkit =  Android.Webkit ;
 using Widget =  Android.Widget ;
-using App =  Android.App ;
 using Content =  Android.Content ;
 using OS =  Android.OS ;
 using Graphics =  Android.Graphics ;
-using StateListDrawable =  Android.Graphics.Drawables.StateListDrawable ;
 using Android.Runtime;
 
 namespace Velvetec.Views {

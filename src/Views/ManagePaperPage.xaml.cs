@@ -285,6 +285,8 @@ namespace Velvetec.Views
                 obj.subject =JOIN;
                 obj.created_date =Utility.getDateForPaperGeneration((string)item["created_date"]);
                 obj.course = (string)item["course"];
+                obj.totalMarks = (string)item["totalMarks"];
+                obj.questionCount = (string)item["questionCount"];
                 lst.Add(obj);
                 JOIN = "";
             }
