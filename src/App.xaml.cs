@@ -1,4 +1,5 @@
 using System;
+using Velvetec.DataAccess;
 using Velvetec.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -46,6 +47,9 @@ namespace Velvetec
 
         public static ExamReportHelper ExamReportDAUtil = new ExamReportHelper();
         public static AppUsageHelper AppUsageUtil = new AppUsageHelper();
+        public static DataAccessUtil DAUtil = new DataAccessUtil();
+        public static ExamResultUtil examResultUtil = new ExamResultUtil();
+        public static ChapterReportUtil ChapterReportDAUtil = new ChapterReportUtil();
 
         public App()
         {

@@ -40,5 +40,17 @@ namespace Velvetec.Views
             });
         }
         #endregion
+
+        /// <summary>
+        /// The subject list's row loader (InitializeComponent hands it to the row template): each
+        /// row is CreateSubjectItemTemplate's cell.
+        /// </summary>
+        class ep
+        {
+            public object[] parentValues;
+            public PEExamPage root;
+
+            public object LoadDataTemplate() => root.CreateSubjectItemTemplate().CreateContent();
+        }
     }
 }

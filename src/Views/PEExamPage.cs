@@ -7,6 +7,14 @@ namespace Velvetec.Views
 {
     public partial class PEExamPage : ContentPage
     {
+        // The views InitializeComponent builds and the page's code uses.
+        StackLayout manual_selection_container, blue_print_container;
+        Label lbl_manual_selection, lbl_blue_print, lblErrSubjectSelection, lblselectSubject, lblErrSelectoption, lbllevel, lblPractice, lblExam, lbl_no_of_questions, lblErrForTxtField;
+        BoxView line_manual_selection, line_blue_print, line_no_of_questions;
+        CustomStackLayout SubjectsListviewContainer, blueprintSelection, selectLevel, practice_container, exam_container, no_of_ques_container;
+        CustomListView SubjectsListview;
+        CustomEntry entry_no_of_question, timeduration;
+
         private void InitializeComponent()
         {
             Title = Constants.Exam;

@@ -26,7 +26,7 @@ namespace Velvetec.Views
 
             // Tabs cannot be tapped, so the only way forward is Next, which needs the current
             // question locked first.
-            segment.IsTabEnabled = false;
+            segment.IsTabEnabled = questionNoList.ConvertAll(q => false);
             segment.Children = questionNoList;
             // linkCss must be set before QuestionAnswerDisplay, because generateHTMLString adds it
             // to every page.

@@ -8,6 +8,8 @@ using Velvetec.DBModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
+[assembly: global::Xamarin.Forms.Xaml.XamlResourceId("Velvetec.Views.PEResultDetailsPage.xaml", "Views/PEResultDetailsPage.xaml", typeof(global::Velvetec.Views.PEResultDetailsPage))]
+
 namespace Velvetec.Views {
 	[global::Xamarin.Forms.Xaml.XamlFilePathAttribute("D:\\a\\1\\s\\Velvetec\\Velvetec\\Velvetec\\Views\\PEResultDetailsPage.xaml")]
 	public class PEResultDetailsPage : global::Xamarin.Forms.ContentPage {
