@@ -19,7 +19,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public sealed class HeadlessConsole
     {
-        public const string Help = "commands: tap NAME|TEXT, type NAME TEXT, pick NAME ITEM, date NAME YYYY-MM-DD, row [LIST] N, back, answer BUTTON, menu, quit";
+        public const string Help = "commands: tap NAME|TEXT[#N], type NAME TEXT, pick NAME ITEM, date NAME YYYY-MM-DD, row [LIST] N, back, answer BUTTON, menu, quit";
 
         static readonly ConditionalWeakTable<ItemsView, List<(object Item, View View)>> realized = new ConditionalWeakTable<ItemsView, List<(object, View)>>();
         static readonly ConditionalWeakTable<Cell, object> cellsShown = new ConditionalWeakTable<Cell, object>();
@@ -166,13 +166,18 @@ namespace Xamarin.Forms.Platform.Android
 
         static string Tap(List<Item> items, string key)
         {
+            var hash = key.LastIndexOf('#');
+            int nth = hash > 0 && int.TryParse(key.Substring(hash + 1), out var n) ? n : 0;
+            if (nth > 0) key = key.Substring(0, hash);
             var byName = items.Where(i => i.Name == key).ToList();
             var matches = byName.Count > 0 ? byName : items.Where(i => string.Equals(TextOf(i.Element)?.Trim(), key, StringComparison.OrdinalIgnoreCase)).ToList();
             if (matches.Count == 0)
                 return $"nothing named or reading \"{key}\" on screen";
             var actions = matches.Select(i => TapAction(i.Element)).Where(a => a.Target != null).GroupBy(a => a.Target).Select(g => g.First()).ToList();
+            if (nth > 0)
+                actions = nth <= actions.Count ? actions.GetRange(nth - 1, 1) : new List<(object, Action)>();
             if (actions.Count != 1)
-                return actions.Count == 0 ? $"\"{key}\" is not tappable" : $"\"{key}\" is ambiguous: {actions.Count} matches";
+                return actions.Count == 0 && nth > 0 ? $"no match {nth} of \"{key}\"" : actions.Count == 0 ? $"\"{key}\" is not tappable" : $"\"{key}\" is ambiguous: {actions.Count} matches";
             if (actions[0].Target is VisualElement { IsEnabled: false })
                 return $"\"{key}\" is disabled";
             actions[0].Act();
@@ -291,6 +296,9 @@ namespace Xamarin.Forms.Platform.Android
                 var header = string.Join(" | ", Texts(group.HeaderContent));
                 if (header.Length > 0)
                     items.Add(new Item { Element = group.HeaderContent, Line = "  group: " + header });
+                if (group.HeaderContent != null)
+                    foreach (var child in ((IElementController)group.HeaderContent).LogicalChildren.ToList())
+                        Walk(child, names, items, group.HeaderContent);
                 for (int j = 0; j < group.Count; j++)
                 {
                     var cell = group[j];
@@ -361,9 +369,21 @@ namespace Xamarin.Forms.Platform.Android
             MenuItem item => item.Text,
             TextCell cell => string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail,
             SwitchCell cell => cell.Text,
+            WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html) : (web.Source as UrlWebViewSource)?.Url,
+            View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file
+                => "[" + file.File + "]",
             EntryCell cell => cell.Label + " " + cell.Text,
             _ => null,
         };
+
+        /// <summary>The text a web page shows: its body without tags, entities decoded, spaces collapsed.</summary>
+        static string PageText(string html)
+        {
+            if (html == null) return null;
+            html = System.Text.RegularExpressions.Regex.Replace(html, @"<(head|style|script)[^>]*>.*?</\1>", " ", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            html = System.Text.RegularExpressions.Regex.Replace(html, "<[^>]*>", " ");
+            return System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(html), @"\s+", " ").Trim();
+        }
 
         static string Describe(Element e, string name)
         {
@@ -382,6 +402,7 @@ namespace Xamarin.Forms.Platform.Android
                 case Picker picker:
                     var chosen = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]";
                     return Line("Picker", chosen + " {" + string.Join(" | ", picker.Items) + "}");
+                case WebView web: return Line("Web", TextOf(web));
                 case DatePicker datePicker: return Line("DatePicker", datePicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 case Switch toggle: return Line("Switch", toggle.IsToggled ? "on" : "off");
                 case CheckBox box: return Line("CheckBox", box.IsChecked ? "on" : "off");
