@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Velvetec.Models.SPPersonalinfo;
-using Velvetec.Models;
 using Velvetec.Views;
 
 namespace Velvetec.DataTemplates

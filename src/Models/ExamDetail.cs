@@ -27,6 +27,7 @@ namespace Velvetec.Models
         /// renaming either stops it being filled.
         /// </summary>
         public string persent { get; set; }
+        public System.Collections.Generic.List<SPPersonalinfo.Subject> subjects { get; set; }
         public class ExamDetailRootObject
         {
             public ObservableCollection<ExamDetail> exam_details { get; set; }

@@ -176,7 +176,7 @@ namespace Velvetec.Views
             }
         }
 
-        void myCarouselView_PositionSelected(object sender, SelectedPositionChangedEventArgs e)
+        void myCarouselView_PositionSelected(object sender, PositionChangedEventArgs e)
         {
             try
             {

@@ -247,7 +247,7 @@ namespace Velvetec.Views
             myCarouselviewForStudent.Position = i;
         }
 
-        private void myCarouselviewForStudent_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private void myCarouselviewForStudent_ItemSelected(object sender, PositionChangedEventArgs e)
         {
             try
             {

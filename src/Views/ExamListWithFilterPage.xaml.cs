@@ -337,7 +337,7 @@ namespace Velvetec.Views
         /// The carousel and segment bar update each other; each handler sets a value the other
         /// already holds, which settles after one round.
         /// </summary>
-        private void myCarouselview_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private void myCarouselview_ItemSelected(object sender, PositionChangedEventArgs e)
         {
 
             try

@@ -489,7 +489,7 @@ namespace Velvetec.Views
             // to accept it in that form.
             string parameter = "&id=" + userId;
             WebServices.CallWebService ws = new WebServices.CallWebService();
-            ws.wsCallGet("/user/studentdetail" + parameter, MesUserDetailsWebCall, isGlobalCallBack: true, addHeader: true);
+            ws.wsCallGet("/user/studentdetail" + parameter, MesUserDetailsWebCall, true, true);
         }
 
         private void segmentBar_ValueChanged(object sender, EventArgs e)
@@ -507,7 +507,7 @@ namespace Velvetec.Views
             }
         }
 
-        private void myCarouselView_PositionSelected(object sender, SelectedPositionChangedEventArgs e)
+        private void myCarouselView_PositionSelected(object sender, PositionChangedEventArgs e)
         {
             try
             {
