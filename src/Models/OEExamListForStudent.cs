@@ -27,5 +27,8 @@ namespace Velvetec.Models
         public string flag { get; set; }
         public string status { get; set; }
         public int index { get; set; }
+
+        /// <summary>The row's Start button shows while the exam can be started now (flag "1").</summary>
+        public bool isVisibleStartBtn => flag == "1";
     }
 }

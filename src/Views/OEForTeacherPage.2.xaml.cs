@@ -41,7 +41,7 @@ namespace Velvetec.Views {
         /// </summary>
         private void InitializeComponent() {
             if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider != null)) {
-                if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider("Velvetec.Droid.Views.OEForTeacherPage.xaml") != null)) {
+                if ((global::Xamarin.Forms.Internals.ResourceLoader.ResourceProvider(typeof(OEForTeacherPage).Assembly.GetName(), "Velvetec.Droid.Views.OEForTeacherPage.xaml") != null)) {
                     __InitComponentRuntime();
                     return;
                 }
@@ -226,6 +226,20 @@ namespace Velvetec.Views {
             rootLayout.Children.Add(noRecordsContainer);
 
             Content = rootLayout;
+        }
+
+        /// <summary>Loads the page from the XAML a resource or file provider hands over, then finds its named views.</summary>
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(OEForTeacherPage));
+            DownloadsFilterContainer = this.FindByName<StackLayout>("DownloadsFilterContainer");
+            SelectStandardContainer = this.FindByName<CustomStackLayout>("SelectStandardContainer");
+            lblStandardFilter = this.FindByName<Label>("lblStandardFilter");
+            SelectSubjectContainer = this.FindByName<CustomStackLayout>("SelectSubjectContainer");
+            lblSubjectFilter = this.FindByName<Label>("lblSubjectFilter");
+            OETeacherListview = this.FindByName<ListView>("OETeacherListview");
+            BottomLayout = this.FindByName<StackLayout>("BottomLayout");
+            lblAttendantExam = this.FindByName<Label>("lblAttendantExam");
+            noRecordsContainer = this.FindByName<StackLayout>("noRecordsContainer");
         }
     }
 }

@@ -12,8 +12,13 @@ namespace Velvetec.Views
 {
     public partial class OEForTeacherPage : ContentPage
     {
-        private sealed partial class cv
+        private sealed partial class ExamListItemTemplate
         {
+            internal OEForTeacherPage root;
+
+            /// <summary>The template, list, root layout and page the rows belong to.</summary>
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list row as a ViewCell; each call returns a fresh tree with its own name
             /// scope, so registered names never clash between rows.

@@ -32,6 +32,10 @@ namespace Velvetec.Views
         ObservableCollection<OnlineExamModel> examList;
 
         int listItemIndex;
+
+        /// <summary>True when the next appearance must fetch the lists again; pages opened from here set it false.</summary>
+        public static bool IsWebServiceCall = true;
+
         public OEForTeacherPage()
         {
             InitializeComponent();

@@ -7,7 +7,6 @@ using FFImageLoading.Forms;
 
 namespace Velvetec.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Reports : ContentPage
 	{
         private StackLayout stkFirst;
@@ -36,6 +35,14 @@ namespace Velvetec.Views
 		{
             InitializeComponent();
             InitializeUIComponent();
+        }
+
+        /// <summary>What the page's data constructor sets up: an empty result bound to the page and no subjects.</summary>
+        private void InitializeUIComponent()
+        {
+            exam_data = new Models.Exam();
+            _SubjectList = new System.Collections.ObjectModel.ObservableCollection<Models.SubjectList>();
+            BindingContext = exam_data;
         }
 
         private static T GetResource<T>(string key)

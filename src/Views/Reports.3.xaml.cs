@@ -7,8 +7,13 @@ namespace Velvetec.Views
 {
     public partial class Reports : ContentPage
     {
+        /// <summary>The subject row template: each row is built by a fn whose root is this page.</summary>
+        private object LoadDataTemplate() => new fn { root = this }.LoadDataTemplate();
+
         private sealed partial class fn
         {
+            internal Reports root;
+
             /// <summary>
             /// Builds one list row per subject result. Every call returns a fresh ViewCell with its
             /// own controls and name scope, so rows never share views. The row binds to a
