@@ -3,6 +3,7 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Velvetec.Helpers;
 using Velvetec.WebServices;
+using Velvetec.Models.GuideTopicsModel;
 using Velvetec.PopupPages;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
