@@ -40,7 +40,7 @@ namespace Xamarin.Forms.Platform.Android
             HeadlessPlatform.WaitIdle();
             output.WriteLine(Screen());
             string line;
-            while (!quit && !HeadlessPlatform.QuitRequested && (line = input.ReadLine()) != null)
+            while (!quit && !Closed && (line = input.ReadLine()) != null)
                 if (line.Trim().Length > 0)
                     output.WriteLine(Execute(line));
         }
@@ -55,8 +55,8 @@ namespace Xamarin.Forms.Platform.Android
                 Console.Error.WriteLine(e);
                 error = "error: " + e.Message;
             }
-            if (error != null || quit)
-                return error ?? "bye";
+            if (error != null || quit || Closed)
+                return error ?? (quit ? "bye" : "the app closed");
             HeadlessPlatform.WaitIdle();
             return Screen();
         }
@@ -78,6 +78,8 @@ namespace Xamarin.Forms.Platform.Android
                 Thread.Sleep(50);
             }
         }
+
+        static bool Closed => HeadlessPlatform.Activity?.IsFinishing == true;
 
         string Do(string command)
         {

@@ -35,7 +35,6 @@ namespace Xamarin.Forms.Platform.Android
         static bool initialized, refreshing, again;
         /// <summary>Alerts and action sheets waiting for an answer (AlertArguments / ActionSheetArguments), newest last.</summary>
         internal static readonly List<object> Alerts = new List<object>();
-        internal static bool QuitRequested;
 
         /// <summary>The folder for the app's own files: $VELVETEC_DATA, default ~/.velvetec.</summary>
         public static string DataFolder
@@ -320,7 +319,7 @@ namespace Xamarin.Forms.Platform.Android
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the headless platform.");
             public void OpenUriAction(Uri uri) => Console.Error.WriteLine("open " + uri);
-            public void QuitApplication() => QuitRequested = true;
+            public void QuitApplication() => Activity?.Finish();
 
             public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
             {
