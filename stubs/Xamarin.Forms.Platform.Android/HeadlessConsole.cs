@@ -19,7 +19,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public sealed class HeadlessConsole
     {
-        public const string Help = "commands: tap NAME|TEXT[#N], type NAME TEXT, pick NAME ITEM, date NAME YYYY-MM-DD, row [LIST] N, back, answer BUTTON, menu, quit";
+        const string Help = "commands: tap NAME|TEXT[#N], type NAME TEXT, pick NAME ITEM, date NAME YYYY-MM-DD, row [LIST] N, back, answer BUTTON, menu, quit";
 
         static readonly ConditionalWeakTable<ItemsView, List<(object Item, View View)>> realized = new ConditionalWeakTable<ItemsView, List<(object, View)>>();
         static readonly ConditionalWeakTable<Cell, object> cellsShown = new ConditionalWeakTable<Cell, object>();
