@@ -18,6 +18,7 @@ namespace Velvetec.Views
         string Username;
         string Password;
         public const string MessagingCenterForAmontandList = "ListOfAmountAndPackage";
+        public const string MesUserLoginCall = "MesUserLoginCall";
         ObservableCollection<PaymentAmount> _AmountAndDataList;
         List<string> ModuleListing;
 

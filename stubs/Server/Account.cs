@@ -58,6 +58,21 @@ namespace Velvetec.Server
                 }
             });
 
+            // The drawer's user details page: {id} as a form.
+            app.MapPost("/user/userdetails", async (HttpRequest req) =>
+            {
+                var f = await Routes.Body(req);
+                lock (store.Lock)
+                {
+                    var u = User(store, S(f["id"]));
+                    if (u == null) return Routes.Reply(201, "", "User not found.");
+                    var batch = BatchName(store, S(u["batch_id"]));
+                    var course = S(store.Table("courses").OfType<JsonObject>().FirstOrDefault(c => S(c["course_id"]) == S(u["course_id"]))?["course_name"]);
+                    return Routes.Reply(200, "", new JsonObject { ["name"] = S(u["name"]), ["username"] = S(u["username"]), ["mobile"] = S(u["mobile"]),
+                        ["batch_name"] = batch == "" ? "" : course + "-" + batch });
+                }
+            });
+
             // Sign-up: the mobile number must be new; the OTP issued for it must be verified before Registeruser.
             app.MapGet("/user/Mobileverrificationsendotp", (HttpRequest req) => SendOtp(store, req, "register", false));
             app.MapGet("/user/Resendotp", (HttpRequest req) => SendOtp(store, req, "register", false));

@@ -1,5 +1,5 @@
-// Stand-in for the school server (see Program.cs): the Home endpoints: the store's packages and
-// the payment gateway. The gateway is billing and can't be had here: its stand-in always ends
+// Stand-in for the school server (see Program.cs): the Home endpoints: the store's packages, the
+// student's documents (seed key "documents", served as text files) and the payment gateway. The gateway is billing and can't be had here: its stand-in always ends
 // unpaid (the confirm page refreshes to the failure URL PaymentPage watches for, ".../faliure").
 // Only a test's own in-process call, Routes.MarkPaid(Routes.StoreOf(app), userId, packageCode),
 // marks a package paid; there is no HTTP route for it.
@@ -19,6 +19,31 @@ namespace Velvetec.Server
                 ["description"] = Accounts.S(p["description"]), ["lastdate"] = DateTime.Today.AddDays((int)p["days"]).ToString("yyyy-MM-dd")
             }).ToArray())));
             app.MapMethods("/index.php", new[] { "GET", "POST" }, (HttpRequest req) => Accounts.Gateway(store, req));
+            // The student's documents (DownloadsPage): the store's documents of the user's course, grouped by subject.
+            app.MapGet("/Studymaterial/Getdocuments", (HttpRequest req) =>
+            {
+                lock (store.Lock)
+                {
+                    var course = Accounts.S(Accounts.User(store, req.Query["user_id"].ToString())?["course_id"]);
+                    var groups = store.Table("documents").OfType<JsonObject>().Where(d => course != "" && Accounts.S(d["course_id"]) == course)
+                        .GroupBy(d => Accounts.S(d["subject_id"])).Select(g => (JsonNode)new JsonObject
+                        {
+                            ["id"] = g.Key,
+                            ["name"] = Accounts.S(store.Table("subjects").OfType<JsonObject>().FirstOrDefault(x => Accounts.S(x["subject_id"]) == g.Key)?["subject_name"]),
+                            ["studymateriallist"] = new JsonArray(g.Select(d => (JsonNode)new JsonObject
+                            {
+                                ["title"] = Accounts.S(d["title"]), ["name"] = Accounts.S(d["name"]),
+                                ["url"] = req.Scheme + "://" + req.Host + "/uploads/documents/" + Accounts.S(d["name"])
+                            }).ToArray())
+                        }).ToArray();
+                    return Results.Content(new JsonObject { ["code"] = 200, ["study_data"] = new JsonArray(groups) }.ToJsonString(), "application/json");
+                }
+            });
+            app.MapGet("/uploads/documents/{name}", (string name) =>
+            {
+                var d = store.Table("documents").OfType<JsonObject>().FirstOrDefault(x => Accounts.S(x["name"]) == name);
+                return d == null ? Results.NotFound() : Results.Text(Accounts.S(d["text"]), "text/plain");
+            });
         }
 
         /// <summary>The store a server built by ServerHost.Build serves (for tests).</summary>
