@@ -84,7 +84,7 @@ namespace Velvetec.DataAccess
 
         public void DeleteBluePrint(blueprint_master blueprint) => Write(conn => conn.Delete(blueprint));
 
-        public void DeleteBluePrintFromDetailMaster(int bpId) => Write(conn => conn.Execute("delete from db1.blueprint_detail_master where bp_id = ?", bpId));
+        public void DeleteBluePrintFromDetailMaster(int bpId) => Write(conn => conn.Execute("delete from blueprint_detail_master where bp_id = ?", bpId));
 
         static void Write(System.Func<SQLiteConnection, int> write)
         {

@@ -503,17 +503,15 @@ namespace Velvetec.Views
                     WebClient webClient = new WebClient();
                     try
                     {
-                        // DownloadFileAsync returns at once. Completion is reported through the
-                        // "FromDownloadProgress" message sent by the progress popup, not through
-                        // an event handled here.
-                        webClient.DownloadFileAsync(new Uri(App.DownloadUrl + "/uploads/packages/" + strFileName), path);
                         // The flag is reset before the popup opens, and the completion message
                         // sets it again.
                         IsFromDownloadProgressMessagingCenter = false;
                         await PopupNavigation.PushAsync(new PopupPages.DisplayDownloadProgressPopupPage(fileSize), true);
-                        // The progress handler is attached after the download has started, so
-                        // early progress events can be missed.
                         webClient.DownloadProgressChanged += PopupPages.DisplayDownloadProgressPopupPage.WebClient_DownloadProgressChanged;
+                        // DownloadFileAsync returns at once. Completion is reported through the
+                        // "FromDownloadProgress" message sent by the progress popup, not through
+                        // an event handled here.
+                        webClient.DownloadFileAsync(new Uri(App.DownloadUrl + "/uploads/packages/" + strFileName), path);
                         IsAlertShown = false;
                     }
                     catch (Exception ex)
