@@ -116,5 +116,45 @@ namespace Velvetec.Tests
             var topics = App.ChapterReportDAUtil.GetTopicList("901", "1");
             Assert.Equal(new[] { "T1:100", "T2:0" }, topics.Select(t => t.topic + ":" + t.percentage));
         }
+            [Fact]
+        public void ExamQuestionsAreDrawnFromTheBankByBlueprintRow()
+        {
+            Ready();
+            var row = new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 2 };
+            var drawn = App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row }, 0);
+            Assert.Equal(2, drawn.Select(q => q.question_id).Distinct().Count());
+            Assert.All(drawn, q => Assert.Contains(q.question_id, new[] { 11, 12, 13 }));
+            Assert.All(drawn, q => Assert.Equal(1, q.marks));
+            // A row the bank has no questions for stops the draw and names its subject.
+            var none = new blueprint_detail_master { subject_id = 901, chapter_id = 2, question_type = "O-2", total_question = 1 };
+            Assert.Null(App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row, none }, 0));
+            Assert.Equal("901", Views.PEExamPage.SubIdForQuesNotFound);
+        }
+
+        [Fact]
+        public void AskingMoreThanTheBankHoldsGivesTheCountAvailable()
+        {
+            Ready();
+            var rows = new System.Collections.Generic.List<blueprint_detail_master> { new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 5 } };
+            Assert.Equal(3, App.ExamDAUtil.IsValidTargetNoOfQuestions(0, rows, null, null, 0, 0));
+            rows[0].total_question = 2;
+            Assert.Equal(1, App.ExamDAUtil.IsValidTargetNoOfQuestions(0, rows, null, null, 0, 0));
+        }
+
+        [Fact]
+        public void TargetIsSpreadOverTopicsWithinWhatEachHolds()
+        {
+            var topics = new[] { 2, 5, 5 }.Select(n => new Models.ExamBlueprintModel { total_questions_of_topic = n }).ToList();
+            Assert.Equal(new[] { 2, 4, 4 }, App.ExamDAUtil.TargetQcountDistribution(10, topics).Select(t => t.target_questions));
+        }
+
+        [Fact]
+        public void ExamIsReadBackWithItsQuestionTextsAndListedOutsidePractice()
+        {
+            Ready();
+            Assert.Equal(new[] { "Q11", "Q12", "Q14" }, App.ExamDAUtil.GetExamQuesDetail(1, 0).Select(q => q.question).OrderBy(q => q));
+            Assert.Equal(new[] { 1 }, App.ExamDAUtil.FetchLast10ExamList().Select(e => e.exam_id));
+            Assert.Equal(new[] { 1 }, App.ExamDAUtil.FetchExamsResultList("1699999999", "1700000700").Select(e => e.exam_id));
+        }
     }
 }
