@@ -1,8 +1,11 @@
 // Stand-in for XamForms.Controls.Calendar's Calendar (the package is not served here): a view that
-// holds the month's look, the date range and the marked dates (SpecialDates) the pages set; nothing
-// is drawn headless, and tests or the console read SpecialDates to see which dates are marked.
+// holds the month's look, the date range and the marked dates (SpecialDates) the pages set, and
+// draws one month as text: a title with arrows to the month before and after, then a line a week,
+// where a marked date reads [d] and a date outside MinDate..MaxDate reads (d).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace XamForms.Controls
@@ -47,6 +50,36 @@ namespace XamForms.Controls
         public static readonly BindableProperty WeekdaysTextColorProperty = Create(nameof(WeekdaysTextColor), Color.Default);
         public static readonly BindableProperty WeekdaysFontSizeProperty = Create(nameof(WeekdaysFontSize), 18d);
         public static readonly BindableProperty WeekdaysFontFamilyProperty = Create<string>(nameof(WeekdaysFontFamily));
+
+        DateTime shown = DateTime.Today;
+        readonly Label title = new Label();
+        readonly StackLayout weeks = new StackLayout();
+
+        public Calendar()
+        {
+            Button Arrow(string text, int months)
+            {
+                var arrow = new Button { Text = text };
+                arrow.Clicked += (s, e) => { shown = shown.AddMonths(months); Draw(); };
+                return arrow;
+            }
+            Content = new StackLayout { Children = { new StackLayout { Orientation = StackOrientation.Horizontal, Children = { Arrow("<", -1), title, Arrow(">", 1) } }, weeks } };
+            PropertyChanged += (s, e) => { if (e.PropertyName is nameof(SpecialDates) or nameof(MinDate) or nameof(MaxDate) or nameof(StartDay) or nameof(TitleLabelFormat)) Draw(); };
+            Draw();
+        }
+
+        void Draw()
+        {
+            var first = new DateTime(shown.Year, shown.Month, 1);
+            title.Text = first.ToString(TitleLabelFormat, CultureInfo.InvariantCulture);
+            var marked = (SpecialDates ?? new List<SpecialDate>()).Select(d => d.Date.Date).ToHashSet();
+            string Day(DateTime d) => marked.Contains(d) ? $"[{d.Day}]" : d < MinDate?.Date || d > MaxDate?.Date ? $"({d.Day})" : d.Day.ToString();
+            weeks.Children.Clear();
+            var days = Enumerable.Range(0, DateTime.DaysInMonth(first.Year, first.Month)).Select(i => first.AddDays(i)).ToList();
+            int lead = ((int)first.DayOfWeek - (int)StartDay + 7) % 7;
+            for (int w = 0; w * 7 - lead < days.Count; w++)
+                weeks.Children.Add(new Label { Text = string.Join(" ", days.Skip(Math.Max(0, w * 7 - lead)).Take(w == 0 ? 7 - lead : 7).Select(Day)) });
+        }
 
         public List<SpecialDate> SpecialDates { get => (List<SpecialDate>)GetValue(SpecialDatesProperty); set => SetValue(SpecialDatesProperty, value); }
         public DateTime? MinDate { get => (DateTime?)GetValue(MinDateProperty); set => SetValue(MinDateProperty, value); }
