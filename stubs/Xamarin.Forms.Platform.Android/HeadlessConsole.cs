@@ -366,7 +366,7 @@ namespace Xamarin.Forms.Platform.Android
         static string TextOf(Element e) => e switch
         {
             Label label => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text,
-            Button button => button.Text,
+            Button button => button.Text?.Replace("\n", " "),
             InputView input => input.Text,
             MenuItem item => item.Text,
             TextCell cell => string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail,
@@ -399,7 +399,7 @@ namespace Xamarin.Forms.Platform.Android
                     return string.IsNullOrWhiteSpace(text) ? null : Line("Label", text);
                 case Entry entry: return Line("Entry", Field(entry.Text, entry.Placeholder, entry.IsPassword));
                 case Editor editor: return Line("Editor", Field(editor.Text, editor.Placeholder, false));
-                case Button button: return Line("Button", button.Text + (button.IsEnabled ? "" : " (disabled)"));
+                case Button button: return Line("Button", TextOf(button) + (button.IsEnabled ? "" : " (disabled)"));
                 case ImageButton imageButton: return Line("ImageButton", (imageButton.Source as FileImageSource)?.File);
                 case Picker picker:
                     var chosen = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]";
