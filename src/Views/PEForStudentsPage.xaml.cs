@@ -46,7 +46,7 @@ namespace Velvetec.Views
 
                 }
             });
-          
+            webServiceCall();
         }
 
 
