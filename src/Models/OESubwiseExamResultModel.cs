@@ -14,6 +14,7 @@ namespace Velvetec.Models
         /// </summary>
         public class OEResult
         {
+            public string id { get; set; }
             public string course { get; set; }
             public string batch { get; set; }
             public string subject { get; set; }

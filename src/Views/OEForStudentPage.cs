@@ -383,6 +383,12 @@ namespace Velvetec.Views {
             wc.wsCallGet(serviceMethodPath, MesExamList, true, true);
         }
 
+        // Performance: the subject-wise chart of the student's completed exams (nothing else opens it)
+        private void Performance_Clicked(object sender, EventArgs e) {
+            OEPerformancePage.IsWebServiceCall = true;
+            Navigation.PushAsync(new OEPerformancePage());
+        }
+
         // Refresh button - reloads the list and selects the upcoming tab
         private void BtnRefreshList_Tapped(object sender, EventArgs e) {
             // The request is asynchronous; the tab switches to Upcoming at once, and the list is

@@ -153,6 +153,10 @@ namespace Velvetec.Views
         }
         void chaptersListview_ItemTapped ( object sender , ItemTappedEventArgs e )
         {
+            // A tapped exam opens its result; startTime holds "start To end" (setAllData).
+            var exam = ( OEResult )e.Item;
+            var times = exam.startTime.Split ( new [] { " To " } , StringSplitOptions.None );
+            Navigation.PushAsync ( new OEResultPage ( new OEExamListForStudent { id = exam.id , course = exam.course , batch = exam.batch , totalMarks = exam.totalMarks , examDate = exam.examDate , startTime = times [0] , endTime = times [times.Length - 1] } ) );
 
         }
 

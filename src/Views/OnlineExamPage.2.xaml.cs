@@ -500,14 +500,12 @@ namespace Velvetec.Views
             // tappedOptionNo may be -1 here, in which case ans_given becomes -1 and is graded as
             // wrong.
             checkForAnswer(tappedOptionNo);
-            tappedOptionNo = -1;
 
             updateExamDetails();
             totalTimeTaken = (totalTimeDuration - (int)countdown.RemainTime) + previousTimeTaken;
             countdown.StopUpdating();
             countdown30Sec.StopUpdating();
-            // tappedOptionNo was just set to -1, so this always takes the webServiceEndExam
-            // branch.
+            // A pending answer is saved first; its reply ends the exam (isFinishCalled is set).
             if (tappedOptionNo != -1)
             {
                 webServiceNextQuestion(NextQuestionServiceMessage, true, false);

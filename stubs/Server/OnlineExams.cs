@@ -192,7 +192,7 @@ namespace Velvetec.Server
                     var sum = Summary(marks);
                     return (JsonNode)new JsonObject
                     {
-                        ["course"] = S(Row(store, "courses", S(x.e["course_id"]), "course_id")?["course_name"]), ["batch"] = S(Row(store, "batches", S(u?["batch_id"]), "batch_id")?["batch_name"]),
+                        ["id"] = S(x.e["id"]), ["course"] = S(Row(store, "courses", S(x.e["course_id"]), "course_id")?["course_name"]), ["batch"] = S(Row(store, "batches", S(u?["batch_id"]), "batch_id")?["batch_name"]),
                         ["subject"] = SubjectName(store, sub), ["totalMarks"] = sum["totalMarks"].ToString(), ["examDate"] = S(x.e["exam_date"]), ["startTime"] = S(x.e["start_time"]),
                         ["endTime"] = S(x.e["end_time"]), ["get_marks"] = sum["get_marks"].ToString(), ["percentage"] = Num(sum["percentage"])
                     };
