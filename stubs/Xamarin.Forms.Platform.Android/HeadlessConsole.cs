@@ -410,6 +410,8 @@ namespace Xamarin.Forms.Platform.Android
                 case CheckBox box: return Line("CheckBox", box.IsChecked ? "on" : "off");
                 case ListView _:
                 case ItemsView _: return Line("List", "").TrimEnd();
+                case View view when view.GetType().GetProperty("Uri")?.GetValue(view) is string uri && uri.Length > 0:
+                    return Line("Document", uri); // a document viewer (PdfView): the file it shows
                 case View view when name != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     return Line("Tappable", view.GetType().Name);
             }
