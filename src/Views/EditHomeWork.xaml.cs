@@ -381,7 +381,7 @@ namespace Velvetec.Views
 
             // The reply is delivered through MessagingCenter under SaveHomeWork, and the
             // subscription in OnAppearing handles it.
-            callWebService.wsCallPost(RequestParameter.editHomeWork(HomeworkPage.selectedItem.id, HomeworkPage.selectedItem.batch_id, HomeworkPage.selectedItem.subject_id, lblWdithomeWorktitle.Text, lblEdithomeWorkdescription.Text, formateDate(pickerToDate.Date), jarrayImg), "/homework/edithomework", SaveHomeWork);
+            callWebService.wsCallPost(RequestParameter.editHomeWork(HomeworkPage.selectedItem.id, HomeworkPage.selectedItem.batch_id, HomeworkPage.selectedItem.subject_id, lblWdithomeWorktitle.Text, lblEdithomeWorkdescription.Text, formateDate(pickerToDate.Date), jarrayImg), "/homework/edithomework", SaveHomeWork, true, true);
         }
         /// <summary>
         /// Checks run in order and stop at the first failure. Only that field's message is shown,
