@@ -201,7 +201,7 @@ namespace Velvetec.Views
         void eventsListview_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var item = (Event)e.Item;
-            var parentItem = (EventData)myCarouselview.Item;
+            var parentItem = (EventData)myCarouselview.CurrentItem;
             item.IsExpanded = !item.IsExpanded;
 
             // Puts a new Event object into the same slot rather than only flipping IsExpanded on

@@ -195,7 +195,7 @@ namespace Velvetec.Views
 		{
 			var wsMan = new CallWebService();
 
-			wsMan.wsCallPostWithoutInput("/website/gallery", MesGallery, showLoader: true, checkInternet: true);
+			wsMan.wsCallPostWithoutInput("/website/gallery", MesGallery, shouldLoadingShow: true, IsLoaderClose: true);
 		}
 
 		protected override void OnDisappearing()

@@ -16,6 +16,18 @@ namespace Velvetec.Views {
         private static readonly Color PageBackgroundColor = Color.FromRgb(242, 244, 245);
         private static readonly Color FieldTextColor = Color.FromRgb(31, 35, 39);
         
+        // The views InitializeComponent builds and the code-behind reads.
+        private CustomStackLayout stkSelectStd, subkectdescription, stkboard, stkFistName, stkMiddleName, stkLastName, stkaddress, stkDob,
+            stkPhoneNumber, stkPhoneNumbertwo, stkPreviousSchool, stkPresentSchool, stkPreviousResult, stkRemark;
+        private Label lblSelectedStandard, lblSubjectInquiry, lblinquirydate, lblInquiryCourseErrorMessage, lblInquirySubjectErrorMessage,
+            lblboardErrorMessage, lblFirstNameErrorMessage, lblMiddleNameErrorMessage, lblLastNameErrorMessage, lblAddressErrorMessage,
+            lblInquiryDateErrorMessage, lblPhoneNumberErrorMessage, lblPhoneNumbertwoErrorMessage, lblPreviousErrorMessage,
+            lblPresentErrorMessage, lblPreviousResultErrorMessage, lblRemarkErrorMessage;
+        private CustomEntry lblboardname, lblfirstname, lblmiddlename, lbllastname, lblphonenumber, lblphonenumbertwo, lblpreviousschool,
+            lblpresentschool, lblpreviousresult;
+        private CustomEditor lbladdress, lblinquiryremark;
+        private CustomDatePicker datePicker;
+        
         /// <summary>
         /// Builds the form top to bottom: each field row is followed by its own error label, and
         /// the hidden date picker sits between the DOB row and its error label.

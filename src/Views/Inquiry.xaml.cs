@@ -289,7 +289,7 @@ namespace Velvetec.Views
                 lblRemarkErrorMessage.Text = " ";
                 return false;
             }
-            else if (string.IsNullOrWhiteSpace(lblSubjectInquiry.Text) || lblSubjectInquiry.Text.Equals("Select Subject"))
+            else if (string.IsNullOrWhiteSpace(lblSubjectInquiry.Text) || lblSubjectInquiry.Text.Equals("Select Medium"))
             {
                 lblInquiryCourseErrorMessage.Text = " ";
                 lblInquirySubjectErrorMessage.Text = Constants.SubjectField;
