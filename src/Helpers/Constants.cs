@@ -38,7 +38,7 @@ namespace Velvetec.Helpers
         public const string Contact2 = "Contact number 2";
         public const string CourseField = "Please enter the course.";
         public const string CreateBluePrint = "Create Blueprint";
-        public const string DOB = "Date of birth";
+        public const string DOB = "DOB";
         public const string DeleteBlueprint = "Delete Blueprint";
         public const string DeletePapaerTitle = "Delete Paper";
         public const string DeletePaper = "Do you want to delete this paper?";

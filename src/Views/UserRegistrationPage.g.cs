@@ -11,6 +11,11 @@ namespace Velvetec.Views {
     /// </summary>
     public partial class UserRegistrationPage : global::Xamarin.Forms.ContentPage {
         
+        private Label lblStandardName, lblErrFirstname, lblErrMiddlename, lblErrLastName, lblGender, lblMale, lblFemale, lblErrDate, lblDOB, lblErrDOBName, lblErrContact1, lblErrContact2, lblBackToLogin;
+        private CachedImage userImage, registrationEdit, imgMale, imgFemale, imgBottom;
+        private CustomEntry etFirstname, etMiddleName, etLastname, etContact1, etContact2;
+        private CustomDatePicker dpDOB;
+
         private void InitializeComponent() {
             NavigationPage.SetHasNavigationBar(this, false);
             BackgroundColor = Resource<Color>("theme_primary");

@@ -8,6 +8,12 @@ namespace Velvetec.Views
 {
     public partial class RegistrationPage : ContentPage
     {
+        private CustomEntry etFirstname, etMiddleName, etLastname, etLocation, etPassword, etConfirmPassword;
+        private Label lblErrFirstname, lblErrMiddlename, lblErrLastName, lblErrLocation, lblGender, lblMale, lblFemale, lblErrDate, lblDOB, lblErrDOBName, lblStandardFilter, lblErrContact1, lblErrContact2;
+        private CachedImage imgMale, imgFemale, imgBottom;
+        private CustomDatePicker dpDOB;
+        private CustomStackLayout SelectStandardContainer;
+
         [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "0.0.0.0")]
         private void InitializeComponent()
         {
@@ -240,8 +246,8 @@ namespace Velvetec.Views
             RelativeLayout.SetYConstraint(imgBottom, Constraint.RelativeToParent(parent => parent.Height - 100));
 
             var rlt = new RelativeLayout();
-            rlt.Children.Add(scrollview);
-            rlt.Children.Add(imgBottom);
+            ((System.Collections.Generic.ICollection<View>)rlt.Children).Add(scrollview);
+            ((System.Collections.Generic.ICollection<View>)rlt.Children).Add(imgBottom);
 
             var nameScope = new Xamarin.Forms.Internals.NameScope();
             Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
