@@ -1,6 +1,8 @@
 // Stand-in for the school server (see Program.cs): the Home endpoints: the store's packages, the
-// student's documents (seed key "documents", served as text files) and the payment gateway. The gateway is billing and can't be had here: its stand-in always ends
-// unpaid (the confirm page refreshes to the failure URL PaymentPage watches for, ".../faliure").
+// student's documents (seed key "documents", served as text files) and the payment gateway. The
+// gateway is billing and can't be had here: its stand-in always ends unpaid (the confirm page, while
+// it "contacts the gateway", refreshes after 3 seconds to the failure URL PaymentPage watches for,
+// ".../faliure").
 // Only a test's own in-process call, Routes.MarkPaid(Routes.StoreOf(app), userId, packageCode),
 // marks a package paid; there is no HTTP route for it.
 using System.Net;
@@ -94,10 +96,10 @@ namespace Velvetec.Server
             return Results.NotFound();
         }
 
-        /// <summary>A plain page; with next, it refreshes at once to index.php?r=PaymentIntegration/{next}.</summary>
+        /// <summary>A plain page; with next, it refreshes after 3 seconds to index.php?r=PaymentIntegration/{next}.</summary>
         static IResult Html(string title, string text, string next) => Results.Content(
             "<html><head><title>" + WebUtility.HtmlEncode(title) + "</title>" +
-            (next == null ? "" : "<meta http-equiv=\"refresh\" content=\"0;url=/index.php?r=PaymentIntegration/" + next + "\">") +
+            (next == null ? "" : "<meta http-equiv=\"refresh\" content=\"3;url=/index.php?r=PaymentIntegration/" + next + "\">") +
             "</head><body><h1>" + WebUtility.HtmlEncode(title) + "</h1><p>" + WebUtility.HtmlEncode(text) + "</p></body></html>", "text/html");
     }
 }

@@ -2,7 +2,8 @@
 // need a device): one UI thread with its SynchronizationContext, Device.PlatformServices and
 // Device.Info, the system resources, Application.Properties kept in a file, and what the renderers
 // do as pages come and go: IsPlatformEnabled, Appearing/Disappearing, modal pages, popups, alerts
-// and the back key. Nothing is drawn; HeadlessConsole reads the pages as text.
+// and the back key; a WebView's address is loaded and its navigation events raised. Nothing is
+// drawn; HeadlessConsole reads the pages as text.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -11,12 +12,14 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
@@ -106,7 +109,10 @@ namespace Xamarin.Forms.Platform.Android
         {
             Activity = activity;
             if (app != null)
+            {
                 app.PropertyChanged -= OnChanged;
+                app.DescendantAdded -= OnDescendantAdded;
+            }
             PopupNavigation.PopAllAsync();
             shown.Clear();
             Alerts.Clear();
@@ -114,8 +120,55 @@ namespace Xamarin.Forms.Platform.Android
             Application.Current = application;
             application.NavigationProxy.Inner = new ModalNavigation();
             application.PropertyChanged += OnChanged;
+            application.DescendantAdded += OnDescendantAdded;
             Refresh();
         }
+
+        // What a WebView's renderer does: it loads the view's address once the view is created, and again when its Source changes.
+        static void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            if (!(e.Element is WebView web))
+                return;
+            web.PropertyChanged -= OnWebChanged;
+            web.PropertyChanged += OnWebChanged;
+            ui.Post(_ => LoadWeb(web), null);
+        }
+
+        static void OnWebChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                ui.Post(_ => LoadWeb((WebView)sender), null);
+        }
+
+        /// <summary>Loads a UrlWebViewSource for real (GET, following redirects and, while the view is on screen, a
+        /// page's meta refresh after its delay) and raises Navigating and Navigated with the URLs.</summary>
+        static async void LoadWeb(WebView web, string address = null)
+        {
+            if (!(web.Source is UrlWebViewSource source) || string.IsNullOrEmpty(address ??= source.Url))
+                return;
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, address);
+            web.SendNavigating(navigating);
+            if (navigating.Cancel)
+                return;
+            var (url, result, html) = (address, WebNavigationResult.Success, "");
+            try
+            {
+                using var response = await Services.Http.GetAsync(address);
+                url = response.RequestMessage.RequestUri.ToString();
+                html = await response.Content.ReadAsStringAsync();
+                if (!response.IsSuccessStatusCode) result = WebNavigationResult.Failure;
+            }
+            catch (Exception) { result = WebNavigationResult.Failure; }
+            web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
+            var refresh = Regex.Match(html, @"<meta\s+http-equiv=""refresh""\s+content=""(\d+);\s*url=([^""]+)""", RegexOptions.IgnoreCase);
+            if (!refresh.Success)
+                return;
+            await Task.Delay(int.Parse(refresh.Groups[1].Value) * 1000);
+            if (web.Source == source && shown.Contains(PageOf(web)))
+                LoadWeb(web, new Uri(new Uri(url), WebUtility.HtmlDecode(refresh.Groups[2].Value)).ToString());
+        }
+
+        static Page PageOf(Element e) => e == null || e is Page ? (Page)e : PageOf(e.Parent);
 
         /// <summary>The page under the popups: the top modal page, else the main page.</summary>
         internal static Page Root => app == null ? null : app.NavigationProxy.ModalStack.LastOrDefault() ?? app.MainPage;
@@ -305,7 +358,7 @@ namespace Xamarin.Forms.Platform.Android
 
         sealed class Services : IPlatformServices
         {
-            static readonly HttpClient http = new HttpClient();
+            internal static readonly HttpClient Http = new HttpClient();
 
             public bool IsInvokeRequired => !ui.IsCurrent;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
@@ -316,7 +369,7 @@ namespace Xamarin.Forms.Platform.Android
             public string GetHash(string input) => GetMD5Hash(input);
             public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
             public Color GetNamedColor(string name) => Color.Default;
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the headless platform.");
             public void OpenUriAction(Uri uri) => Console.Error.WriteLine("open " + uri);
             public void QuitApplication() => Activity?.Finish();
