@@ -302,6 +302,7 @@ namespace Velvetec.Views
                     // made through either one reach the cache.
                     _ExpandedGroupList = new ObservableCollection<PESelectQueGroupModel>(_ListExpandedGroup);
                     _AllGroupList = new ObservableCollection<PESelectQueGroupModel>(_ListExpandedGroup);
+                    _chapterList = _ListExpandedGroup;
                     SelectQuestionListView.ItemsSource = _ExpandedGroupList;
                 }
                 else
