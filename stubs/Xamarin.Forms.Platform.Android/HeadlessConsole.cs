@@ -245,10 +245,11 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
             {
-                if (!visual.IsVisible)
+                // A hidden date picker or picker that was given the focus has its dialog open.
+                if (!visual.IsVisible && !(visual.IsFocused && visual is DatePicker or Picker))
                     return;
                 if (!visual.IsPlatformEnabled)
-                    visual.IsPlatformEnabled = true;
+                    HeadlessPlatform.Enable(visual);
             }
             var name = Name(element, names);
             items.Add(new Item { Element = element, Name = name, Line = row == null ? Describe(element, name) : null });
@@ -368,13 +369,16 @@ namespace Xamarin.Forms.Platform.Android
             Label label => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text,
             Button button => button.Text?.Replace("\n", " "),
             InputView input => input.Text,
-            MenuItem item => item.Text,
+            MenuItem item => item.Text ?? (item.IconImageSource is FileImageSource icon ? "[" + icon.File + "]" : null),
             TextCell cell => string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail,
             SwitchCell cell => cell.Text,
             WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html) : (web.Source as UrlWebViewSource)?.Url,
             View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file
                 => "[" + file.File + "]",
             EntryCell cell => cell.Label + " " + cell.Text,
+            // A tappable icon with no text (an SVG tile, say) reads as its type.
+            View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && !((IElementController)view).LogicalChildren.SelectMany(Texts).Any()
+                => "[" + view.GetType().Name + "]",
             _ => null,
         };
 
@@ -414,6 +418,8 @@ namespace Xamarin.Forms.Platform.Android
                     return Line("Document", uri); // a document viewer (PdfView): the file it shows
                 case View view when name != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     return Line("Tappable", view.GetType().Name);
+                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && TextOf(view) is string icon:
+                    return Line("Tappable", icon);
             }
             return null;
         }

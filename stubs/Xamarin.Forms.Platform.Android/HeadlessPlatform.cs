@@ -240,10 +240,22 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static void Enable(Element element)
         {
-            if (element is VisualElement visual && !visual.IsPlatformEnabled)
-                visual.IsPlatformEnabled = true;
+            if (element is VisualElement visual)
+            {
+                if (!visual.IsPlatformEnabled)
+                    visual.IsPlatformEnabled = true;
+                visual.FocusChangeRequested -= OnFocusRequested;
+                visual.FocusChangeRequested += OnFocusRequested;
+            }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Enable(child);
+        }
+
+        /// <summary>Focus() as a renderer takes it: the view gets (or loses) the focus; a hidden picker so focused shows its dialog.</summary>
+        static void OnFocusRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((VisualElement)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
         }
 
         /// <summary>Answers the newest alert with the button of that text (null: dismissed); false if no such button.</summary>
