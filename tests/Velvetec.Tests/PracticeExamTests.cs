@@ -10,6 +10,7 @@ namespace Velvetec.Tests
     /// App.ExamReportDAUtil) on the app database and a small question bank this test writes
     /// into the device's files folder as "901.sqlite".
     /// </summary>
+    [Collection("App")]
     public class PracticeExamTests
     {
         static readonly object gate = new object();
@@ -19,7 +20,11 @@ namespace Velvetec.Tests
         {
             lock (gate)
             {
-                if (ready) return;
+                if (ready)
+                {
+                    Application.Current.Properties["id"] = "2";
+                    return;
+                }
                 if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("VELVETEC_DATA")))
                     System.Environment.SetEnvironmentVariable("VELVETEC_DATA", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "velvetec-practice-" + System.Guid.NewGuid().ToString("N")));
                 Forms.Init(Android.App.Application.Context, null);

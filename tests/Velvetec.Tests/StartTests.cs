@@ -1,0 +1,65 @@
+using Xunit;
+
+namespace Velvetec.Tests
+{
+    /// <summary>Issue 3: the start and logging in, through the login page.</summary>
+    [Collection("App")]
+    public class StartTests
+    {
+        readonly AppFixture app;
+        public StartTests(AppFixture app) => this.app = app;
+
+        [Fact]
+        public void AFreshInstallOpensOnTheLoginPage()
+        {
+            app.LoggedOut();
+            var screen = app.Console.Screen();
+            Assert.StartsWith("== LoginPage", screen);
+            Assert.Contains("Entry etUsername: [Username]", screen);
+        }
+
+        // Both roles land on the drawer's home; the tiles follow the role stored from the reply.
+        [Theory]
+        [InlineData("teacher", "teacher123", "Students Profile", "Notification")]
+        [InlineData("student", "student123", "Notification", "Students Profile")]
+        public void EachRoleLogsInToItsHome(string user, string password, string shown, string hidden)
+        {
+            var screen = app.LogIn(user, password);
+            Assert.StartsWith("== HomePage", screen);
+            Assert.Contains("Label: " + shown, screen);
+            Assert.DoesNotContain("Label: " + hidden, screen);
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheServersRefusalAndStays()
+        {
+            var screen = app.LogIn("student", "wrong-password");
+            Assert.StartsWith("== LoginPage", screen);
+            Assert.Contains("lblErrPassword: Invalid username or password.", screen);
+        }
+
+        [Fact]
+        public void AnEmptyFieldIsToldOnThePageAndNothingIsSent()
+        {
+            app.LoggedOut();
+            app.Do("type etPassword student123");
+            app.Requests.Clear();
+            var screen = app.Do("tap LOGIN");
+            Assert.Contains("lblErrUsername: Please enter the username.", screen);
+            app.Do("type etUsername student");
+            app.Do("type etPassword \"\"");
+            screen = app.Do("tap LOGIN");
+            Assert.Contains("lblErrPassword: Please enter the password.", screen);
+            Assert.StartsWith("== LoginPage", screen);
+            Assert.Empty(app.Requests);
+        }
+
+        [Fact]
+        public void StartedAgainTheRememberedUserGoesStraightHome()
+        {
+            app.LogIn("student", "student123");
+            app.Restart();
+            Assert.StartsWith("== HomePage", app.Console.Screen());
+        }
+    }
+}
