@@ -34,11 +34,12 @@ namespace Velvetec.Models
         }
 
         /// <summary>
-        /// Builds a separate instance from the text, dates, colour and expand state of eve, so
+        /// Builds a separate instance from the id, text, dates, colour and expand state of eve, so
         /// toggling one leaves the other unchanged.
         /// </summary>
         public Event(Event eve)
         {
+           this.id = eve.id;
            this.title = eve.title;
            this.desc = eve.desc;
            this.start_time = eve.start_time;

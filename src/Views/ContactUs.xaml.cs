@@ -33,6 +33,7 @@ namespace Velvetec.Views
            
                
                 base.OnAppearing();
+                setupData();
         }
         async void setupData()
         {
@@ -88,6 +89,7 @@ namespace Velvetec.Views
                 {
                     mapdatalist.IsShowSecondNumber = true;
                 }
+                BindingContext = mapdatalist;
                 mapview.Pins = new List<TKCustomMapPin> {
                         new TKCustomMapPin {
                             // Latitude and longitude arrive as strings, and Double.Parse reads

@@ -1,17 +1,21 @@
 // Stand-in for TK.CustomMap's TKCustomMap (the package is not served here): a map view holding its
-// pins, the selected pin and the region it was moved to. Nothing is drawn headless; selecting a
-// pin (SelectedPin set to one of the pins, as a tap does) raises PinSelected.
+// pins, the selected pin and the region it was moved to, drawn as text: a line a pin with its
+// position and subtitle. Selecting a pin (SelectedPin set to one of the pins, as a tap does) raises
+// PinSelected.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace TK.CustomMap
 {
-    public class TKCustomMap : View
+    public class TKCustomMap : ContentView
     {
         public static readonly BindableProperty IsShowingUserProperty = BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(TKCustomMap), false);
         public static readonly BindableProperty IsRegionChangeAnimatedProperty = BindableProperty.Create(nameof(IsRegionChangeAnimated), typeof(bool), typeof(TKCustomMap), false);
-        public static readonly BindableProperty PinsProperty = BindableProperty.Create(nameof(Pins), typeof(IEnumerable<TKCustomMapPin>), typeof(TKCustomMap));
+        public static readonly BindableProperty PinsProperty = BindableProperty.Create(nameof(Pins), typeof(IEnumerable<TKCustomMapPin>), typeof(TKCustomMap),
+            propertyChanged: (b, o, n) => ((TKCustomMap)b).DrawPins());
         public static readonly BindableProperty SelectedPinProperty = BindableProperty.Create(nameof(SelectedPin), typeof(TKCustomMapPin), typeof(TKCustomMap),
             propertyChanged: (b, o, n) => { if (n != null) ((TKCustomMap)b).PinSelected?.Invoke(b, new TKGenericEventArgs<TKCustomMapPin>((TKCustomMapPin)n)); });
 
@@ -24,6 +28,14 @@ namespace TK.CustomMap
 
         /// <summary>The region the map shows, as last set by MoveToMapRegion.</summary>
         public MapSpan MapRegion { get; private set; }
+
+        void DrawPins()
+        {
+            var lines = new StackLayout();
+            foreach (var pin in (Pins ?? Enumerable.Empty<TKCustomMapPin>()).Where(p => p.IsVisible))
+                lines.Children.Add(new Label { Text = string.Format(CultureInfo.InvariantCulture, "Pin {0}, {1}: {2}", pin.Position.Latitude, pin.Position.Longitude, pin.Subtitle?.Replace("\n", " ")) });
+            Content = lines;
+        }
 
         public void MoveToMapRegion(MapSpan region, bool animate = false) => MapRegion = region;
     }

@@ -319,6 +319,9 @@ namespace Xamarin.Forms.Platform.Android
                 if (view.EmptyView is View empty) Walk(empty, names, items, null);
                 else items.Add(new Item { Element = view, Line = "  " + view.EmptyView });
             }
+            // As a carousel's renderer does: its current item is the one at its position.
+            if (view is CarouselView shownCarousel && shownCarousel.Position >= 0 && shownCarousel.Position < source.Count && !Equals(shownCarousel.CurrentItem, source[shownCarousel.Position]))
+                shownCarousel.CurrentItem = source[shownCarousel.Position];
             var cache = realized.GetOrCreateValue(view);
             for (int i = 0; i < source.Count; i++)
             {
@@ -339,6 +342,9 @@ namespace Xamarin.Forms.Platform.Android
                     }
                     cache.Insert(i, (item, content));
                 }
+                // A carousel shows one item: the one at its position.
+                if (view is CarouselView carousel && i != carousel.Position)
+                    continue;
                 var row = cache[i].View;
                 Action choose = view is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None
                     ? () => selectable.SelectedItem = item
@@ -375,6 +381,7 @@ namespace Xamarin.Forms.Platform.Android
             WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html) : (web.Source as UrlWebViewSource)?.Url,
             View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file
                 => "[" + file.File + "]",
+            View view when view.GetType().GetProperty("Source")?.GetValue(view) is UriImageSource uri => "[" + uri.Uri + "]",
             EntryCell cell => cell.Label + " " + cell.Text,
             // A tappable icon with no text (an SVG tile, say) reads as its type.
             View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && !((IElementController)view).LogicalChildren.SelectMany(Texts).Any()
@@ -416,6 +423,8 @@ namespace Xamarin.Forms.Platform.Android
                 case ItemsView _: return Line("List", "").TrimEnd();
                 case View view when view.GetType().GetProperty("Uri")?.GetValue(view) is string uri && uri.Length > 0:
                     return Line("Document", uri); // a document viewer (PdfView): the file it shows
+                case View view when TextOf(view) is string image && image.StartsWith("[http"):
+                    return Line("Image", image);
                 case View view when name != null && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                     return Line("Tappable", view.GetType().Name);
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && TextOf(view) is string icon:
