@@ -156,7 +156,8 @@ namespace Velvetec.Server
             var b = Batch(st, S(h["batch_id"]));
             bool done = h["done"]?.AsArray().Any(x => S(x) == S(u["id"])) == true;
             string status = done ? "Completed" : Day(S(h["due_date"])) < DateTime.Today ? "Pending" : "Assigned";
-            bool mine = S(h["emp_id"]) == S(u["id"]);
+            // The teacher who gave it edits or deletes it until its due date; from the due date on it is assessed instead.
+            bool mine = S(h["emp_id"]) == S(u["id"]), due = Day(S(h["due_date"])) <= DateTime.Today;
             return new JsonObject
             {
                 ["id"] = S(h["id"]), ["title"] = S(h["title"]), ["description"] = S(h["description"]),
@@ -167,7 +168,7 @@ namespace Velvetec.Server
                 ["batch_id"] = S(h["batch_id"]), ["subject_id"] = S(h["subject_id"]),
                 ["images"] = new JsonArray(h["images"]?.AsArray().Select(i => (JsonNode)Url(req, "/uploads/homework/" + S(i))).ToArray() ?? Array.Empty<JsonNode>()),
                 ["assesment"] = new JsonObject { ["student_id"] = S(u["id"]), ["homework_status"] = status, ["homework_id"] = S(h["id"]) },
-                ["actions"] = new JsonObject { ["edit"] = mine, ["delete"] = mine, ["assesment"] = mine }
+                ["actions"] = new JsonObject { ["edit"] = mine && !due, ["delete"] = mine && !due, ["assesment"] = mine && due }
             };
         }
     }

@@ -269,7 +269,9 @@ namespace Xamarin.Forms.Platform.Android
             items.Add(rowItem);
             if (content != null)
                 Walk(content, names, items, content);
-            var texts = items.Skip(start + 1).Select(i => TextOf(i.Element)).Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
+            // In a row an icon can be its state (a tick, a flag): it reads as [its file].
+            var texts = items.Skip(start + 1).Select(i => i.Element is Image { Source: FileImageSource { File: not null } icon } ? "[" + icon.File + "]" : TextOf(i.Element))
+                .Where(t => !string.IsNullOrWhiteSpace(t)).ToList();
             rowItem.Line = $"  row {items.Count(i => i.Choose != null && i.List == list)}: " + (texts.Count > 0 ? string.Join(" | ", texts) : fallback);
         }
 
