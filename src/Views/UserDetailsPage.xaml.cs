@@ -36,7 +36,7 @@ namespace Velvetec.Views
                     lblName.Text = (string)data["name"];
                     lblUsername.Text = "Username: " + (string)data["username"];
                     lblMobile.Text = "Mobile: " + (string)data["mobile"];
-                    lblBatch.Text = string.IsNullOrEmpty((string)data["batch_name"]) ? "" : "Standard: " + (string)data["batch_name"];
+                    lblBatch.Text = string.IsNullOrEmpty((string)data["batch_name"]) ? "" : "Batch: " + (string)data["batch_name"];
                 }
             });
             new CallWebService().wsCallPost(RequestParameter.UserDetails(), "/user/userdetails", MesUserDetailsCall, true, true);

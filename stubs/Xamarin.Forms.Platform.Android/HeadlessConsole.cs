@@ -417,7 +417,7 @@ namespace Xamarin.Forms.Platform.Android
                 case Picker picker:
                     var chosen = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]";
                     return Line("Picker", chosen + " {" + string.Join(" | ", picker.Items) + "}");
-                case WebView web: return Line("Web", TextOf(web));
+                case WebView web when web.Source != null: return Line("Web", TextOf(web));
                 case DatePicker datePicker: return Line("DatePicker", datePicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
                 case Switch toggle: return Line("Switch", toggle.IsToggled ? "on" : "off");
                 case CheckBox box: return Line("CheckBox", box.IsChecked ? "on" : "off");

@@ -81,6 +81,9 @@ namespace Velvetec.Tests
             return Do("tap LOGIN");
         }
 
+        /// <summary>True once the activity has finished (the app closed).</summary>
+        public bool Finished => activity.IsFinishing;
+
         /// <summary>One console command; returns the screen after it.</summary>
         public string Do(string command) => Console.Execute(command);
 

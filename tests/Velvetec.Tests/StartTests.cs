@@ -30,12 +30,14 @@ namespace Velvetec.Tests
             Assert.DoesNotContain("Label: " + hidden, screen);
         }
 
-        [Fact]
-        public void AWrongPasswordShowsTheServersRefusalAndStays()
+        [Theory]
+        [InlineData("student", "wrong-password", "Invalid username or password.")]
+        [InlineData("nobody", "student123", "Username does not exist.")]
+        public void AWrongPasswordOrUserShowsTheServersRefusalAndStays(string user, string password, string refusal)
         {
-            var screen = app.LogIn("student", "wrong-password");
+            var screen = app.LogIn(user, password);
             Assert.StartsWith("== LoginPage", screen);
-            Assert.Contains("lblErrPassword: Invalid username or password.", screen);
+            Assert.Contains("lblErrPassword: " + refusal, screen);
         }
 
         [Fact]
