@@ -380,7 +380,8 @@ namespace Xamarin.Forms.Platform.Android
             MenuItem item => item.Text ?? (item.IconImageSource is FileImageSource icon ? "[" + icon.File + "]" : null),
             TextCell cell => string.IsNullOrEmpty(cell.Detail) ? cell.Text : cell.Text + " | " + cell.Detail,
             SwitchCell cell => cell.Text,
-            WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html) : (web.Source as UrlWebViewSource)?.Url,
+            WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html)
+                : HeadlessPlatform.WebPages.TryGetValue(web, out var page) ? PageText(page) : (web.Source as UrlWebViewSource)?.Url,
             View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file
                 => "[" + file.File + "]",
             View view when view.GetType().GetProperty("Source")?.GetValue(view) is UriImageSource uri => "[" + uri.Uri + "]",

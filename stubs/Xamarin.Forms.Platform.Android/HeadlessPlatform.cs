@@ -15,6 +15,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Security.Cryptography;
 using System.Text;
@@ -159,6 +160,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (!response.IsSuccessStatusCode) result = WebNavigationResult.Failure;
             }
             catch (Exception) { result = WebNavigationResult.Failure; }
+            WebPages.AddOrUpdate(web, html);
             web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
             var refresh = Regex.Match(html, @"<meta\s+http-equiv=""refresh""\s+content=""(\d+);\s*url=([^""]+)""", RegexOptions.IgnoreCase);
             if (!refresh.Success)
@@ -167,6 +169,9 @@ namespace Xamarin.Forms.Platform.Android
             if (web.Source == source && shown.Contains(PageOf(web)))
                 LoadWeb(web, new Uri(new Uri(url), WebUtility.HtmlDecode(refresh.Groups[2].Value)).ToString());
         }
+
+        /// <summary>The page each WebView last loaded (HTML), for the console.</summary>
+        internal static readonly ConditionalWeakTable<WebView, string> WebPages = new ConditionalWeakTable<WebView, string>();
 
         static Page PageOf(Element e) => e == null || e is Page ? (Page)e : PageOf(e.Parent);
 
