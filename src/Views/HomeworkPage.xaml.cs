@@ -61,10 +61,11 @@ namespace Velvetec.Views
             WebServiceCall(e.NewDate.ToString("yyyy-MM-dd"));
         }
 
-        void HomeworkListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        async void HomeworkListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             selectedItem = e.Item as HomeWork;
             ((ListView)sender).SelectedItem = null;
+            await Navigation.PushAsync(new HomeWorkDetail(pickerHomeworkDate.Date.ToString("dd MMM, yyyy")));
         }
     }
 }
