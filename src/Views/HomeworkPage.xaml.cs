@@ -23,6 +23,10 @@ namespace Velvetec.Views
         {
             InitializeComponent();
             NavigationPage.SetBackButtonTitle(this, "");
+            if (SharedPref.IsContains("IsTeacher") && SharedPref.LoadApplicationProperty<bool>("IsTeacher"))
+            {
+                ToolbarItems.Add(new ToolbarItem { Text = "Add", Command = new Command(() => Navigation.PushAsync(new AddHomeWork())) });
+            }
         }
 
         protected override void OnAppearing()

@@ -386,10 +386,17 @@ namespace Xamarin.Forms.Platform.Android
                 => "[" + file.File + "]",
             View view when view.GetType().GetProperty("Source")?.GetValue(view) is UriImageSource uri => "[" + uri.Uri + "]",
             EntryCell cell => cell.Label + " " + cell.Text,
-            // A tappable icon with no text (an SVG tile, say) reads as its type.
+            // A tappable image or icon with no text reads as the image it shows, else (an SVG tile, say) as its type.
             View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && !((IElementController)view).LogicalChildren.SelectMany(Texts).Any()
-                => "[" + view.GetType().Name + "]",
+                => "[" + (ImageOf(view) ?? view.GetType().Name) + "]",
             _ => null,
+        };
+
+        static string ImageOf(Element e) => e.GetType().GetProperty("Source")?.GetValue(e) switch
+        {
+            FileImageSource file => file.File,
+            UriImageSource uri => uri.Uri?.Segments.Last(),
+            _ => ((IElementController)e).LogicalChildren.Select(ImageOf).FirstOrDefault(i => i != null),
         };
 
         /// <summary>The text a web page shows: its body without tags, entities decoded, spaces collapsed.</summary>

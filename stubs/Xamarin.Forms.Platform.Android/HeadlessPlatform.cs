@@ -387,7 +387,7 @@ namespace Xamarin.Forms.Platform.Android
             public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Http.GetStreamAsync(uri, cancellationToken);
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on the headless platform.");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new Store();
             public void OpenUriAction(Uri uri) => Console.Error.WriteLine("open " + uri);
             public void QuitApplication() => Activity?.Finish();
 
@@ -487,6 +487,19 @@ namespace Xamarin.Forms.Platform.Android
             public Task PopToRootAsync(bool animated) => throw Global("PopToRootAsync");
             public void InsertPageBefore(Page page, Page before) => throw Global("InsertPageBefore");
             public void RemovePage(Page page) => throw Global("RemovePage");
+        }
+
+        /// <summary>The app's isolated storage (UriImageSource's image cache): the folder DataFolder/isolated.</summary>
+        sealed class Store : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(DataFolder, "isolated", path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Full(path)));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         /// <summary>Application.Properties in DataFolder/properties.json: key to [type, invariant text].</summary>
