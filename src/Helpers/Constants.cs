@@ -66,11 +66,11 @@ namespace Velvetec.Helpers
         public const string ErrNoOfQues = "Please enter the number of questions.";
         public const string ErrNoStd = "No standard found.";
         public const string ErrNoSub = "No subject found.";
-        public const string ErrNotmatchMes = "The contact numbers do not match.";
+        public const string ErrNotmatchMes = "The passwords do not match.";
         public const string ErrPassMes = "Please enter the password.";
-        public const string ErrPasswMes = "Please enter a valid contact number.";
+        public const string ErrPasswMes = "Please enter the password.";
         public const string ErrPasswordsMatch = "The passwords do not match.";
-        public const string ErrReEnterPassMes = "Please enter the contact number again.";
+        public const string ErrReEnterPassMes = "Please enter the password again.";
         public const string ErrSelectDatabase = "Please select the question bank.";
         public const string ErrSelectStandard = "Please select the standard.";
         public const string ErrSelectSubject = "Please select the subject.";

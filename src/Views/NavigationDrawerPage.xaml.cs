@@ -730,6 +730,15 @@ namespace Velvetec.Views
             }
         }
 
+        /// <summary>
+        /// The row above Logout: the change-password popup over the current screen.
+        /// </summary>
+        void ChangePasswordTapped(object sender, EventArgs e)
+        {
+            IsPresented = false;
+            Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new PopupPages.ChangePasswordPopupPage());
+        }
+
         void callWebService()
         {
             CallWebService webService = new CallWebService();

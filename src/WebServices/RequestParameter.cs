@@ -847,5 +847,25 @@ namespace Velvetec.WebServices
             jsonrequest.Add("repeat_password",password);
             return new StringContent(jsonrequest.ToString(), System.Text.Encoding.UTF8, mediaType);
         }
+
+        /// <summary>
+        /// Change password from the menu's popup: the logged-in user's id, the old password and
+        /// the new one with its confirmation as typed.
+        /// </summary>
+        public static StringContent changePassword(string oldPassword, string password, string repeatPassword)
+        {
+            const string mediaType = "application/json";
+            string userID = "";
+            if (Application.Current.Properties.ContainsKey("id"))
+            {
+                userID = SharedPref.LoadApplicationProperty<string>("id");
+            }
+            JObject jsonrequest = new JObject();
+            jsonrequest.Add("user_id", userID);
+            jsonrequest.Add("old_password", oldPassword);
+            jsonrequest.Add("password", password);
+            jsonrequest.Add("repeat_password", repeatPassword);
+            return new StringContent(jsonrequest.ToString(), System.Text.Encoding.UTF8, mediaType);
+        }
     }
 }
