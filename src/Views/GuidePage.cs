@@ -45,6 +45,7 @@ namespace Velvetec.Views {
 
         public GuidePage() {
             InitializeComponent();
+            IsWebServiceCall = true; // a new page has no chapters to rebind
             NavigationPage.SetBackButtonTitle(this, "");
             chapterName = new List<string>();
             courseList = new ObservableCollection<SelectionFromListModel>();

@@ -34,8 +34,8 @@ namespace Android.Content.PM
 
     public class PackageManager
     {
-        /// <summary>The app the stand-in device holds. The app has no manifest here; its code names its package.</summary>
-        internal static readonly PackageInfo Installed = Install("com.velvetec.examiner", "Velvetec");
+        /// <summary>The app the stand-in device holds, as the device's records say now. The app has no manifest here; its code names its package.</summary>
+        internal static PackageInfo Installed => Install("com.velvetec.examiner", "Velvetec");
 
         static PackageInfo Install(string package, string label)
         {
