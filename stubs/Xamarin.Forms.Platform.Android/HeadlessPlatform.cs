@@ -376,18 +376,6 @@ namespace Xamarin.Forms.Platform.Android
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        /// <summary>The app's isolated storage (where a web image's cache lives): DataFolder/isolated.</summary>
-        sealed class Store : IIsolatedStorageFile
-        {
-            static string Full(string path) => Path.Combine(DataFolder, "isolated", path);
-            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
-        }
-
         sealed class Services : IPlatformServices
         {
             internal static readonly HttpClient Http = new HttpClient();
