@@ -81,10 +81,12 @@ namespace Android.Content.Res
 
 namespace Android.Util
 {
-    /// <summary>The stand-in device's screen is a terminal: one pixel per density-independent pixel.</summary>
+    /// <summary>The stand-in device's screen is a terminal: one pixel per density-independent pixel, a phone's 360 by 640.</summary>
     public class DisplayMetrics
     {
         public float Density { get; } = 1f;
+        public int WidthPixels { get; } = 360;
+        public int HeightPixels { get; } = 640;
     }
 }
 
