@@ -117,6 +117,10 @@ namespace Velvetec.Tests
             var first = homework.First(h => (string)h["title"] == "Exercise 1.1");
             Assert.StartsWith("== HomeWorkDetail", detail);
             Assert.Contains("lblHomeWorkDetailFullDescription: " + first["description"], detail);
+            var url = System.Text.RegularExpressions.Regex.Match(detail, @"\[(http[^\]]*/uploads/homework/worksheet-1\.png)\]").Groups[1].Value;
+            Assert.NotEmpty(url);
+            var image = app.Do($"tap [{url}]");
+            Assert.StartsWith("== Popup HomeWorkImgPopupPage", image);
         }
 
         [Fact]
