@@ -49,7 +49,7 @@ namespace Velvetec.Views
 
         public static void WebServiceCall(string date)
         {
-            new CallWebService().wsCallPost(RequestParameter.homeWorkList(date), "/homework/homeworklist", MesHomeWorkList, true, true);
+            new CallWebService().wsCallPost(RequestParameter.HomeWorkList(date, SharedPref.LoadApplicationProperty<string>("id"), SharedPref.LoadApplicationProperty<bool>("IsTeacher") ? "teacher" : "student"), "/homework/homeworklist", MesHomeWorkList, true, true);
         }
 
         void SetHomeWorkList(JObject jObj)

@@ -397,15 +397,6 @@ namespace Velvetec.WebServices
         /// <summary>
         /// The homework list of one day (yyyy-MM-dd) for the logged-in user.
         /// </summary>
-        public static FormUrlEncodedContent homeWorkList(string date)
-        {
-            return new FormUrlEncodedContent(new List<KeyValuePair<string, string>>()
-            {
-                new KeyValuePair<string, string>("date", date),
-                new KeyValuePair<string, string>("userid", SharedPref.IsContains("id") ? SharedPref.LoadApplicationProperty<string>("id") : "")
-            });
-        }
-
         public static FormUrlEncodedContent homeworkAssessment(string homeworkid, string batchid)
         {
             return new FormUrlEncodedContent(new List<KeyValuePair<string, string>>()
