@@ -167,7 +167,7 @@ namespace Velvetec.Views
                     examList.Clear();
                     OETeacherListview.IsVisible = true;
                     noRecordsContainer.IsVisible = false;
-                    BottomLayout.IsVisible = false;
+                    BottomLayout.IsVisible = true;
                     setAllData(jObj);
                 }
                 else if ((int)jObj["code"] == 201)

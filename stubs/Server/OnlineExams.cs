@@ -181,6 +181,7 @@ namespace Velvetec.Server
             app.MapGet("/Onlineexam/StandardwiseAllusersPerformance", (HttpRequest q) => Locked(store, () =>
                 Performance(store, Rows(store, "exam_attempts").Where(a => S(Row(store, "online_exams", S(a["exam_id"]))?["course_id"]) == Arg(q, "standard_id")))));
 
+            // A row's totalMarks is the paper's: OEResultPage, opened from it, shows it beside the whole exam's marks.
             app.MapGet("/Onlineexam/ExamwiseSubjectwisePerformance", (HttpRequest q) => Locked(store, () =>
             {
                 string sub = Arg(q, "subject_id");
@@ -193,7 +194,7 @@ namespace Velvetec.Server
                     return (JsonNode)new JsonObject
                     {
                         ["id"] = S(x.e["id"]), ["course"] = S(Row(store, "courses", S(x.e["course_id"]), "course_id")?["course_name"]), ["batch"] = S(Row(store, "batches", S(u?["batch_id"]), "batch_id")?["batch_name"]),
-                        ["subject"] = SubjectName(store, sub), ["totalMarks"] = sum["totalMarks"].ToString(), ["examDate"] = S(x.e["exam_date"]), ["startTime"] = S(x.e["start_time"]),
+                        ["subject"] = SubjectName(store, sub), ["totalMarks"] = S(Row(store, "papers", S(x.e["paper_id"]))?["total_marks"]), ["examDate"] = S(x.e["exam_date"]), ["startTime"] = S(x.e["start_time"]),
                         ["endTime"] = S(x.e["end_time"]), ["get_marks"] = sum["get_marks"].ToString(), ["percentage"] = Num(sum["percentage"])
                     };
                 }).Where(r => r != null).ToArray();

@@ -404,7 +404,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (html == null) return null;
             html = System.Text.RegularExpressions.Regex.Replace(html, @"<(head|style|script)[^>]*>.*?</\1>", " ", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            html = System.Text.RegularExpressions.Regex.Replace(html, "<[^>]*>", " ");
+            html = System.Text.RegularExpressions.Regex.Replace(html, "</?[A-Za-z!][^>]*>", " ");
             return System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(html), @"\s+", " ").Trim();
         }
 
