@@ -57,16 +57,23 @@ namespace Velvetec.PopupPages
                 var result = int.Parse(Math.Truncate(progressInPercentage).ToString());
                 var val = result.ToString() + "%";
                 _lblProgress.Text = val;
-                // The popup closes and the notice goes out only while the download page's flag is
-                // not set.
-                if (_lblProgress.Text.Equals("100%") && !PEDownloadAndUpdatePage.IsFromDownloadProgressMessagingCenter)
-                {
-                    PopupNavigation.PopAsync();
-                    MessagingCenter.Send(_this, "FromDownloadProgress");
-                }
             }
             catch (Exception)
             {
+            }
+        }
+
+        /// <summary>
+        /// Hooked to the WebClient's DownloadFileCompleted: WebClient reports 100% before it has
+        /// closed the file, so the popup closes and the notice goes out only once the file is
+        /// written, and only while the download page's flag is not set.
+        /// </summary>
+        public static void WebClient_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+        {
+            if (e.Error == null && !e.Cancelled && !PEDownloadAndUpdatePage.IsFromDownloadProgressMessagingCenter)
+            {
+                PopupNavigation.PopAsync();
+                MessagingCenter.Send(_this, "FromDownloadProgress");
             }
         }
 

@@ -508,9 +508,10 @@ namespace Velvetec.Views
                         IsFromDownloadProgressMessagingCenter = false;
                         await PopupNavigation.PushAsync(new PopupPages.DisplayDownloadProgressPopupPage(fileSize), true);
                         webClient.DownloadProgressChanged += PopupPages.DisplayDownloadProgressPopupPage.WebClient_DownloadProgressChanged;
+                        webClient.DownloadFileCompleted += PopupPages.DisplayDownloadProgressPopupPage.WebClient_DownloadFileCompleted;
                         // DownloadFileAsync returns at once. Completion is reported through the
-                        // "FromDownloadProgress" message sent by the progress popup, not through
-                        // an event handled here.
+                        // "FromDownloadProgress" message sent by the progress popup once the file
+                        // is written, not through an event handled here.
                         webClient.DownloadFileAsync(new Uri(App.DownloadUrl + "/uploads/packages/" + strFileName), path);
                         IsAlertShown = false;
                     }

@@ -282,9 +282,9 @@ namespace Velvetec.Views
                     subids.Add( sub.packageMaster.pkg_id);
                 }
 
-                // The whole id list is wrapped in one pair of single quotes. For example, ids a
-                // and b give 'a,b'.
-                _subid = string.Format("'{0}'", string.Join(",", subids));
+                // The id list is joined with commas, as a blueprint stores its pkg_id; it is bound
+                // as the query's parameter, so it takes no quotes. For example, ids a and b give a,b.
+                _subid = string.Join(",", subids);
                 if(IsBlueprintSelected){
 
                     blueprintList = App.ExamDAUtil.GetBluePrintList(_subid);
@@ -487,10 +487,11 @@ namespace Velvetec.Views
 
                     for (int i = 0; i < examQuestList.Count; i++)
                     {
-                        // The row id is the exam id's digits followed by the question id's digits,
-                        // so exam 12 with question 345 gives 12345. A result too large for int
+                        // The row id is the exam id's digits followed by the question id's six digits,
+                        // so exam 12 with question 345 gives 12000345 (unpadded, exam 1 with question
+                        // 23 and exam 12 with question 3 clashed). A result too large for int
                         // makes int.Parse throw, and the catch below then returns 0.
-                        var newId = ExamId.ToString() + examQuestList[i].question_id.ToString();
+                        var newId = ExamId.ToString() + examQuestList[i].question_id.ToString("D6");
                         examQuestList[i]._id = int.Parse(newId);
                         examQuestList[i].exam_id = ExamId;
                         App.ExamDAUtil.AddExamQuestionsDetail(examQuestList[i]);

@@ -245,8 +245,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
             {
-                // A hidden date picker or picker that was given the focus has its dialog open.
-                if (!visual.IsVisible && !(visual.IsFocused && visual is DatePicker or Picker))
+                // A hidden date picker or picker that was given the focus has its dialog open; a fully transparent view is not seen.
+                if ((!visual.IsVisible || visual.Opacity == 0) && !(visual.IsFocused && visual is DatePicker or Picker))
                     return;
                 if (!visual.IsPlatformEnabled)
                     HeadlessPlatform.Enable(visual);

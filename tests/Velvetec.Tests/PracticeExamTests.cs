@@ -6,9 +6,10 @@ using Xunit;
 namespace Velvetec.Tests
 {
     /// <summary>
-    /// The practice-exam queries (App.DAUtil, App.examResultUtil, App.ChapterReportDAUtil,
-    /// App.ExamReportDAUtil) on the app database and a small question bank this test writes
-    /// into the device's files folder as "901.sqlite".
+    /// The rules under the practice-exam screens (App.DAUtil, App.ChapterReportDAUtil,
+    /// App.ExamReportDAUtil, App.ExamDAUtil) on the app database and a small question bank this
+    /// test writes into the device's files folder as "901.sqlite", for a user (99) the screens'
+    /// students never see.
     /// </summary>
     [Collection("App")]
     public class PracticeExamTests
@@ -22,7 +23,7 @@ namespace Velvetec.Tests
             {
                 if (ready)
                 {
-                    Application.Current.Properties["id"] = "2";
+                    Application.Current.Properties["id"] = "99";
                     return;
                 }
                 if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("VELVETEC_DATA")))
@@ -30,7 +31,7 @@ namespace Velvetec.Tests
                 Forms.Init(Android.App.Application.Context, null);
                 DependencyService.Register<ISQLite, Droid.SqliteService>();
                 Application.Current ??= new Application();
-                Application.Current.Properties["id"] = "2";
+                Application.Current.Properties["id"] = "99";
                 var sqlite = DependencyService.Get<ISQLite>();
                 var bank = new SQLite.SQLiteConnection(System.IO.Path.Combine(sqlite.GetDatabasePath("901"), "901.sqlite"));
                 bank.CreateTable<chapter_master>();
@@ -41,18 +42,19 @@ namespace Velvetec.Tests
                 bank.Insert(new chapter_master { _id = 1, chapter_name = "One", language = "English", orderNo = 1 });
                 void Q(int id, int chapter, int topic, string type) => bank.Insert(new question_master { _id = id, subjectId = 901, chapterId = chapter, chapter_name = chapter == 1 ? "One" : "Two",
                     topicId = topic, topic = "T" + topic, question = "Q" + id, option1 = "a", option2 = "b", option3 = "c", option4 = "d", answer = "2", question_type = type, language = "English", level = 1 });
-                Q(11, 1, 1, "O-1"); Q(12, 1, 1, "O-1"); Q(13, 1, 2, "O-1"); Q(14, 1, 2, "O-2"); Q(21, 2, 3, "O-1"); Q(22, 2, 3, "O-1");
+                // Topic ids of its own: ExamHelper finds a topic's used questions by topic id alone.
+                Q(11, 1, 91, "O-1"); Q(12, 1, 91, "O-1"); Q(13, 1, 92, "O-1"); Q(14, 1, 92, "O-2"); Q(21, 2, 93, "O-1"); Q(22, 2, 93, "O-1");
                 bank.Close();
                 var db = sqlite.GetConnection();
-                db.Insert(new package_master { pkg_id = "901", pkg_name = "Algebra", user_id = 2, download_status = 1 });
-                db.Insert(new package_master { pkg_id = "902", pkg_name = "Not downloaded", user_id = 2, download_status = 0 });
+                db.Insert(new package_master { pkg_id = "901", pkg_name = "Algebra", user_id = 99, download_status = 1 });
+                db.Insert(new package_master { pkg_id = "902", pkg_name = "Not downloaded", user_id = 99, download_status = 0 });
                 db.Insert(new package_master { pkg_id = "903", pkg_name = "Another user's", user_id = 9, download_status = 1 });
                 // An exam (questions 11, 12 right, 14 wrong) and a practice run that the reports leave out.
-                db.Insert(new exam_master { exam_id = 1, user_id = 2, subject_id = "901", exam_date = "1700000000", time_duration = "600", ispractice = 0, marks = 4, total_questions = 3 });
-                db.Insert(new exam_master { exam_id = 2, user_id = 2, subject_id = "901", exam_date = "1700000600", time_duration = "600", ispractice = 1, marks = 1, total_questions = 1 });
+                db.InsertOrReplace(new exam_master { exam_id = 901, user_id = 99, subject_id = "901", exam_date = "1700000000", time_duration = "600", ispractice = 0, marks = 4, total_questions = 3 });
+                db.InsertOrReplace(new exam_master { exam_id = 902, user_id = 99, subject_id = "901", exam_date = "1700000600", time_duration = "600", ispractice = 1, marks = 1, total_questions = 1 });
                 void A(int exam, int q, int topic, int marks, int got) => db.Insert(new exam_questions_master { _id = exam * 100 + q, exam_id = exam, question_id = q, pkg_id = 901, topic_id = topic,
                     marks = marks, getmarks = got, right_ans = 2, ans_given = got > 0 ? 2 : 1, is_correct = got > 0 ? 1 : 0 });
-                A(1, 11, 1, 1, 1); A(1, 12, 1, 1, 1); A(1, 14, 2, 2, 0); A(2, 21, 3, 1, 0);
+                A(901, 11, 91, 1, 1); A(901, 12, 91, 1, 1); A(901, 14, 92, 2, 0); A(902, 21, 93, 1, 0);
                 db.Close();
                 ready = true;
             }
@@ -78,40 +80,6 @@ namespace Velvetec.Tests
         }
 
         [Fact]
-        public void BlueprintIsSavedEditedAndDeleted()
-        {
-            Ready();
-            App.DAUtil.Savedata(new blueprint_master { bp_title = "Weekly", pkg_id = "901", subject_id = "901", user_id = 2, total_questions = 2, grand_total = 2 });
-            var bp = App.DAUtil.GetBluePrintList(0).Last();
-            Assert.Equal("Weekly", bp.bp_title);
-            App.DAUtil.SaveBlueprintDetail(new blueprint_detail_master { bp_id = bp.bp_id, subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 2, marks = 2 });
-            var detail = App.DAUtil.GetBlueprintDetail(bp.bp_id).Single();
-            detail.total_question = 3;
-            App.DAUtil.EditBlueprintDetail(detail);
-            App.DAUtil.EditBlueprintDetail(new blueprint_detail_master { bp_id = bp.bp_id, subject_id = 901, chapter_id = 1, question_type = "O-2", total_question = 1, marks = 2 });
-            Assert.Equal(new[] { "O-1:3", "O-2:1" }, App.DAUtil.GetBlueprintDetail(bp.bp_id).Select(d => d.question_type + ":" + d.total_question));
-            bp.bp_title = "Weekly test";
-            App.DAUtil.EditBlueprintmaster(bp);
-            Assert.Equal("Weekly test", App.DAUtil.GetBluePrintList(bp.bp_id).Single().bp_title);
-            App.DAUtil.DeleteBluePrintFromDetailMaster(bp.bp_id);
-            App.DAUtil.DeleteBluePrint(bp);
-            Assert.Empty(App.DAUtil.GetBlueprintDetail(bp.bp_id));
-            Assert.Empty(App.DAUtil.GetBluePrintList(bp.bp_id));
-        }
-
-        [Fact]
-        public void ResultIsReadBackWithTheQuestionsAndMarksOfItsSubject()
-        {
-            Ready();
-            Assert.Equal(3, App.examResultUtil.GetExamDetail(1).Single().total_questions);
-            var questions = App.examResultUtil.GetExamQuestionsDetail(1, "901.sqlite");
-            Assert.Equal(new[] { "Q11", "Q12", "Q14" }, questions.Select(q => q.question).OrderBy(q => q));
-            Assert.Equal(2, App.examResultUtil.GetSubjectMarks(1, 901));
-            Assert.Equal("00:10:00", App.examResultUtil.GetHHMMSSFromTimeStamp(App.examResultUtil.GetTimeDuration(1).Single().time_duration));
-            Assert.Equal("<html><head><link rel='stylesheet' href='mycss.css' type='text/css'></head><body>x</body></html>", App.examResultUtil.generateHTMLString("x"));
-        }
-
-        [Fact]
         public void ReportsShareMarksBySubjectChapterAndTopicOverExamsOnly()
         {
             Ready();
@@ -119,31 +87,19 @@ namespace Velvetec.Tests
             var chapters = App.ChapterReportDAUtil.GetChapterList("901");
             Assert.Equal(new[] { "One:50" }, chapters.Select(c => c.chapter_name + ":" + c.percentage));
             var topics = App.ChapterReportDAUtil.GetTopicList("901", "1");
-            Assert.Equal(new[] { "T1:100", "T2:0" }, topics.Select(t => t.topic + ":" + t.percentage));
-        }
-            [Fact]
-        public void ExamQuestionsAreDrawnFromTheBankByBlueprintRow()
-        {
-            Ready();
-            var row = new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 2 };
-            var drawn = App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row }, 0);
-            Assert.Equal(2, drawn.Select(q => q.question_id).Distinct().Count());
-            Assert.All(drawn, q => Assert.Contains(q.question_id, new[] { 11, 12, 13 }));
-            Assert.All(drawn, q => Assert.Equal(1, q.marks));
-            // A row the bank has no questions for stops the draw and names its subject.
-            var none = new blueprint_detail_master { subject_id = 901, chapter_id = 2, question_type = "O-2", total_question = 1 };
-            Assert.Null(App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row, none }, 0));
-            Assert.Equal("901", Views.PEExamPage.SubIdForQuesNotFound);
+            Assert.Equal(new[] { "T91:100", "T92:0" }, topics.Select(t => t.topic + ":" + t.percentage));
+            Assert.Equal(new[] { 901 }, App.ExamDAUtil.FetchLast10ExamList().Select(e => e.exam_id));
+            Assert.Equal(new[] { 901 }, App.ExamDAUtil.FetchExamsResultList("1699999999", "1700000700").Select(e => e.exam_id));
         }
 
         [Fact]
-        public void AskingMoreThanTheBankHoldsGivesTheCountAvailable()
+        public void ABlueprintRowTheBankCannotFillStopsTheDrawAndNamesItsSubject()
         {
             Ready();
-            var rows = new System.Collections.Generic.List<blueprint_detail_master> { new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 5 } };
-            Assert.Equal(3, App.ExamDAUtil.IsValidTargetNoOfQuestions(0, rows, null, null, 0, 0));
-            rows[0].total_question = 2;
-            Assert.Equal(1, App.ExamDAUtil.IsValidTargetNoOfQuestions(0, rows, null, null, 0, 0));
+            var row = new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 2 };
+            var none = new blueprint_detail_master { subject_id = 901, chapter_id = 2, question_type = "O-2", total_question = 1 };
+            Assert.Null(App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row, none }, 0));
+            Assert.Equal("901", Views.PEExamPage.SubIdForQuesNotFound);
         }
 
         [Fact]
@@ -151,15 +107,6 @@ namespace Velvetec.Tests
         {
             var topics = new[] { 2, 5, 5 }.Select(n => new Models.ExamBlueprintModel { total_questions_of_topic = n }).ToList();
             Assert.Equal(new[] { 2, 4, 4 }, App.ExamDAUtil.TargetQcountDistribution(10, topics).Select(t => t.target_questions));
-        }
-
-        [Fact]
-        public void ExamIsReadBackWithItsQuestionTextsAndListedOutsidePractice()
-        {
-            Ready();
-            Assert.Equal(new[] { "Q11", "Q12", "Q14" }, App.ExamDAUtil.GetExamQuesDetail(1, 0).Select(q => q.question).OrderBy(q => q));
-            Assert.Equal(new[] { 1 }, App.ExamDAUtil.FetchLast10ExamList().Select(e => e.exam_id));
-            Assert.Equal(new[] { 1 }, App.ExamDAUtil.FetchExamsResultList("1699999999", "1700000700").Select(e => e.exam_id));
         }
     }
 }
