@@ -1,9 +1,17 @@
 using Velvetec.CustomControls;
+using Velvetec.Validators;
 using FFImageLoading.Forms;
+using Rg.Plugins.Popup.Extensions;
 using Velvetec.Helpers;
+using Velvetec.Interface;
+using Velvetec.ViewModels;
 using Velvetec.Models;
+using Velvetec.Services.RestService;
 using Plugin.Geolocator;
+using Velvetec.Models.PowerSchoolModels;
+using Velvetec.Services;
 using Velvetec.Views;
+using Velvetec.Models.Additional;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;

@@ -2,7 +2,9 @@ using Xamarin.Forms;
 
 using Xamarin.Forms.Xaml;
 using Velvetec.Helpers;
+using Velvetec.Abstractions;
 using System.IO;
+using Velvetec.Entities;
 using Xamarin.Forms.Internals;
 using Velvetec.CustomControls;
 using FFImageLoading.Forms;

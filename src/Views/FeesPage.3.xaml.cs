@@ -1,13 +1,18 @@
 using System;
 using Velvetec.Helpers;
+using Velvetec.Assets;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.PlatformConfiguration;
 using Velvetec.Views;
 using Velvetec.CustomControls;
 using Velvetec.Models;
+using Velvetec.Service;
+using Velvetec.DataAccess;
+using Velvetec.DataBase;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using TK.CustomMap;
+using TK.CustomMap.Models;
 using FFImageLoading.Forms;
 using OxyPlot;
 using Newtonsoft.Json;
@@ -22,6 +27,8 @@ using Plugin.Geolocator.Abstractions;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
 using Plugin.Permissions;
+using TK.CustomMap.Api.OSM;
+using Velvetec.Resources;
 using Plugin.Connectivity;
 using SkiaRate;
 
