@@ -45,6 +45,8 @@ namespace Velvetec
         public static bool IsFromSetting;
         public static bool IsFromAppUsagePermission;
 
+        /// <summary>The offline practice-exam queries over the question banks.</summary>
+        public static ExamHelper ExamDAUtil = new ExamHelper();
         public static ExamReportHelper ExamReportDAUtil = new ExamReportHelper();
         public static AppUsageHelper AppUsageUtil = new AppUsageHelper();
         public static DataAccessUtil DAUtil = new DataAccessUtil();

@@ -394,9 +394,6 @@ namespace Velvetec.WebServices
         }
 
 
-        /// <summary>
-        /// The homework list of one day (yyyy-MM-dd) for the logged-in user.
-        /// </summary>
         public static FormUrlEncodedContent homeworkAssessment(string homeworkid, string batchid)
         {
             return new FormUrlEncodedContent(new List<KeyValuePair<string, string>>()
