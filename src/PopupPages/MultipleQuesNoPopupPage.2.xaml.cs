@@ -1,9 +1,14 @@
 using System;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Extensions;
+using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using Velvetec.UserCreatedClasses;
 using Velvetec.CustomControls;
+using Velvetec.ViewModels;
 using Velvetec.Helpers;
+using Velvetec.Database;
 using System.Collections.Generic;
 using SQLite.Net;
 using FFImageLoading.Transformations;
