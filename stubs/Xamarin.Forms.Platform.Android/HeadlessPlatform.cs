@@ -317,6 +317,10 @@ namespace Xamarin.Forms.Platform.Android
             return true;
         }
 
+        /// <summary>What a timer's tick is posted with: ticks are not activity that WaitIdle waits out (a clock ticking
+        /// each second, as an exam's, would never let it settle).</summary>
+        static readonly object Tick = new object();
+
         sealed class UiThread : SynchronizationContext
         {
             readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
@@ -341,7 +345,7 @@ namespace Xamarin.Forms.Platform.Android
                     catch (Exception e) { Console.Error.WriteLine("UI thread: " + e); }
                     finally
                     {
-                        Touch();
+                        if (state != Tick) Touch();
                         Interlocked.Decrement(ref pending);
                     }
                 }
@@ -428,7 +432,7 @@ namespace Xamarin.Forms.Platform.Android
                             else if (timers.Remove(timer)) timer.Dispose();
                         }
                     }
-                }, null));
+                }, Tick));
                 lock (timers) timers.Add(timer);
                 timer.Change(interval, Timeout.InfiniteTimeSpan);
             }
