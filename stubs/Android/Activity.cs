@@ -124,9 +124,6 @@ namespace Android.App
         public void CallActivityOnCreate(Activity activity, Android.OS.Bundle icicle) => activity.PerformCreate(icicle);
         public void CallActivityOnStart(Activity activity) => activity.PerformStart();
         public void CallActivityOnResume(Activity activity) => activity.PerformResume();
-        public void CallActivityOnPause(Activity activity) => activity.PerformPause();
-        public void CallActivityOnStop(Activity activity) => activity.PerformStop();
-        public void CallActivityOnDestroy(Activity activity) => activity.PerformDestroy();
     }
 
     public class Service : Android.Content.Context { }

@@ -12,7 +12,7 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum Permission { }
 
     public enum PackageInfoFlags { }
 

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Android.App
 {
-    public enum AppOpsManagerMode { Allowed = 0, Ignored = 1, Errored = 2, Default = 3 }
+    public enum AppOpsManagerMode { Allowed = 0 }
 
     public class AppOpsManager
     {
@@ -21,7 +21,7 @@ namespace Android.App
 
 namespace Android.App.Usage
 {
-    public enum UsageStatsInterval { Daily = 0, Weekly = 1, Monthly = 2, Yearly = 3, Best = 4 }
+    public enum UsageStatsInterval { Daily = 0 }
 
     public sealed class UsageStats
     {

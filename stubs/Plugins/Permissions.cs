@@ -9,7 +9,7 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission { Camera, Location, Storage }
 
-    public enum PermissionStatus { Unknown, Denied, Granted }
+    public enum PermissionStatus { Granted }
 }
 
 namespace Plugin.Permissions

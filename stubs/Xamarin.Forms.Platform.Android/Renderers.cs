@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms' Android renderer base classes (the real ones need a device): what
-// src/Droid/Renderers derive from and call. A renderer is a native view that is handed its Forms
-// element (SetElement) and then hears of its property changes; here the native views draw nothing.
+// src/Droid/Renderers derive from and call. The renderers register (HeadlessPlatform.Init), but the
+// headless platform draws nothing, so it creates none and hands none an element.
 using System;
 using System.ComponentModel;
 using AContext = Android.Content.Context;
@@ -18,8 +18,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-        public TElement OldElement { get; }
         public TElement NewElement { get; }
     }
 
@@ -33,17 +31,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         public VisualElementRenderer(AContext context) : base(context) { }
 
-        public TElement Element { get; private set; }
-
-        /// <summary>Hands the renderer its element, as the platform does when it shows one.</summary>
-        public void SetElement(TElement element)
-        {
-            var old = Element;
-            if (old != null) old.PropertyChanged -= OnElementPropertyChanged;
-            Element = element;
-            if (element != null) element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-        }
+        public TElement Element { get; }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
         protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
