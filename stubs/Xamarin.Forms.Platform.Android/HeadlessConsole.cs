@@ -382,8 +382,6 @@ namespace Xamarin.Forms.Platform.Android
             SwitchCell cell => cell.Text,
             WebView web => web.Source is HtmlWebViewSource html ? PageText(html.Html)
                 : HeadlessPlatform.WebPages.TryGetValue(web, out var page) ? PageText(page) : (web.Source as UrlWebViewSource)?.Url,
-            View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && view.GetType().GetProperty("Source")?.GetValue(view) is FileImageSource file
-                => "[" + file.File + "]",
             View view when view.GetType().GetProperty("Source")?.GetValue(view) is UriImageSource uri => "[" + uri.Uri + "]",
             EntryCell cell => cell.Label + " " + cell.Text,
             // A tappable image or icon with no text reads as the image it shows, else (an SVG tile, say) as its type.
