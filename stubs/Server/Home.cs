@@ -2,9 +2,7 @@
 // student's documents (seed key "documents", served as text files) and the payment gateway. The
 // gateway is billing and can't be had here: its stand-in always ends unpaid (the confirm page, while
 // it "contacts the gateway", refreshes after 3 seconds to the failure URL PaymentPage watches for,
-// ".../faliure").
-// Only a test's own in-process call, Routes.MarkPaid(Routes.StoreOf(app), userId, packageCode),
-// marks a package paid; there is no HTTP route for it.
+// ".../faliure"). Nothing marks a package paid.
 using System.Net;
 using System.Text.Json.Nodes;
 
@@ -50,21 +48,6 @@ namespace Velvetec.Server
 
         /// <summary>The store a server built by ServerHost.Build serves (for tests).</summary>
         public static Store StoreOf(WebApplication app) => (Store)((IApplicationBuilder)app).Properties[nameof(Store)];
-
-        /// <summary>What a real payment does: the package's days are added to the user's expiry (from today
-        /// if it has passed) and the user holds a full package. For tests only.</summary>
-        public static void MarkPaid(Store store, string userId, string package)
-        {
-            lock (store.Lock)
-            {
-                var u = Accounts.User(store, userId);
-                var p = store.Table("packages").OfType<JsonObject>().First(x => Accounts.S(x["code"]) == package);
-                var from = Accounts.Expired(u) ? DateTime.Today : DateTime.Parse(Accounts.S(u["expiry_date"]));
-                u["expiry_date"] = from.AddDays((int)p["days"]).ToString("yyyy-MM-dd");
-                u["package_type"] = "1";
-                store.Table("transactions").Add(new JsonObject { ["user_id"] = userId, ["package"] = package, ["amount"] = Accounts.S(p["amount"]), ["status"] = "paid", ["time"] = DateTime.Now.ToString("s") });
-            }
-        }
     }
 
     public static partial class Accounts
