@@ -37,7 +37,7 @@ namespace Velvetec.Server
                     if (u == null) return Routes.Reply(204, "", "Username does not exist.");
                     if (S(u["password"]) != S(f["password"])) return Routes.Reply(201, "", "Invalid username or password.");
                     if (S(u["stage"]) == "details")
-                        return Routes.Reply(202, "", new JsonObject { ["msg"] = "Please complete the student details.", ["user_id"] = S(u["id"]), ["batch_id"] = S(u["batch_id"]), ["batch_name"] = BatchName(store, S(u["batch_id"])) });
+                        return Routes.Reply(202, "", new JsonObject { ["msg"] = "Please complete the student details.", ["user_id"] = S(u["id"]), ["batch_id"] = S(u["batch_id"]), ["batch_name"] = S(School.Batch(store, S(u["batch_id"]))?["batch_name"]) });
                     if (S(u["stage"]) == "credentials")
                         return Routes.Reply(205, "", new JsonObject { ["user_id"] = S(u["id"]), ["batch_id"] = S(u["batch_id"]) });
                     u["device_id"] = S(f["device_id"]);
@@ -66,8 +66,8 @@ namespace Velvetec.Server
                 {
                     var u = User(store, S(f["id"]));
                     if (u == null) return Routes.Reply(201, "", "User not found.");
-                    var batch = BatchName(store, S(u["batch_id"]));
-                    var course = S(store.Table("courses").OfType<JsonObject>().FirstOrDefault(c => S(c["course_id"]) == S(u["course_id"]))?["course_name"]);
+                    var batch = S(School.Batch(store, S(u["batch_id"]))?["batch_name"]);
+                    var course = School.CourseName(store, u);
                     return Routes.Reply(200, "", new JsonObject { ["name"] = S(u["name"]), ["username"] = S(u["username"]), ["mobile"] = S(u["mobile"]),
                         ["batch_name"] = batch == "" ? "" : course + "-" + batch });
                 }
@@ -185,13 +185,12 @@ namespace Velvetec.Server
         }
 
         /// <summary>The value as text ("" for none).</summary>
-        public static string S(JsonNode n) => n?.ToString() ?? "";
+        public static string S(JsonNode n) => School.S(n);
 
         /// <summary>The user with this id, or null.</summary>
-        public static JsonObject User(Store store, string id) => Find(store, "id", id);
+        public static JsonObject User(Store store, string id) => School.User(store, id);
 
-        static JsonObject Find(Store store, string field, string value) =>
-            value == "" ? null : store.Table("users").OfType<JsonObject>().FirstOrDefault(u => S(u[field]) == value);
+        static JsonObject Find(Store store, string field, string value) => value == "" ? null : School.Row(store, "users", field, value);
 
         /// <summary>The device check: true when deviceId is the one the user's last login recorded.</summary>
         public static bool SameDevice(Store store, string userId, string deviceId)
@@ -206,9 +205,6 @@ namespace Velvetec.Server
         /// <summary>A reply whose payload is under "result" (the key some pages read instead of "data").</summary>
         public static IResult Result(int code, JsonNode result) =>
             Results.Content(new JsonObject { ["code"] = code, ["message"] = "", ["result"] = result }.ToJsonString(), "application/json");
-
-        static string BatchName(Store store, string batchId) =>
-            S(store.Table("batches").OfType<JsonObject>().FirstOrDefault(b => S(b["batch_id"]) == batchId)?["batch_name"]);
 
         /// <summary>What LoginHelper.StoreLoginData and ChangePasswordPage read from "data".</summary>
         static JsonObject LoginData(JsonObject u, HttpRequest req) => new JsonObject
