@@ -212,11 +212,9 @@ namespace Velvetec.Tests
 
         static void School(Action steps)
         {
-            App.IsVelvetecSchool = true;
-            try { steps(); }
+            try { AppFixture.School(() => { steps(); return 0; }); }
             finally
             {
-                App.IsVelvetecSchool = false;
                 Environment.SetEnvironmentVariable("VELVETEC_POSITION", null);
                 Environment.SetEnvironmentVariable("VELVETEC_PHOTO", null);
             }

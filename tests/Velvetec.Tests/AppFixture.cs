@@ -87,6 +87,18 @@ namespace Velvetec.Tests
         /// <summary>One console command; returns the screen after it.</summary>
         public string Do(string command) => Console.Execute(command);
 
+        /// <summary>The list rows of a screen, each without its "row N: ".</summary>
+        public static List<string> Rows(string screen) =>
+            screen.Split('\n').Where(l => l.StartsWith("  row ")).Select(l => l.Substring(l.IndexOf(": ") + 2).Trim()).ToList();
+
+        /// <summary>Runs the steps in the Velvetec school build (the start setting VELVETEC_SCHOOL_APP).</summary>
+        public static T School<T>(Func<T> steps)
+        {
+            App.IsVelvetecSchool = true;
+            try { return steps(); }
+            finally { App.IsVelvetecSchool = false; }
+        }
+
         public void Dispose()
         {
             HeadlessPlatform.Invoke(activity.Finish);

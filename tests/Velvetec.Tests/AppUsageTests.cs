@@ -21,9 +21,7 @@ namespace Velvetec.Tests
         /// <summary>Logs in to the school build and opens App Usage; returns the page once its rows are shown.</summary>
         string OpenAppUsage()
         {
-            App.IsVelvetecSchool = true;
-            try { Assert.StartsWith("== HomeUpgradationPage", app.LogIn("student", "student123")); }
-            finally { App.IsVelvetecSchool = false; }
+            Assert.StartsWith("== HomeUpgradationPage", AppFixture.School(() => app.LogIn("student", "student123")));
             app.Do("tap appUsageModule");
             Assert.True(app.Console.WaitFor("== AppUsagePage", 15000), app.Console.Screen());
             return app.Console.Screen();

@@ -14,9 +14,6 @@ namespace Velvetec.Tests
         // student2's school has no complaint box and no fees module.
         const string Student = "Home|Attendance:StudentAttendencePage|Timetable:TimetablePage|Homework:HomeworkPage|Events:EventsPage|Notifications:NotificationsPage|Syllabus:SyllabusPage|Exams & Result:ExamListForStudentPage|Documents:DownloadsPage|Practice Exam:PEForStudentsPage|Online Examinations:OEForStudentPage|Study Material:GuidePage|About Us:AboutUsPage";
 
-        static List<string> Rows(string screen) =>
-            screen.Split('\n').Where(l => l.StartsWith("  row ")).Select(l => l.Substring(l.IndexOf(": ") + 2).Trim()).ToList();
-
         [Theory]
         [InlineData("teacher", "teacher123", Teacher, "Students Profile|Attendance|Timetable|Homework|Events|Syllabus|Exams and Results|Lesson Planning|Complaint Box|Practice Exam|Paper Generator|Exam Generation|Study Material|About School")]
         [InlineData("student2", "student234", Student, "Attendance|Timetable|Homework|Events|Notification|Syllabus|Exams and Results|Documents|Practice Exam|Exam Generation|Study Material|About School")]
@@ -25,7 +22,7 @@ namespace Velvetec.Tests
             var home = app.LogIn(user, password);
             Assert.Equal(tiles.Split('|'), home.Split('\n').Skip(1).Where(l => l.StartsWith("Label: ")).Select(l => l.Substring(7).Trim()));
             var entries = menu.Split('|').Select(e => e.Split(':')).ToList();
-            Assert.Equal(entries.Select(e => e[0]), Rows(app.Do("menu")));
+            Assert.Equal(entries.Select(e => e[0]), AppFixture.Rows(app.Do("menu")));
             Assert.Contains("lblUsername: Username: " + user, app.Do("tap UserDetailsContainer"));
             for (int row = 2; row <= entries.Count; row++)
             {
@@ -38,7 +35,7 @@ namespace Velvetec.Tests
         public void DocumentsTileListsTheStudentsDocumentsAndOpensOne()
         {
             app.LogIn("student", "student123");
-            Assert.Equal(new[] { "Science: Chapter 1 notes | science-chapter-1.txt", "Mathematics: formula sheet | maths-formulas.txt" }, Rows(app.Do("tap Documents")));
+            Assert.Equal(new[] { "Science: Chapter 1 notes | science-chapter-1.txt", "Mathematics: formula sheet | maths-formulas.txt" }, AppFixture.Rows(app.Do("tap Documents")));
             var screen = app.Do("row 1");
             Assert.StartsWith("== DocumentViewerPage: science-chapter-1.txt", screen);
             Assert.Contains("/uploads/documents/science-chapter-1.txt", screen);
@@ -71,7 +68,7 @@ namespace Velvetec.Tests
         [Fact]
         public void TrialUserSeesTheTrialsEndFromTheServer()
         {
-            var screen = School(() => app.LogIn("trial", "trial123"));
+            var screen = AppFixture.School(() => app.LogIn("trial", "trial123"));
             Assert.StartsWith("== HomeUpgradationPage", screen);
             Assert.Contains($"Your free trial package will expire on {Expiry("4")}.", screen);
         }
@@ -80,7 +77,7 @@ namespace Velvetec.Tests
         [Fact]
         public void ExpiredUserMeetsThePaywallAndThePaymentEndsUnpaid()
         {
-            School(() =>
+            AppFixture.School(() =>
             {
                 ChoosePackage();
                 Assert.True(app.Console.WaitFor("Payment failed.", 10000));
@@ -94,7 +91,7 @@ namespace Velvetec.Tests
         [Fact]
         public void BackOnThePaymentPageCancelsTheTransaction()
         {
-            var screen = School(() =>
+            var screen = AppFixture.School(() =>
             {
                 ChoosePackage();
                 Assert.Contains("Do you want to cancel the transaction?", app.Do("back"));
@@ -114,17 +111,9 @@ namespace Velvetec.Tests
             Assert.StartsWith("== Popup ExpiryPopupPage", paywall);
             Assert.Equal(paywall, app.Do("back"));
             Assert.Equal(new[] { "Quarterly: 3 months of full access | Rs. 699 | Rs. 499 | Expired On " + DateTime.Today.AddDays(90).ToString("yyyy-MM-dd"),
-                "Yearly: 12 months of full access | Rs. 2499 | Rs. 1499 | Expired On " + DateTime.Today.AddDays(365).ToString("yyyy-MM-dd") }, Rows(app.Do("tap updatePayment")));
+                "Yearly: 12 months of full access | Rs. 2499 | Rs. 1499 | Expired On " + DateTime.Today.AddDays(365).ToString("yyyy-MM-dd") }, AppFixture.Rows(app.Do("tap updatePayment")));
             app.Do("row 1");
             Assert.StartsWith("== PaymentPage", app.Do("tap PaymentBtnOk"));
-        }
-
-        // The Velvetec school build (the start setting VELVETEC_SCHOOL_APP) for one test.
-        static string School(Func<string> steps)
-        {
-            App.IsVelvetecSchool = true;
-            try { return steps(); }
-            finally { App.IsVelvetecSchool = false; }
         }
 
         string Expiry(string userId)

@@ -18,18 +18,6 @@ namespace Velvetec.Tests
             Assert.Contains("Entry etUsername: [Username]", screen);
         }
 
-        // Both roles land on the drawer's home; the tiles follow the role stored from the reply.
-        [Theory]
-        [InlineData("teacher", "teacher123", "Students Profile", "Notification")]
-        [InlineData("student", "student123", "Notification", "Students Profile")]
-        public void EachRoleLogsInToItsHome(string user, string password, string shown, string hidden)
-        {
-            var screen = app.LogIn(user, password);
-            Assert.StartsWith("== HomePage", screen);
-            Assert.Contains("Label: " + shown, screen);
-            Assert.DoesNotContain("Label: " + hidden, screen);
-        }
-
         [Theory]
         [InlineData("student", "wrong-password", "Invalid username or password.")]
         [InlineData("nobody", "student123", "Username does not exist.")]

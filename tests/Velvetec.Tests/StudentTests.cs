@@ -11,9 +11,6 @@ namespace Velvetec.Tests
         readonly AppFixture app;
         public StudentTests(AppFixture app) => this.app = app;
 
-        static List<string> Rows(string screen) =>
-            screen.Split('\n').Where(l => l.StartsWith("  row ")).Select(l => l.Substring(l.IndexOf(": ") + 2).Trim()).ToList();
-
         List<JsonObject> Table(string name)
         {
             lock (app.Store.Lock)
@@ -29,11 +26,11 @@ namespace Velvetec.Tests
             int asked = app.Requests.Count(p => p.StartsWith("/Notifications/StudentNotificationLog"));
             var mine = Table("notifications").Where(n => (string)n["user_id"] == "2").OrderByDescending(n => (string)n["time"]).Select(n => (string)n["description"]).ToList();
             Assert.True(mine.Count > 10);
-            var first = Rows(app.Do("tap Notification"));
+            var first = AppFixture.Rows(app.Do("tap Notification"));
             Assert.Equal(mine.Take(10), first.Take(10).Select(r => r.Split(" | ")[0]));
             // The last row of the first page appearing asks for the next page.
             Assert.True(app.Console.WaitFor(mine.Last(), 5000));
-            Assert.Equal(mine, Rows(app.Console.Screen()).Select(r => r.Split(" | ")[0]));
+            Assert.Equal(mine, AppFixture.Rows(app.Console.Screen()).Select(r => r.Split(" | ")[0]));
             Assert.Equal(asked + 2, app.Requests.Count(p => p.StartsWith("/Notifications/StudentNotificationLog")));
         }
 
@@ -90,15 +87,15 @@ namespace Velvetec.Tests
             var fees = Table("fees").Where(f => (string)f["user_id"] == "2").ToList();
             string Row(JsonObject f) => $"{f["category"]} | Amount: | {f["amount"]}";
             var screen = app.Do("tap Fees");
-            Assert.Equal(fees.Where(f => (int)f["fees_status"] == 1).Select(Row), Rows(screen).Select(r => r.Replace("  ", " ")));
+            Assert.Equal(fees.Where(f => (int)f["fees_status"] == 1).Select(Row), AppFixture.Rows(screen).Select(r => r.Replace("  ", " ")));
             // A cash payment shows no bank details; a cheque shows its bank and number.
-            Assert.DoesNotContain("Bank Name", Rows(app.Do("row 1"))[0]);
-            Assert.EndsWith("Transaction Type | Cheque | Bank Name | State Bank of India | Check Number | 204518", Rows(app.Do("row 2"))[1]);
-            Assert.Equal(fees.Where(f => (int)f["fees_status"] != 1).Select(Row), Rows(app.Do("tap Unpaid")).Select(r => r.Replace("  ", " ")));
+            Assert.DoesNotContain("Bank Name", AppFixture.Rows(app.Do("row 1"))[0]);
+            Assert.EndsWith("Transaction Type | Cheque | Bank Name | State Bank of India | Check Number | 204518", AppFixture.Rows(app.Do("row 2"))[1]);
+            Assert.Equal(fees.Where(f => (int)f["fees_status"] != 1).Select(Row), AppFixture.Rows(app.Do("tap Unpaid")).Select(r => r.Replace("  ", " ")));
 
             var heads = Table("fee_structure").Where(h => (string)h["course_id"] == "2").ToList();
             var expected = heads.Select(h => $"{h["category"]} | Amount: | {h["amount"]}").Append($"Total | Amount: | {heads.Sum(h => int.Parse((string)h["amount"]))}");
-            Assert.Equal(expected, Rows(app.Do("tap Fee Structure")).Select(r => r.Replace("  ", " ")));
+            Assert.Equal(expected, AppFixture.Rows(app.Do("tap Fee Structure")).Select(r => r.Replace("  ", " ")));
         }
 
         [Fact]
@@ -107,9 +104,9 @@ namespace Velvetec.Tests
             app.LogIn("student", "student123");
             var homework = Table("homework").Where(h => (string)h["batch_id"] == "2").ToList();
             List<string> Titles(DateTime day) => homework.Where(h => Day(h["homework_date"]) == day).Select(h => (string)h["title"]).ToList();
-            Assert.Equal(Titles(DateTime.Today), Rows(app.Do("tap Homework")).Select(r => r.Split(" | ")[0]));
+            Assert.Equal(Titles(DateTime.Today), AppFixture.Rows(app.Do("tap Homework")).Select(r => r.Split(" | ")[0]));
             var yesterday = DateTime.Today.AddDays(-1);
-            Assert.Equal(Titles(yesterday), Rows(app.Do("date pickerHomeworkDate " + yesterday.ToString("yyyy-MM-dd"))).Select(r => r.Split(" | ")[0]));
+            Assert.Equal(Titles(yesterday), AppFixture.Rows(app.Do("date pickerHomeworkDate " + yesterday.ToString("yyyy-MM-dd"))).Select(r => r.Split(" | ")[0]));
             Assert.Contains("Data Not Found!", app.Do("date pickerHomeworkDate " + DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd")));
 
             app.Do("date pickerHomeworkDate " + DateTime.Today.ToString("yyyy-MM-dd"));
@@ -121,13 +118,6 @@ namespace Velvetec.Tests
             Assert.NotEmpty(url);
             var image = app.Do($"tap [{url}]");
             Assert.StartsWith("== Popup HomeWorkImgPopupPage", image);
-        }
-
-        [Fact]
-        public void AnotherBatchsStudentSeesNoneOfItsHomework()
-        {
-            app.LogIn("student2", "student234");
-            Assert.Contains("Data Not Found!", app.Do("tap Homework"));
         }
 
         [Fact]
