@@ -204,7 +204,7 @@ namespace Velvetec.Server
 
         /// <summary>A reply whose payload is under "result" (the key some pages read instead of "data").</summary>
         public static IResult Result(int code, JsonNode result) =>
-            Results.Content(new JsonObject { ["code"] = code, ["message"] = "", ["result"] = result }.ToJsonString(), "application/json");
+            School.Json(new JsonObject { ["code"] = code, ["message"] = "", ["result"] = result });
 
         /// <summary>What LoginHelper.StoreLoginData and ChangePasswordPage read from "data".</summary>
         static JsonObject LoginData(JsonObject u, HttpRequest req) => new JsonObject

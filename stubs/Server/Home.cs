@@ -36,7 +36,7 @@ namespace Velvetec.Server
                                 ["url"] = req.Scheme + "://" + req.Host + "/uploads/documents/" + Accounts.S(d["name"])
                             }).ToArray())
                         }).ToArray();
-                    return Results.Content(new JsonObject { ["code"] = 200, ["study_data"] = new JsonArray(groups) }.ToJsonString(), "application/json");
+                    return School.Json(new JsonObject { ["code"] = 200, ["study_data"] = new JsonArray(groups) });
                 }
             });
             app.MapGet("/uploads/documents/{name}", (string name) =>
