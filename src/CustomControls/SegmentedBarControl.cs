@@ -7,7 +7,7 @@ namespace Velvetec.CustomControls
     /// <summary>
     /// A row of tabs, one per string in Children, with a line under the selected one. Tapping a
     /// tab or setting ItemSelected selects it and raises ValueChanged; setting Children keeps the
-    /// selection if it is among the new tabs, else selects the first tab, and raises nothing.
+    /// selection if it is among the new tabs, else selects the first tab and raises ValueChanged.
     /// </summary>
     public class SegmentedBarControl : ContentView
     {
@@ -59,7 +59,8 @@ namespace Velvetec.CustomControls
             set
             {
                 children = value;
-                if (children != null && children.Count > 0 && !children.Contains(itemSelected))
+                bool changed = children != null && children.Count > 0 && !children.Contains(itemSelected);
+                if (changed)
                     itemSelected = children[0];
                 tabs.Children.Clear();
                 foreach (var name in children ?? new List<string>())
@@ -69,6 +70,8 @@ namespace Velvetec.CustomControls
                     tabs.Children.Add(new StackLayout { Spacing = 0, Children = { button, new BoxView { HeightRequest = 2 } } });
                 }
                 ShowSelection();
+                if (changed)
+                    ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 

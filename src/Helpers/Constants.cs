@@ -221,7 +221,7 @@ namespace Velvetec.Helpers
         public const string practiceExam = "Practice Exam";
         public const string present = "Present";
         public const string previousResultField = "Please enter the previous result.";
-        public const string project_name = "Velvetec";
+        public const string project_name = "Velvetec School";
         public const string save = "Save";
         public const string stay_updated_about_us = "Stay updated about us";
         public const string stddropdwontxt = "Select standard";

@@ -483,9 +483,10 @@ namespace Velvetec.Views
             DateTime date = pickerFromDate.Date;
             var date1 = string.Format("{0:dd MMM, yyyy}", date);
             lblAddhomeWorkStartDate.Text = date1;
-            // Choosing a start date moves the due label to the next day. pickerToDate.Date itself
-            // is not changed here, so the submitted due date stays whatever the picker last held.
+            // Choosing a start date moves the due date, picker and label, to the next day.
             tommrow = pickerFromDate.Date.AddDays(1);
+            pickerToDate.MinimumDate = tommrow;
+            pickerToDate.Date = tommrow;
 
             var date2 = string.Format("{0:dd MMM, yyyy}", tommrow);
             lblAddhomeWorkDueDate.Text = date2;

@@ -34,11 +34,12 @@ namespace Velvetec.Views
             base.OnAppearing();
             Utility.SetMasterDetailsGesture(true);
             MessagingCenter.Subscribe<CallWebService, JObject>(this, MesHomeWorkList, (s, jObj) => SetHomeWorkList(jObj));
-            if (IsWebServiceCall)
+            if (IsWebServiceCall || App.isFromEditHomework)
             {
                 WebServiceCall(pickerHomeworkDate.Date.ToString("yyyy-MM-dd"));
             }
             IsWebServiceCall = true;
+            App.isFromEditHomework = false;
         }
 
         protected override void OnDisappearing()

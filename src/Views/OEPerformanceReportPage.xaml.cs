@@ -64,15 +64,16 @@ namespace Velvetec.Views
             {
                 if (jObj.HasValues)
                 {
-                    // Only code 200 carries chart data. Every other code still redraws the chart
-                    // from whatever listSubjects already holds, so a failed reload leaves the
-                    // previous standard's columns on screen.
+                    // Only code 200 carries chart data. Code 201 (no results) redraws the chart
+                    // with no columns; every other code redraws it from whatever listSubjects
+                    // already holds.
                     if ((int)jObj["code"] == 200)
                     {
                         setAllData(jObj);
                     }
                     else if ((int)jObj["code"] == 201)
                     {
+                        listSubjects.Clear();
                         await Task.Delay(200);
                         SetUpBarChart();
                     }

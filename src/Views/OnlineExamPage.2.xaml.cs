@@ -141,8 +141,9 @@ namespace Velvetec.Views
 
             
             // This restores the highlighted option from the saved ans_given, where 1 to 4 maps to
-            // option A to D. tappedOptionNo is set to match, so leaving without a change is seen
-            // as "same answer" by the navigation handlers. Any other value, such as 0, means no
+            // option A to D. tappedOptionNo and tempTappedOptionNo are set to match, so leaving
+            // without a change is seen as "same answer" by the navigation handlers and a cancelled
+            // finish restores this question's answer. Any other value, such as 0, means no
             // answer, and the options are cleared.
             if (subWiseQuestionList[selectedIndex].ans_given == 1)
             {
@@ -171,6 +172,7 @@ namespace Velvetec.Views
             else {
                 clearOptions();
             }
+            tempTappedOptionNo = tappedOptionNo;
         }
 
         private void SegmentValueChanged(object sender, EventArgs e)

@@ -402,10 +402,11 @@ namespace Velvetec.Views
         }
         public async Task<int> GetAndSaveExamQuestionsList()
         {
-            // An empty result means no question matched, so nothing is saved and -1 is returned.
+            // A null result (a row with no matching question) or an empty one means no exam can be
+            // drawn, so nothing is saved and -1 is returned.
             List<exam_questions_master> finalQuestionIds = App.ExamDAUtil.GetQuestionListByBlueprint(bpdetailwithchapterids, levelid);
             int ExamId = -1;
-            if (finalQuestionIds.Count == 0)
+            if (finalQuestionIds == null || finalQuestionIds.Count == 0)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Constants.project_name, Constants.NotEnoughwrongQuestions, "Ok");
             }

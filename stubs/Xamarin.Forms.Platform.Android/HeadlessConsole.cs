@@ -180,8 +180,9 @@ namespace Xamarin.Forms.Platform.Android
                 actions = nth <= actions.Count ? actions.GetRange(nth - 1, 1) : new List<(object, Action)>();
             if (actions.Count != 1)
                 return actions.Count == 0 && nth > 0 ? $"no match {nth} of \"{key}\"" : actions.Count == 0 ? $"\"{key}\" is not tappable" : $"\"{key}\" is ambiguous: {actions.Count} matches";
-            if (actions[0].Target is VisualElement { IsEnabled: false })
-                return $"\"{key}\" is disabled";
+            for (var e = actions[0].Target as Element; e != null; e = e.Parent)
+                if (e is VisualElement { IsEnabled: false })
+                    return $"\"{key}\" is disabled";
             actions[0].Act();
             return null;
         }
@@ -198,7 +199,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             for (var e = element; e != null && !(e is Page); e = e.Parent)
                 if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
-                    return (tap, () => tap.SendTapped(view));
+                    return (view, () => tap.SendTapped(view));
             return (null, null);
         }
 

@@ -115,7 +115,7 @@ namespace Velvetec.Tests
             app.Do("type lblinquiryremark \"Wants science\"");
             var before = Table("inquiries").Count;
             var screen = app.Do("tap SUBMIT");
-            Assert.Contains("Alert: Velvetec: Thank you, your inquiry has been received.", screen);
+            Assert.Contains("Alert: Velvetec School: Thank you, your inquiry has been received.", screen);
             var stored = Table("inquiries");
             Assert.Equal(before + 1, stored.Count);
             var row = stored[^1];

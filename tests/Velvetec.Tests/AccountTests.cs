@@ -54,13 +54,13 @@ namespace Velvetec.Tests
                 {
                     app.LoggedOut();
                     app.Do("type etUsername 9800000007");
-                    Assert.Contains("Alert: Velvetec: OTP has been sent to your mobile number.", app.Do("tap Forgot password?"));
+                    Assert.Contains("Alert: Velvetec School: OTP has been sent to your mobile number.", app.Do("tap Forgot password?"));
                     app.Do("answer OK");
                     TypeOtp(Otp("9800000007", "forgot"));
                     Assert.StartsWith("== ResetPasswordPage", app.Do("tap SUBMIT"));
                     app.Do("type etPassword forgot456");
                     app.Do("type etConfirmPassword forgot456");
-                    Assert.Contains("Alert: Velvetec: Your password has been reset.", app.Do("tap Submit"));
+                    Assert.Contains("Alert: Velvetec School: Your password has been reset.", app.Do("tap Submit"));
                     Assert.StartsWith("== LoginPage", app.Do("answer OK"));
                     Assert.Contains("Invalid username or password.", app.LogIn("student4", "student456"));
                     Assert.StartsWith("== HomeUpgradationPage", app.LogIn("student4", "forgot456"));
@@ -80,12 +80,12 @@ namespace Velvetec.Tests
                 app.Do("type etUsername not-my-password");
                 app.Do("type etPassword fresh345");
                 app.Do("type etConfirmPassword fresh345");
-                Assert.Contains("Alert: Velvetec: Old password is incorrect.", app.Do("tap Submit"));
+                Assert.Contains("Alert: Velvetec School: Old password is incorrect.", app.Do("tap Submit"));
                 app.Do("answer OK");
                 app.Do("type etUsername student345");
                 var changed = app.Do("tap Submit");
                 Assert.StartsWith("== HomePage", changed);
-                Assert.Contains("Alert: Velvetec: Password changed successfully.", changed);
+                Assert.Contains("Alert: Velvetec School: Password changed successfully.", changed);
                 app.Do("answer OK");
                 Assert.Contains("Invalid username or password.", app.LogIn("student3", "student345"));
                 Assert.StartsWith("== HomePage", app.LogIn("student3", "fresh345"));
@@ -148,7 +148,7 @@ namespace Velvetec.Tests
             app.Do("type etPassword one1234");
             app.Do("type etConfirmPassword two1234");
             app.Requests.Clear();
-            Assert.Contains("Alert: Velvetec: The passwords do not match.", app.Do("tap Submit"));
+            Assert.Contains("Alert: Velvetec School: The passwords do not match.", app.Do("tap Submit"));
             app.Do("answer OK");
             Assert.Empty(app.Requests);
             Assert.Equal("student345", S(User("id", "6"), "password"));

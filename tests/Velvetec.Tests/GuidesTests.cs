@@ -91,7 +91,7 @@ namespace Velvetec.Tests
             var other = new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "student", ["password"] = "student123", ["device_id"] = "another-phone" });
             (await new HttpClient().PostAsync(App.BaseUrl + "/user/login", other)).EnsureSuccessStatusCode();
             app.Do("row 1");
-            Wait("Alert: Velvetec: You are logged in with a different device.");
+            Wait("Alert: Velvetec School: You are logged in with a different device.");
             var screen = app.Do("answer OK");
             Assert.StartsWith("== GuidePage", screen);
             Assert.False(File.Exists(Pdf("1")));

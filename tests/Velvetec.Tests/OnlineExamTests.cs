@@ -157,7 +157,7 @@ namespace Velvetec.Tests
             var screen = app.Do("tap Report");
             Assert.StartsWith("== Popup ReportErrorPopupPage", screen);
             screen = app.Do("tap \"Answer has an error.\"");
-            Assert.Contains("Alert: Velvetec: Thank you, the error in this question has been reported. [OK]", screen);
+            Assert.Contains("Alert: Velvetec School: Thank you, the error in this question has been reported. [OK]", screen);
             lock (app.Store.Lock)
                 Assert.Contains(Rows("exam_error_reports"), r => S(r["exam_id"]) == "2" && S(r["user_id"]) == "2" && S(r["question_id"]) == "3" && S(r["report_id"]) == "2");
         }
@@ -169,7 +169,10 @@ namespace Velvetec.Tests
             app.Do("tap gridOption3");
             Move("Next");
             app.Do("tap gridOption1");
-            Move("Next");
+            // Back on the first question, the preview closed and opened again: the first question keeps its own answer.
+            Move("Previous");
+            Move("Finish");
+            app.Do("tap [ic_close_white.png]");
             var screen = Move("Finish");
             Assert.StartsWith("== Popup OEPreviewPopupPage", screen);
             Assert.Contains("Label: Mathematics\nLabel: 2\nLabel: 0\nLabel: 3\nLabel: 5", screen);
@@ -230,7 +233,7 @@ namespace Velvetec.Tests
             (await new HttpClient().PostAsync(App.BaseUrl + "/user/login", other)).EnsureSuccessStatusCode();
             app.Do("tap Start");
             var screen = app.Do("tap \"START TEST\"");
-            Assert.Contains("Alert: Velvetec: You are logged in with a different device. [OK]", screen);
+            Assert.Contains("Alert: Velvetec School: You are logged in with a different device. [OK]", screen);
             Assert.StartsWith("== OEForStudentPage", app.Do("answer OK"));
             Assert.Null(Attempt("2", "2"));
         }
@@ -247,9 +250,9 @@ namespace Velvetec.Tests
                     ["answers"] = new JsonArray(new JsonObject { ["question_id"] = "2", ["ans_given"] = "3", ["time_per_ques"] = "00:01:00" })
                 });
             StudentExams();
-            Assert.Contains("Alert: Velvetec: The exam has already started. Do you want to continue? [OK] [Cancel]", app.Do("tap Start"));
+            Assert.Contains("Alert: Velvetec School: The exam has already started. Do you want to continue? [OK] [Cancel]", app.Do("tap Start"));
             Assert.Contains("Label lblTotalTimeLeft: 00 : 00 : 0", app.Do("answer OK"));
-            Assert.True(app.Console.WaitFor("Alert: Velvetec: Time is over. [OK]", 8000));
+            Assert.True(app.Console.WaitFor("Alert: Velvetec School: Time is over. [OK]", 8000));
             var screen = app.Do("answer OK");
             Assert.StartsWith("== Reports", screen);
             Assert.Contains("Label lblCorrectCount: Correct 1\nLabel lblIncorrectCount: Incorrect 0\nLabel lblunattempetd: Unattempted 4", screen);
@@ -340,7 +343,7 @@ namespace Velvetec.Tests
             app.Do("type txtEndTime 08:40");
             app.Do("type txtDuration 25");
             app.Do("type txtNegativeMarks 0.25");
-            Assert.Contains("Alert: Velvetec: Exam created successfully [OK]", app.Do("tap Publish"));
+            Assert.Contains("Alert: Velvetec School: Exam created successfully [OK]", app.Do("tap Publish"));
             JsonObject created;
             lock (app.Store.Lock) created = Rows("online_exams").Single(e => S(e["exam_date"]) == date.ToString("yyyy-MM-dd"));
             try
@@ -367,7 +370,7 @@ namespace Velvetec.Tests
             app.Do("row 2");
             app.Do("tap BtnOk");
             app.Requests.Clear();
-            Assert.Contains("Alert: Velvetec: Please select the batch. [OK]", app.Do("tap Publish"));
+            Assert.Contains("Alert: Velvetec School: Please select the batch. [OK]", app.Do("tap Publish"));
             Assert.DoesNotContain(app.Requests, r => r.Contains("createexam"));
         }
 
@@ -380,7 +383,7 @@ namespace Velvetec.Tests
             Assert.Contains("Entry txtStartTime: 09:00\nEntry txtEndTime: 10:00", screen);
             app.Do("type txtStartTime 10:30");
             app.Do("type txtEndTime 11:15");
-            Assert.Contains("Alert: Velvetec: Exam updated successfully [OK]", app.Do("tap \"Save Draft\""));
+            Assert.Contains("Alert: Velvetec School: Exam updated successfully [OK]", app.Do("tap \"Save Draft\""));
             lock (app.Store.Lock) Assert.Equal(("10:30:00", "11:15:00", "0"), (S(exam["start_time"]), S(exam["end_time"]), S(exam["is_publish"])));
             app.Do("answer OK");
             app.Do("tap SelectStandardContainer");
@@ -394,7 +397,7 @@ namespace Velvetec.Tests
             var screen = TeacherExamsOfStandard10();
             var row = $"Standard 10 - A - Mathematics | Cancel | {Day(8)} | Published";
             var cancel = screen.Split('\n').Where(l => l.Contains("| Cancel |")).ToList().FindIndex(l => l.Contains(row)) + 1;
-            Assert.Contains("Alert: Velvetec: Do you want to cancel this exam? [Yes] [No]", app.Do("tap Cancel#" + cancel));
+            Assert.Contains("Alert: Velvetec School: Do you want to cancel this exam? [Yes] [No]", app.Do("tap Cancel#" + cancel));
             screen = app.Do("answer Yes");
             Assert.DoesNotContain(row, screen);
             Assert.Contains($"Standard 10 - B - Mathematics | Cancel | {Day(8)} | Published", screen);
@@ -427,6 +430,12 @@ namespace Velvetec.Tests
             app.Do("tap BtnOk");
             // Unit Test 1's two finished attempts: Mathematics 11.5 of 16, Science 5.5 of 8.
             Assert.True(app.Console.WaitFor("Button: Mathematics\nLabel: 71.88 %\nButton: Science\nLabel: 68.75 %", 5000));
+            // Standard 9 has no results: no columns.
+            app.Do("tap StandardSelection");
+            app.Do("row 1");
+            screen = app.Do("tap BtnOk");
+            Assert.Contains("Label lblStandard: Standard 9", screen);
+            Assert.DoesNotContain("Button:", screen);
         }
     }
 }

@@ -68,7 +68,10 @@ namespace Velvetec.Tests
             app.Do("type etBluePrintTitle Term Paper");
             Pick("lblLevel", 3);
             Pick("lblMark", 2);
-            app.Do("tap Next");
+            // The question-bank picker cancelled keeps the one bank chosen.
+            app.Do("tap DatabaseSelection");
+            app.Do("tap Cancel");
+            Assert.StartsWith("== SelectChapterTopicPage", app.Do("tap Next"));
             app.Do("tap Real Numbers");
             app.Do("tap Euclid's Division Lemma");
             Pick("lblSubject", 2);

@@ -96,6 +96,18 @@ namespace Velvetec.Tests
             return app.Do("tap Save");
         }
 
+        /// <summary>From the blueprint list: back to the hub, Exam by blueprint, Mathematics and the blueprint of that title.</summary>
+        void ChooseBlueprint(string title)
+        {
+            app.Do("back");
+            app.Do("tap Exam");
+            app.Do("tap blue_print_container");
+            app.Do("row 1");
+            var screen = app.Do("tap blueprintSelection");
+            app.Do($"row {RowOf(screen, title)}");
+            app.Do("tap OK");
+        }
+
         /// <summary>Taps the result's REVIEW and waits for the review's totals (its loading popup stays up 100 ms a question).</summary>
         string Review()
         {
@@ -144,7 +156,7 @@ namespace Velvetec.Tests
                 http.PostAsync(Environment.GetEnvironmentVariable("VELVETEC_SERVER") + "/user/login", new FormUrlEncodedContent(new Dictionary<string, string>
                     { ["username"] = "student", ["password"] = "student123", ["device_id"] = "phone-2" })).Result.EnsureSuccessStatusCode();
             app.Do("tap \"Practice Exam\"");
-            Assert.True(app.Console.WaitFor("Alert: Velvetec: You are logged in with a different device. [OK]", 5000), app.Console.Screen());
+            Assert.True(app.Console.WaitFor("Alert: Velvetec School: You are logged in with a different device. [OK]", 5000), app.Console.Screen());
             Assert.StartsWith("== HomePage", app.Do("answer OK"));
         }
 
@@ -154,7 +166,7 @@ namespace Velvetec.Tests
             WithMathematics();
             var screen = Start(3, 10, false, 1);
             Assert.StartsWith("== PEExamPracticePage", screen);
-            Assert.Contains("Alert: Velvetec: Please select an answer to lock the question.", app.Do("tap Lock"));
+            Assert.Contains("Alert: Velvetec School: Please select an answer to lock the question.", app.Do("tap Lock"));
             app.Do("answer OK");
             var first = Question(screen);
             app.Do($"tap gridOption{Answer(first)}");
@@ -213,7 +225,7 @@ namespace Velvetec.Tests
         {
             WithMathematics();
             var screen = Start(50, 10, false, 1);
-            Assert.Contains("Alert: Velvetec: Not enough questions. Do you want to continue with the available questions? [Yes] [No]", screen);
+            Assert.Contains("Alert: Velvetec School: Not enough questions. Do you want to continue with the available questions? [Yes] [No]", screen);
             Assert.StartsWith("== PEExamSelectQuestionPage", app.Do("answer No"));
             // The count asked for is lowered to what the bank holds even on No, so Next goes on.
             screen = app.Do("tap Next");
@@ -282,15 +294,9 @@ namespace Velvetec.Tests
             WithMathematics();
             var title = "Mixed " + Guid.NewGuid().ToString("N")[..6];
             CreateBlueprint(title, (2, 1), (1, 1));
-            app.Do("back");
-            app.Do("tap Exam");
-            app.Do("tap blue_print_container");
-            app.Do("row 1");
-            var screen = app.Do("tap blueprintSelection");
-            app.Do($"row {RowOf(screen, title)}");
-            app.Do("tap OK");
+            ChooseBlueprint(title);
             app.Do("type timeduration 5");
-            screen = app.Do("tap Next");
+            var screen = app.Do("tap Next");
             Assert.StartsWith("== PEExamPracticePage", screen);
             Assert.Contains("Label lblTotalQuestionCount: 5", screen);
             Assert.Contains("Label lblTotalMarks: 7", screen);
@@ -307,6 +313,33 @@ namespace Velvetec.Tests
             var drawn = Regex.Matches(review, @"Label: \d+\nWeb: (.*)").Select(m => bank.Single(q => (string)q["question"] == m.Groups[1].Value))
                 .GroupBy(q => chapterOfTopic[(string)q["topic_id"]] + "/" + q["type"]).ToDictionary(g => g.Key, g => g.Count());
             Assert.Equal(new Dictionary<string, int> { ["1/O-1"] = 2, ["1/O-2"] = 1, ["2/O-1"] = 1, ["2/O-2"] = 1 }, drawn);
+        }
+
+        [Fact]
+        public void AForAllChaptersBlueprintWhoseRowHasNoQuestionAtTheLevelIsTold()
+        {
+            WithMathematics();
+            var title = "All " + Guid.NewGuid().ToString("N")[..6];
+            app.Do("tap Blueprint");
+            app.Do("tap [ic_add_homework.png]");
+            app.Do($"type etBluePrintTitle \"{title}\"");
+            app.Do("tap lblForAllChapters");
+            app.Do("row 1");
+            app.Do("tap Next");
+            // One 2-mark question a chapter; the bank's 2-mark questions are all of the level with id 1.
+            app.Do("row 2");
+            app.Do("tap [ic_add_homework.png]");
+            app.Do("tap OK");
+            app.Do("tap Save");
+            ChooseBlueprint(title);
+            app.Do("tap selectLevel");
+            app.Do("row 2");
+            app.Do("tap OK");
+            app.Do("type timeduration 5");
+            Assert.StartsWith("== PEExamSelectBluePrintQuestionPage", app.Do("tap Next"));
+            app.Do("tap [ic_check_box.png]#1");
+            Assert.Contains("Alert: Velvetec School: Not enough wrong questions. [Ok]", app.Do("tap Next"));
+            Assert.StartsWith("== PEExamSelectBluePrintQuestionPage", app.Do("answer Ok"));
         }
 
         [Fact]
@@ -333,7 +366,8 @@ namespace Velvetec.Tests
             double Percent(IEnumerable<(int Got, int Of)> marks) => Math.Round(marks.Sum(m => m.Got) * 100.0 / marks.Sum(m => m.Of), 2);
             var total = Percent(got.Values);
 
-            app.Do("tap \"Performance Report\"");
+            // The first section, the exams by date, shows on opening.
+            Assert.Contains("Label: Exam Date", app.Do("tap \"Performance Report\""));
             screen = app.Do("tap Subject");
             Assert.True(app.Console.WaitFor($"Button: Mathematics\nLabel: {total / 100:.00 %}", 3000), app.Console.Screen());
             screen = app.Do("tap Chapter");

@@ -94,8 +94,6 @@ namespace Velvetec.Tests
             app.Do("type lblAddhomeWorkdescription Draw the field lines.");
             app.Do("tap lblAddhomeWorkStartDate");
             app.Do("date pickerFromDate " + Date(7));
-            app.Do("tap lblAddhomeWorkDueDate");
-            app.Do("date pickerToDate " + Date(9));
             Environment.SetEnvironmentVariable("VELVETEC_PHOTO", photo);
             try
             {
@@ -106,7 +104,8 @@ namespace Velvetec.Tests
             Assert.StartsWith("== HomeworkPage", app.Do("tap SAVE"));
 
             var stored = Homework("Magnets");
-            Assert.Equal(new[] { "2", "5", Date(7), Date(9) }, new[] { "batch_id", "subject_id", "homework_date", "due_date" }.Select(k => (string)stored[k]));
+            // The due date follows the start date to the next day.
+            Assert.Equal(new[] { "2", "5", Date(7), Date(8) }, new[] { "batch_id", "subject_id", "homework_date", "due_date" }.Select(k => (string)stored[k]));
             Assert.Single(stored["images"].AsArray());
             app.LogIn("student", "student123");
             app.Do("tap Homework");
@@ -164,6 +163,7 @@ namespace Velvetec.Tests
             Assert.StartsWith("== HomeWorkDetail", detail);
             Assert.Contains("lblHomeWorkDetailDescription: Acids, bases and salts", detail);
             Assert.NotNull(Homework("Acids, bases and salts"));
+            Assert.Contains("Acids, bases and salts | Science", Rows(app.Do("back")));
         }
 
         [Fact]
