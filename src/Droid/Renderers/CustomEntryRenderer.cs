@@ -34,14 +34,8 @@ namespace Velvetec.Droid.Renderers
                 SetReturnType((CustomEntry)Element);
                 // With Next, focus is kept so the next field can take it. Every other action key
                 // drops focus. Completed is raised in both cases.
-                Control.EditorAction += (sender, args) =>
-                {
-                    if (entry.ReturnType != ReturnType.Next)
-                    {
-                        entry.Unfocus();
-                    }
-                    entry.InvokeCompleted();
-                };
+                Control.EditorAction -= OnEditorAction;
+                Control.EditorAction += OnEditorAction;
                 // The ClassId comparison is exact and case-sensitive. The border (3px corners, 1px
                 // #c2c6c7 stroke) matches the same id in CustomStackLayoutRenderer.
                 if (e.NewElement.ClassId == "AttendanceChildLayout")
@@ -54,6 +48,16 @@ namespace Velvetec.Droid.Renderers
                     Background = _normal;
                 }
             }
+        }
+
+        void OnEditorAction(object sender, Android.Widget.TextView.EditorActionEventArgs args)
+        {
+            var entry = (CustomEntry)Element;
+            if (entry.ReturnType != ReturnType.Next)
+            {
+                entry.Unfocus();
+            }
+            entry.InvokeCompleted();
         }
 
         /// <summary>
