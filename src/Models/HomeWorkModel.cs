@@ -12,7 +12,7 @@ namespace Velvetec.Models
     /// <summary>
     /// One homework entry; its dates arrive both raw and preformatted as separate strings.
     /// </summary>
-    public class HomeWork
+    public class HomeWork : INotifyPropertyChanged
     {
         private bool _isShowTeacher;
         private bool _isShowStudent;
