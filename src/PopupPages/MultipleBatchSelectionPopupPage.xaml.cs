@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using Velvetec.Models;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -17,6 +18,7 @@ namespace Velvetec.PopupPages
         private readonly string _subscribedMessage;
         private SelectionFromListModel _selectedItem;
         private SelectionFromListModel _selectedStartItem;
+        private readonly List<SelectionFromListModel> _selectedStartItems = new List<SelectionFromListModel>();
 
         /// <summary>
         /// Shows the given list as-is: ticking mutates the caller's items in place, so Cancel must
@@ -54,7 +56,8 @@ namespace Velvetec.PopupPages
         //set the selected item to be selected at the first time when list displays
         private void setSelectedItem()
         {
-            // Only the first ticked item is remembered as the start item.
+            // Every ticked item is remembered for Cancel; the first one is the start item.
+            _selectedStartItems.AddRange(_list.Where(t => t.IsSelected));
             foreach (var list in _list)
                 if (list.IsSelected)
                 {
@@ -101,15 +104,12 @@ namespace Velvetec.PopupPages
         private void BtnCancel_Clicked(object sender, EventArgs e)
         {
 
-            // With nothing ticked at open, Cancel leaves the user's ticks in place.
-            if (_selectedStartItem != null)
+            // Cancel restores exactly the ticks present when the popup opened.
             {
                 foreach (var list in _list)
                 {
-                    // Matching is by Text, so every item sharing the start item's text is
-                    // re-ticked and all others are cleared, even ones ticked before the popup
-                    // opened.
-                    if (list.Text.Equals(_selectedStartItem.Text))
+                    // Items ticked at open are re-ticked and all others are cleared.
+                    if (_selectedStartItems.Contains(list))
                     {
                         list.IsSelected = true;
                     }
