@@ -408,6 +408,18 @@ namespace Velvetec.PopupPages
                 BindingContext = commingQuestion;
             }
             multipleQuesNoViewModel = new MultipleQuesNoViewModel();
+            if (!isEditing)
+            {
+                totalQues = 0;
+                lblOneMarkSelectedQuestions.Text = "0";
+                lblOneMarkTotalQuestions.Text = "";
+                lbltwoMarksSelectedQuestions.Text = "0";
+                lbltwoMarksTotalQuestions.Text = "239";
+                lblthreeMarksSelectedQuestions.Text = "0";
+                lblthreeMarksTotalQuestions.Text = "239";
+                lblfourMarksSelectedQuestions.Text = "0";
+                lblfourMarksTotalQuestions.Text = "239";
+            }
 
             // Both lines assign the same field.
             selectedType = questions;
@@ -481,10 +493,11 @@ namespace Velvetec.PopupPages
                 // that mode.
                 return;
             }
-            // One-mark needs no action here. The other types go through their card handlers.
+            // One-mark shows its card here. The other types go through their card handlers.
             switch (marksLayout)
             {
                 case MarksLayout.OneMark:
+                    OneMarkContainer.IsVisible = true;
                     break;
                 case MarksLayout.TwoMark:
                     twoMarksContainer_Tapped(twoMarksContainer, null);
@@ -502,9 +515,10 @@ namespace Velvetec.PopupPages
         {
             System.Diagnostics.Debug.WriteLine(totalQues);
             // Runs after every counted plus or minus tap. The confirmation opens only when the
-            // running count differs from the number parsed from NoOfQues, so Convert.ToInt32
-            // throws if that label holds text that isn't a number.
-            if (totalQues != Convert.ToInt32(NoOfQues.Text))
+            // running count differs from the number parsed from NoOfQues, which counts as 0 if
+            // that label holds text that isn't a number.
+            int.TryParse(NoOfQues.Text, out int noOfQues);
+            if (totalQues != noOfQues)
             {
                 // Which message key is shown depends on the question type given to Init: 0 picks
                 // the question limit, anything else the option limit.
@@ -555,6 +569,7 @@ namespace Velvetec.PopupPages
             if (Convert.ToInt32(lblOneMarkSelectedQuestions.Text) < 1)
                 return;
             lblOneMarkSelectedQuestions.Text = (Convert.ToInt32(lblOneMarkSelectedQuestions.Text) - 1).ToString();
+            lblOneMarkTotalQuestions.Text = (Convert.ToInt32(lblOneMarkTotalQuestions.Text) - 1).ToString();
 
             if (Convert.ToInt32(lblOneMarkSelectedQuestions.Text) < 1)
                 lblOneMarkSelectedQuestions.Text = "0";
@@ -566,6 +581,8 @@ namespace Velvetec.PopupPages
 
         void oneMarkPlus_Tapped(object sender, EventArgs e)
         {
+            if (string.IsNullOrEmpty(lblOneMarkTotalQuestions.Text))
+                lblOneMarkTotalQuestions.Text = "0";
             if (Convert.ToInt32(lblOneMarkTotalQuestions.Text) > 0)
             {
                 // Hiding plus stops any more taps on a card that already counts a question, until
