@@ -99,8 +99,9 @@ namespace Velvetec.PopupPages
                 if (_selectedItem == null)
                     _selectedItem = _list.SingleOrDefault(t => t.IsSelected);
 
-                if (totalTapped == 0)
-                    totalTapped = totalTapped + 1;
+                if (totalTapped != 0)
+                    return;
+                totalTapped = totalTapped + 1;
 
 
                 // The pop is not awaited, so the message goes out while the dialog is still
