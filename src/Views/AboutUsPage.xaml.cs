@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using FFImageLoading.Forms;
 using Velvetec.Models;
@@ -17,6 +18,7 @@ namespace Velvetec.Views
         SitepagesMpdel sitepage;
         ObservableCollection<CommomModel> _allList;
         string _value;
+        readonly List<View> _addedViews = new List<View>();
         public AboutUsPage(string value)
         {
                 
@@ -89,6 +91,11 @@ namespace Velvetec.Views
 
         void setAllData(JObject jObj, bool IsResponseSuccess)
         {
+            foreach (var view in _addedViews)
+            {
+                mainContainer.Children.Remove(view);
+            }
+            _addedViews.Clear();
             if (IsResponseSuccess)
             {
                 HtmlWebViewSource HTMLSource = new HtmlWebViewSource();
@@ -130,12 +137,12 @@ namespace Velvetec.Views
                     {
                         // The banner goes above the text only for section "1"; every other section
                         // shows the text alone.
-                        mainContainer.Children.Add(CreateDetailsLayout());
-                        mainContainer.Children.Add(mainScrollView);
+                        mainContainer.Children.Add(TrackView(CreateDetailsLayout()));
+                        mainContainer.Children.Add(TrackView(mainScrollView));
                     }
                     else
                     {
-                        mainContainer.Children.Add(mainScrollView);
+                        mainContainer.Children.Add(TrackView(mainScrollView));
                     }
                 }
             }
@@ -145,11 +152,16 @@ namespace Velvetec.Views
                 {
                     // Inserting at index 0 places the banner above the no-data container that the
                     // XAML already holds.
-                    mainContainer.Children.Insert(0, CreateDetailsLayout());
+                    mainContainer.Children.Insert(0, TrackView(CreateDetailsLayout()));
                 }
                 noRecordsContainer.IsVisible = true;
 
             }
+        }
+        private View TrackView(View view)
+        {
+            _addedViews.Add(view);
+            return view;
         }
         static StackLayout CreateDetailsLayout()
         {
