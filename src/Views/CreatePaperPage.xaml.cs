@@ -230,6 +230,7 @@ namespace Velvetec.Views
                         lblLevel.Text = QueLevelList[0].Text;
                         lblMark.Text = QueMarksList[0].Text;
                         lblDatabase.Text = DatabaseList[0].Text;
+                        QueNumbersList.Clear();
                         managePaper.GetSubjectList(false, StandardList[0].Id, MesSubjectListForCreate, true);
                     }
                     else
