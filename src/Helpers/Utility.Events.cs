@@ -8,7 +8,7 @@ namespace Velvetec.Helpers
         /// </summary>
         public static string ToString(this System.DateTime dateTime, string format, bool useExtendedSpecifiers)
         {
-            var text = dateTime.ToString(format);
+            var text = dateTime.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
             return useExtendedSpecifiers
                 ? text.Replace("nn", dateTime.Day.ToOccurrenceSuffix().ToLower()).Replace("NN", dateTime.Day.ToOccurrenceSuffix().ToUpper())
                 : text;

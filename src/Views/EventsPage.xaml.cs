@@ -93,7 +93,7 @@ namespace Velvetec.Views
                     // ParseExact throws on any start_date that does not fit this shape, and
                     // nothing here catches it, so one malformed date stops the whole list from
                     // being set up.
-                    var closestTime = DateTime.ParseExact(eventsListModel.start_date.Remove(occuranceValue, 2), "dd MMM, yyyy", null);
+                    var closestTime = DateTime.ParseExact(eventsListModel.start_date.Remove(occuranceValue, 2), "dd MMM, yyyy", System.Globalization.CultureInfo.InvariantCulture);
                     _dateList.Add(closestTime);
                     eventsListModel.start_time = eventsListModel.start_time.ToUpper();
                     eventsListModel.end_time = eventsListModel.end_time.ToUpper();
