@@ -84,7 +84,6 @@ namespace Velvetec.Views
             {
                 CallWebService();
             }
-            IsNeedWebCall = false;
             // Subscribed on every appearance and removed in OnDisappearing, so the page only
             // reacts to fee results while it is on screen.
             MessagingCenter.Subscribe<CallWebService, JObject>(this, MesFeeListWebCall, (s, jObj) =>
@@ -100,6 +99,7 @@ namespace Velvetec.Views
                 // from it.
                 AllFeesList = result.result;
                 SetPaidUnpaidLists();
+                IsNeedWebCall = false;
             });
 
         }
@@ -148,6 +148,7 @@ namespace Velvetec.Views
             }
 
             // After a fetch the paid tab is shown, whatever tab was selected before.
+            IsPaidSelected = true;
             if (PaidList.Count > 0)
             {
                 PaidUnpaidListview.ItemsSource = PaidList;

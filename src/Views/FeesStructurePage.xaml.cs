@@ -21,7 +21,6 @@ namespace Velvetec.Views
 		public FeesStructurePage ()
 		{
 			InitializeComponent ();
-            FeesPage.IsNeedWebCall = false;
         }
 
         protected override void OnAppearing()
