@@ -175,10 +175,11 @@ namespace Velvetec.Views {
 					var getQuestionListResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<Velvetec.Models.PaperQuestionsModel.PaperQuestionRootObject>(jObj.ToString(), SerializerSettings);
 					
 						_allList = getQuestionListResponse.result;
-						// Only the first subject's questions are shown at first, matching the
-						// constructor, which marks index 0 as selected and shows its name in
-						// lblSubject.
-						QuestionList = SetQuestionList(_allList[0].data);
+						// Shows the questions of the subject named in lblSubject, which is the first
+						// subject (as set in the constructor) until another one is chosen.
+						var shownSubject = _subjectPopupList.FirstOrDefault(y => y.Text.Equals(lblSubject.Text));
+						var shownData = shownSubject == null ? null : _allList.FirstOrDefault(x => x.subject_id.Equals(shownSubject.Id));
+						QuestionList = SetQuestionList(shownData != null ? shownData.data : _allList[0].data);
 
 			
 
@@ -197,11 +198,13 @@ namespace Velvetec.Views {
 
 						// Seeds the ignore list with every question now shown, so refresh requests
 						// exclude them.
+						Ignore_QuesIds.Clear();
 						for (int i = 0; i < QuestionList.Count; i++)
 						{
 							Ignore_QuesIds.Add(QuestionList[i].Qid);
 						}
 
+						webViewStk.Children.Clear();
 						setUpData();
 						// Waits 50 ms per question before closing the loading popup, e.g. 20
 						// questions wait 1 second, giving the web views time to lay out while the
