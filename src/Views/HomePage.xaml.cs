@@ -52,6 +52,10 @@ namespace Velvetec.Views
             OEForStudentPage.IsWebServiceCall = true;
             Helpers.Utility.SetMasterDetailsGesture(true);
 
+            moduleList.Clear();
+            GridModuleList.Children.Clear();
+            tapEvent = new TapGestureRecognizer();
+
           
             // Teachers get the student profile tile first without any stored module flag being
             // checked.
@@ -92,8 +96,8 @@ namespace Velvetec.Views
             moduleList.Add("aboutschool");
             AddingLayoutInGrid();
 
-            // The handler is attached to the shared recognizer each time the page appears, so
-            // after several appearances one tap runs it several times.
+            // The handler is attached to the recognizer created for this appearance, so one tap
+            // runs it once.
             tapEvent.Tapped += (s, e) =>
             {
                 // The sender is the inner layout whose ClassId was set to the module key when the
