@@ -18,6 +18,7 @@ namespace Velvetec.Views
         int _end = 10;
         int _totalCount;
         bool _isLoading;
+        bool _isItemAppearingAttached;
         NotificationItemModel temp2;
         public bool IsAllNotificationsLoaded;
         private bool _isLoadingNotificationListData;
@@ -48,9 +49,11 @@ namespace Velvetec.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // The first page always starts at _start as it currently stands. It is not reset on
-            // reappearing, so returning to the page requests the next offset, not the first page.
-            WebServiceCall(_start.ToString(), _end.ToString(), false, true,true);
+            // The page at _start is requested only while it has not arrived (the first load, or a
+            // reply lost while the page was hidden), so returning to the page keeps the items
+            // already shown instead of requesting an offset again.
+            if (_currentCount <= _start)
+                WebServiceCall(_start.ToString(), _end.ToString(), false, true,true);
             MessagingCenter.Subscribe<CallWebService, JObject>(this, MesNotificationsWebCall, (s, jObj) =>
             {  
                 // This handler runs for every response published under this message name while the
@@ -76,8 +79,11 @@ namespace Velvetec.Views
                     }                   
                 }
             });
-            // This handler is added on every OnAppearing and never removed, so after the page
-            // appears twice each item appearance can trigger more than one load.
+            // This handler is added only on the first OnAppearing, so each item appearance
+            // triggers at most one load.
+            if (!_isItemAppearingAttached)
+            {
+            _isItemAppearingAttached = true;
             NotificationsListView.ItemAppearing += (s, e) =>
             {
                 try
@@ -103,6 +109,7 @@ namespace Velvetec.Views
                 {
                 }
             };
+            }
         }
         private void ShowDialogDataNotFound(string error_mes)
         {
