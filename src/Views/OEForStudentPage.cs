@@ -117,14 +117,14 @@ namespace Velvetec.Views {
                 } else if ((int)jObj["code"] == 201) {
                     CloseLoadingIndicator();
                 }               
-                // The visible list depends only on the upcoming count, matching the tab that
-                // SetPaperListmodel leaves shown.
-                if (listOfUpcomingExam.Count == 0) {
+                // The visible list follows the selected tab.
+                var shownList = IsCompletedSelected ? listOfCompletedExam : listOfUpcomingExam;
+                if (shownList.Count == 0) {
                     OEStudentListview.ItemsSource = null;
                     OEStudentListview.IsVisible = false;
                     NolistFound.IsVisible = true;
                 }else {
-                    OEStudentListview.ItemsSource = listOfUpcomingExam;
+                    OEStudentListview.ItemsSource = shownList;
                     OEStudentListview.IsVisible = true;
                     NolistFound.IsVisible = false;
                 }
@@ -278,7 +278,7 @@ namespace Velvetec.Views {
                 i_upcomingIndex++;
             }
             // Upcoming is shown even if the Completed tab is selected; the message handler that
-            // calls this method sets the same source again afterwards.
+            // calls this method then sets the source for the selected tab.
             OEStudentListview.ItemsSource = listOfUpcomingExam;
         }
 
