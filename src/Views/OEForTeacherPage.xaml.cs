@@ -191,9 +191,9 @@ namespace Velvetec.Views
             MessagingCenter.Subscribe<StandardFilterPopupPage, SelectionFromListModel>(this, MesSubjectSelection, (sender, arg) =>
             {
                 lblSubjectFilter.Text = arg.Text;
-                // Single with a case-insensitive match throws if no course name, or more than one,
-                // matches the label. Nothing in this handler catches that.
-                var selectedCourse = courseList.Single(x => x.Text.Equals(lblStandardFilter.Text, StringComparison.InvariantCultureIgnoreCase));
+                // The course flagged by the standard popup; by name only if none is flagged. First
+                // throws if no course name matches the label, and nothing in this handler catches that.
+                var selectedCourse = courseList.FirstOrDefault(x => x.IsSelected) ?? courseList.First(x => x.Text.Equals(lblStandardFilter.Text, StringComparison.InvariantCultureIgnoreCase));
                 WebServiceCall(3, selectedCourse.Id, arg.Id, "", "", true);
 
             }, null);
