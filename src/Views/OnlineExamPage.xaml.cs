@@ -218,7 +218,10 @@ namespace Velvetec.Views
                 }
                 else if ((int)jObj["code"] == 201)
                 {
-                    webServiceEndExam(true, true);
+                    string message = (string)jObj["result"];
+                    await DisplayAlert(Constants.project_name, message, Constants.okTitle);
+                    OEForStudentPage.IsWebServiceCall = true;
+                    await Navigation.PopAsync();
                 }
 
 
@@ -379,7 +382,7 @@ namespace Velvetec.Views
                 await DisplayAlert(Constants.project_name, message, Constants.okTitle);
                 OEForStudentPage.IsWebServiceCall = true;
 
-                if (message.Equals("Exam already completed"))
+                if (message.Equals("Exam already completed") && questionsList != null)
                 {
                     webServiceEndExam(true, true);
                 }
