@@ -127,9 +127,8 @@ namespace Velvetec.Views
             examMasterObj = App.ExamDAUtil.GetSubjectIdsFromExamId(ExamId);
             if (examMasterObj.Count > 0)
             {
-                // This parse has no empty check, unlike the constructor, so an empty time_duration
-                // throws here. setExamDetails runs before that check.
-                string totaltime = Utility.setHourMinDisplay(int.Parse(examMasterObj[0].time_duration));
+                // An empty or missing time_duration is shown as 0, matching the constructor.
+                string totaltime = Utility.setHourMinDisplay(string.IsNullOrEmpty(examMasterObj[0].time_duration) ? 0 : int.Parse(examMasterObj[0].time_duration));
                 lblTotalTime.Text = totaltime;
                 lblTotalTimeLeft.Text = totaltime;
                 lblTotalMarks.Text = "" + examMasterObj[0].marks;
