@@ -38,6 +38,7 @@ namespace Velvetec.Views
         bool IsAlertShown=false;
         string path = ""; string zipFileName = "";
         string db_path;
+        bool unzipSucceeded;
         string pathString = "";
         private SQLite.Net.SQLiteConnection conn;
 
@@ -162,9 +163,8 @@ namespace Velvetec.Views
                             var size = (double)jOb["size"];
 
                             // Sizes are kept in the order of the server array.
-                            // GetAndDisplayPackageList reads them by the index of the database
-                            // row, so it relies on the user's rows coming back in the same order
-                            // and count as this response.
+                            // GetAndDisplayPackageList finds a row's size by matching its pkg_id
+                            // in DownloadUpdateList.
                             PackageSizeList.Add(size);
 
                             // Check Whether Package is present in DB or Not
@@ -237,11 +237,15 @@ namespace Velvetec.Views
                 {
                     IsFromDownloadProgressMessagingCenter = true;
 
+                    db_path = DependencyService.Get<ISQLite>().GetDatabasePath(zipFileName);
+                    // path is the downloaded zip. UnzipFile deletes it afterwards.
+                    UnzipFile(path, db_path);
+
                     // zipFileName was set to the package's pkg_id in DownloadPackage, so this
                     // finds the row that was just downloaded.
                     package_master modelItem = databasePackageList.SingleOrDefault(x => x.pkg_id == zipFileName);
 
-                    if (modelItem != null)
+                    if (modelItem != null && unzipSucceeded)
                     {
                         package_master updateModelItem = new package_master();
                         updateModelItem.id = modelItem.id;
@@ -260,14 +264,14 @@ namespace Velvetec.Views
                         updateModelItem.user_id = user_id;
                         conn.Update(updateModelItem);
                     }
+                    else if (!unzipSucceeded)
+                    {
+                        ShowDialog("Downloading failed");
+                    }
 
-                    // The list is refreshed before unzipping, so the icon state follows the
-                    // database row, not the unzip result.
+                    // The list is refreshed after unzipping, and the icon state follows the
+                    // database row.
                     GetAndDisplayPackageList();
-
-                    db_path = DependencyService.Get<ISQLite>().GetDatabasePath(zipFileName);
-                    // path is the downloaded zip. UnzipFile deletes it afterwards.
-                    UnzipFile(path, db_path);
                 });
 
                 GetAndDisplayPackageList();               
@@ -317,7 +321,8 @@ namespace Velvetec.Views
                     PackageMasterModel model = new PackageMasterModel();
                     model.packageMaster = databasePackageList[i];
                     model.ItemIndex = i.ToString();
-                    model.size = PackageSizeList[i];
+                    int sizeIndex = DownloadUpdateList.ToList().FindIndex(t => t.packageMaster.pkg_id == model.packageMaster.pkg_id);
+                    model.size = sizeIndex >= 0 && sizeIndex < PackageSizeList.Count ? PackageSizeList[sizeIndex] : 0;
 
                     // The icon is hidden only when the package is downloaded and at the latest
                     // version. Any other combination counts as an available update.
@@ -552,6 +557,8 @@ namespace Velvetec.Views
         private void UnzipFile(string FileName, string outFolder)
         {
             ICSharpCode.SharpZipLib.Zip.ZipFile zipInputStream = null;
+            unzipSucceeded = false;
+            bool extracted = false;
             try
             {
                 zipInputStream = new ICSharpCode.SharpZipLib.Zip.ZipFile(System.IO.File.OpenRead(FileName));
@@ -577,8 +584,10 @@ namespace Velvetec.Views
                         {
                             StreamUtils.Copy(zipStream, fileStreamUnZip, buffer);
                         }
+                        extracted = true;
                     }
                 }
+                unzipSucceeded = extracted;
             }
             catch(Exception e)
             {
