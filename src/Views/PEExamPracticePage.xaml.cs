@@ -133,7 +133,7 @@ namespace Velvetec.Views
             examMasterObj = App.ExamDAUtil.GetSubjectIdsFromExamId(ExamId);
             if (examMasterObj.Count > 0)
             {
-                string timeDuration = Utility.setHourMinDisplay(int.Parse(examMasterObj[0].time_duration));
+                string timeDuration = Utility.setHourMinDisplay(int.Parse(string.IsNullOrEmpty(examMasterObj[0].time_duration) ? "0" : examMasterObj[0].time_duration));
                 lblTotalTime.Text = timeDuration;
                 lblTotalTimeLeft.Text = timeDuration;
                 lblTotalMarks.Text = "" + examMasterObj[0].marks;
@@ -421,12 +421,12 @@ namespace Velvetec.Views
                         }
                         setNormalCircleNextManage(circle1, circle2, circle3, circle4);
                         setNormalLabelNextManage(lblOption1, lblOption2, lblOption3, lblOption4);
+                        // Per-question state is reset, so the next question starts unlocked, without
+                        // help and with no option chosen.
+                        isLocked = false;
+                        isHelpTaken = false;
+                        tappedOptionNo = -1;
                     }
-                    // Per-question state is reset, so the next question starts unlocked, without
-                    // help and with no option chosen.
-                    isLocked = false;
-                    isHelpTaken = false;
-                    tappedOptionNo = -1;
                 }
                 else
                 {

@@ -151,11 +151,13 @@ namespace Velvetec.Views {
 			var examTimes = App.examResultUtil.GetTimeDuration(ExamId);
 			// Only the first row returned for the exam is used; an empty result throws here.
 			string startTime = App.examResultUtil.GetHHMMFromTimeStamp(examTimes[0].exam_date);
-			App.examResultUtil.GetHHMMFromTimeStamp(examTimes[0].time_duration);
+			// An empty or missing time_duration counts as 0, as on the exam pages.
+			string timeDuration = string.IsNullOrEmpty(examTimes[0].time_duration) ? "0" : examTimes[0].time_duration;
+			App.examResultUtil.GetHHMMFromTimeStamp(timeDuration);
 			// Exam start and duration are stored as numeric strings; the end is their sum, e.g.
 			// start 36000 plus duration 5400 gives 41400. A non-numeric value throws
 			// FormatException here.
-			int endStamp = int.Parse(examTimes[0].exam_date) + int.Parse(examTimes[0].time_duration);
+			int endStamp = int.Parse(examTimes[0].exam_date) + int.Parse(timeDuration);
 			string endTime = App.examResultUtil.GetHHMMFromTimeStamp(endStamp.ToString());
 			txtExamDate.Text = App.examResultUtil.GetDateFromTimeStamp(examTimes[0].exam_date);
 			lblExamTime.Text = startTime + " To " + endTime;
