@@ -88,7 +88,7 @@ namespace Velvetec.Views
         {
            
             // Count is read outside the try block, so a failure on the list here is not swallowed.
-            totalQuestion1.Text = OnlineExamQuestionList.Count.ToString();
+            totalQuestion1.Text = (OnlineExamQuestionList != null ? OnlineExamQuestionList.Count : QuestionList.Count).ToString();
             try
             {
                 timetaken1.Text = App.examResultUtil.GetHHMMSSFromTimeStamp(TotalTimeTaken.ToString());
