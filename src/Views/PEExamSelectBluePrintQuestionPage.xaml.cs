@@ -120,9 +120,8 @@ namespace Velvetec.Views
                     int index = int.Parse(arg.ItemIndex);
                     if (_isforallChp)
                     {
-                        // The loading popup is closed by CountGtotal. If the student answers No to
-                        // the shortage alert, CountGtotal is never reached and the popup stays
-                        // open.
+                        // The loading popup is closed by CountGtotal, or directly if the student
+                        // answers No to the shortage alert.
                         await PopupNavigation.PushAsync(new LoadingPopupPage(), true);
                         List<blueprint_detail_master> tempList = new List<blueprint_detail_master>();
 
@@ -134,7 +133,7 @@ namespace Velvetec.Views
                             // chapter. i-- re-checks the slot that shifts down after RemoveAt.
                             for (int i = 0; i < bpdetailwithchapterids.Count; i++)
                             {
-                                if (bpdetailwithchapterids[i].chapter_id == chapterList[index].ChpterMasterObj._id)
+                                if (bpdetailwithchapterids[i].chapter_id == chapterList[index].ChpterMasterObj._id && bpdetailwithchapterids[i].subject_id == selectedsubjectId)
                                 {
                                     isExistst = true;
                                     bpdetailwithchapterids.RemoveAt(i);
@@ -144,7 +143,7 @@ namespace Velvetec.Views
                         }
                         if (isExistst)
                         {
-                            var chapter = selectedChpterIds.SingleOrDefault(x => x._id == int.Parse(chapterList[index].Id));
+                            var chapter = selectedChpterIds.FirstOrDefault(x => x._id == int.Parse(chapterList[index].Id));
                             if (chapter != null)
                             {
                                 selectedChpterIds.Remove(chapter);
@@ -155,8 +154,8 @@ namespace Velvetec.Views
                         }
                         else
                         {
-                            // The chapter is recorded before the shortage prompt, so it stays
-                            // counted as selected even when the prompt is declined.
+                            // The chapter is recorded before the shortage prompt and dropped
+                            // again if the prompt is declined.
                             selectedChpterIds.Add(chapterList[index].ChpterMasterObj);
                             IsValidQuestionCount(index, tempList);
                         }
@@ -279,6 +278,11 @@ namespace Velvetec.Views
                     }
                     CountGtotal(index, bpdetailwithchapterids);
                 }
+                else
+                {
+                    selectedChpterIds.Remove(chapterList[index].ChpterMasterObj);
+                    CloseLoadingIndicator();
+                }
             }
             else
             {
@@ -378,8 +382,8 @@ namespace Velvetec.Views
                     item.ItemIndex = i.ToString();
                     item.ChpterMasterObj = list[i];
                     item.language = list[i].language;
-                    var existingItem = selectedChpterIds.SingleOrDefault(x => x._id == list[i]._id);
-                    if (existingItem != null)
+                    var existingItem = selectedChpterIds.FirstOrDefault(x => x._id == list[i]._id);
+                    if (existingItem != null && bpdetailwithchapterids != null && bpdetailwithchapterids.Any(x => x.chapter_id == list[i]._id && x.subject_id == selectedsubjectId))
                     {
                         item.IsSelected = true;
                     }
