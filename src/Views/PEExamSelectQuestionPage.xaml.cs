@@ -216,14 +216,14 @@ namespace Velvetec.Views
             _topicList = App.ExamDAUtil.GetTopicList(subjectId + ".sqlite", int.Parse(_AllGroupList[selectedIndex].Id));
             for (int i = 0; i < _topicList.Count; i++)
             {
-                // Rows with topicId 0 are skipped, but ItemIndex still uses the position in
-                // _topicList, so it can differ from the item's position in the group.
+                // Rows with topicId 0 are skipped; ItemIndex is the item's position in the
+                // group.
                 if (_topicList[i].topicId != 0)
                 {
                     PESelectQueItemModel item = new PESelectQueItemModel();
                     item.Id = _topicList[i].topicId.ToString();
                     // ItemIndex later indexes the group directly when a topic is tapped.
-                    item.ItemIndex = i.ToString();
+                    item.ItemIndex = _AllGroupList[selectedIndex].Count.ToString();
                     item.GroupIndex = selectedIndex.ToString();
                     item.IsSelected = _AllGroupList[selectedIndex].IsSelected;
                     item.Topic_Name = _topicList[i].topic;
@@ -526,9 +526,9 @@ namespace Velvetec.Views
             {
                 // Any other return value is taken as the number of questions actually available,
                 // so an accepted prompt saves an exam of that smaller size.
-                _totalQuestion = isCan;
               if (await App.Current.MainPage.DisplayAlert(Constants.project_name, Constants.NotEnoughQuestions, "Yes", "No"))
                 {
+                    _totalQuestion = isCan;
                     SaveQuestions(ExamBp, wrongQuestionsList);
                 }
             }

@@ -227,8 +227,9 @@ namespace Velvetec.Tests
             var screen = Start(50, 10, false, 1);
             Assert.Contains("Alert: Velvetec School: Not enough questions. Do you want to continue with the available questions? [Yes] [No]", screen);
             Assert.StartsWith("== PEExamSelectQuestionPage", app.Do("answer No"));
-            // The count asked for is lowered to what the bank holds even on No, so Next goes on.
-            screen = app.Do("tap Next");
+            // No keeps the count asked for, so Next asks again; Yes takes what the bank holds.
+            Assert.Contains("Alert: Velvetec School: Not enough questions. Do you want to continue with the available questions? [Yes] [No]", app.Do("tap Next"));
+            screen = app.Do("answer Yes");
             Assert.StartsWith("== PEExamPracticePage", screen);
             Assert.Contains("Label lblTotalQuestionCount: 6", screen);
         }
