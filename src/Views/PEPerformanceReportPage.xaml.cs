@@ -73,14 +73,14 @@ namespace Velvetec.Views
             FromDateTimestamp = Utility.GetTimeStampOfDate(pickerFromDate.Date);
 
             var currentSelectedDate = string.Format("{0:MM/dd/yyyy}", pickerToDate.Date);
-            var currentSelectedTime = string.Format("{0:hh:mm:ss tt}", DateTime.Now);
+            var currentSelectedTime = string.Format("{0:HH:mm:ss}", DateTime.Now);
             CurrentSelectedToDateTime = currentSelectedDate + " " + currentSelectedTime;
 
             // The end of the range is the picked day plus the current clock time, so exams taken
             // earlier today still fall inside the range. The string is built and parsed with the
-            // same 12-hour "hh:mm:ss tt" pattern; a null provider means the current culture
-            // supplies the AM/PM designators.
-            var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy hh:mm:ss tt", null);
+            // same 24-hour "HH:mm:ss" pattern, so no AM/PM designator is needed; a null provider
+            // means the current culture is used for both.
+            var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy HH:mm:ss", null);
             ToDateTimestamp = Utility.GetTimeStampOfDate(selectedDate);
 
             listExams = App.ExamDAUtil.FetchExamsResultList(FromDateTimestamp.ToString(), ToDateTimestamp.ToString());
@@ -472,10 +472,10 @@ namespace Velvetec.Views
                 FromDateTimestamp = Utility.GetTimeStampOfDate(pickerFromDate.Date);
 
                 var currentSelectedDate = string.Format("{0:MM/dd/yyyy}", pickerToDate.Date);
-                var currentSelectedTime = string.Format("{0:hh:mm:ss tt}", DateTime.Now);
+                var currentSelectedTime = string.Format("{0:HH:mm:ss}", DateTime.Now);
                 CurrentSelectedToDateTime = currentSelectedDate + " " + currentSelectedTime;
 
-                var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy hh:mm:ss tt", null);
+                var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy HH:mm:ss", null);
                 ToDateTimestamp = Utility.GetTimeStampOfDate(selectedDate);
 
                 SetUpLineChart(false);
@@ -486,10 +486,10 @@ namespace Velvetec.Views
             lblToDate.Text = string.Format("{0:MM/dd/yyyy}", pickerToDate.Date);
 
             var currentSelectedDate = string.Format("{0:MM/dd/yyyy}", pickerToDate.Date);
-            var currentSelectedTime = string.Format("{0:hh:mm:ss tt}", DateTime.Now);
+            var currentSelectedTime = string.Format("{0:HH:mm:ss}", DateTime.Now);
             CurrentSelectedToDateTime = currentSelectedDate + " " + currentSelectedTime;
 
-            var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy hh:mm:ss tt", null);
+            var selectedDate = DateTime.ParseExact(CurrentSelectedToDateTime, "MM/dd/yyyy HH:mm:ss", null);
             ToDateTimestamp = Utility.GetTimeStampOfDate(selectedDate);
 
             SetUpLineChart(false);
