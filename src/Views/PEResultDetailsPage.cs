@@ -686,6 +686,8 @@ namespace Velvetec.Views {
 			if (endIndex < examDetailList.Count) {
 				liststack.Children.Clear();
 				setUpDatas(startIndex, endIndex);
+				PrevButton.IsEnabled = true;
+				PrevButton.BackgroundColor = Color.White;
 				return;
 			}
 			// startIndex equal to Count means the previous page already ended on the last
