@@ -20,6 +20,7 @@ namespace Velvetec.Views
         string _valueofPackage = "";
         string userId = "";
         string url = "";
+        bool webViewAdded = false;
 
         public PaymentPage(string code)
         {
@@ -33,6 +34,9 @@ namespace Velvetec.Views
             base.OnAppearing();
             Helpers.Utility.SetMasterDetailsGesture(false);
 
+            if (!webViewAdded)
+            {
+            webViewAdded = true;
             var webview = new WebView()
             {
                 Source = PaymenttUrl,
@@ -50,6 +54,7 @@ namespace Velvetec.Views
             mainContainer.Children.Add(contentScroll);
 
             webview.Navigated += OnNavigationComplete;
+            }
 
 
             MessagingCenter.Subscribe<CallWebService, string>(this, MesCancelTransactionWebCall, async (s, arg) =>
