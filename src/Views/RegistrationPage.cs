@@ -478,7 +478,7 @@ namespace Velvetec.Views
 
         private bool checkStringValidation(string text)
         {
-            System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex("[^a-zA-Z]");
+            System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex("[^a-zA-Z -]");
             if (string.IsNullOrEmpty(text))
             {
                 return true;

@@ -411,14 +411,14 @@ namespace Velvetec.Views
         }
 
         /// <summary>
-        /// Returns true when the text is invalid: null, empty, or holding any character outside A
-        /// to Z and a to z. For example, "Anne Marie" fails because of the space, and accented
-        /// letters fail too.
+        /// Returns true when the text is invalid: null, blank, or holding any character outside A
+        /// to Z, a to z, space and hyphen. For example, "Anne Marie" passes, and accented letters
+        /// fail.
         /// </summary>
         private bool checkStringValidation(string text)
         {
-            System.Text.RegularExpressions.Regex regex1 = new System.Text.RegularExpressions.Regex(@"[^a-zA-Z]");
-            if (string.IsNullOrEmpty(text))
+            System.Text.RegularExpressions.Regex regex1 = new System.Text.RegularExpressions.Regex(@"[^a-zA-Z -]");
+            if (string.IsNullOrWhiteSpace(text))
             {
                 return true;
             }
