@@ -79,6 +79,9 @@ namespace Velvetec.Views
 
             try
             {
+                childrenList = new List<string>();
+                carouselviewList = new List<RootObject>();
+                selectedDates = new List<SpecialDate>();
                 // The tab titles in childrenList are also the keys that segmentBar_ValueChanged
                 // and myCarouselView_PositionSelected use to map between tab and carousel page, so
                 // a title is added here only when the matching page is also added to
@@ -221,9 +224,9 @@ namespace Velvetec.Views
                 rt2.attendence_details = rootObject.attendence_details;
                 // All four page objects share the same attendence_details instance, so setting the
                 // dates here changes them for every page.
-                rt2.attendence_details.selectedDates = selectedDates;
+                if (rt2.attendence_details != null) rt2.attendence_details.selectedDates = selectedDates;
                 rt2.online_exam_details = rootObject.online_exam_details;
-                if (!string.IsNullOrEmpty(rt2.attendence_details.start_date))
+                if (rt2.attendence_details != null && !string.IsNullOrEmpty(rt2.attendence_details.start_date))
                 {
                     // The date is reformatted and parsed again, so "05/06/2020" becomes 5 June
                     // 2020 at midnight, the same value a direct parse of the day/month/year text
@@ -231,7 +234,7 @@ namespace Velvetec.Views
                     string timeformat = DateTime.ParseExact(rootObject.attendence_details.start_date, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                     rt2.attendence_details.startDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                 }
-                if (!string.IsNullOrEmpty(rt2.attendence_details.end_date))
+                if (rt2.attendence_details != null && !string.IsNullOrEmpty(rt2.attendence_details.end_date))
                 {
                     string timeformat = DateTime.ParseExact(rootObject.attendence_details.end_date, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                     rt2.attendence_details.endDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
@@ -288,9 +291,9 @@ namespace Velvetec.Views
         }
         private async Task makeExamsByDefaultSelectedAsync()
         {
-            // Each branch reads childrenList by index, which throws when fewer tabs exist, and the
-            // catch in SetAllData does not cover it because the method is not awaited. The fixed
-            // positions assume that every earlier tab is present.
+            // The first branch reads childrenList by index, which throws when no tab exists, and the
+            // catch in SetAllData does not cover it because the method is not awaited. The other
+            // branches look up the position of their tab title.
             if (childrenList[0] != null && (TabNumberToBeSelected == 1))
             {
                 // The short delay lets the segment bar and carousel finish taking their new
@@ -299,23 +302,23 @@ namespace Velvetec.Views
                 segmentBar.ItemSelected = "Personal Info";
                 myCarouselView.Position = 0;
             }
-            else if (childrenList[1] != null && (TabNumberToBeSelected == 2))
+            else if (childrenList.Contains("Attendance") && (TabNumberToBeSelected == 2))
             {
                 await Task.Delay(5);
                 segmentBar.ItemSelected = "Attendance";
-                myCarouselView.Position = 1;
+                myCarouselView.Position = childrenList.IndexOf("Attendance");
             }
-            else if (childrenList[2] != null && (TabNumberToBeSelected == 3))
+            else if (childrenList.Contains("Exam Result") && (TabNumberToBeSelected == 3))
             {
                 await Task.Delay(5);
                 segmentBar.ItemSelected = "Exam Result";
-                myCarouselView.Position = 2;
+                myCarouselView.Position = childrenList.IndexOf("Exam Result");
             }
-            else if (childrenList[3] != null && (TabNumberToBeSelected == 4))
+            else if (childrenList.Contains("Online Exam") && (TabNumberToBeSelected == 4))
             {
                 await Task.Delay(5);
                 segmentBar.ItemSelected = "Online Exam";
-                myCarouselView.Position = 3;
+                myCarouselView.Position = childrenList.IndexOf("Online Exam");
             }
 
 
