@@ -281,7 +281,7 @@ namespace Velvetec.Views
                 string TrimedCourseName = coursebatchname.Split('-').First();
                 TrimedCourseName = TrimedCourseName.Trim();
 
-                List<ExamItemModel> CourseBatchList = CoursesBatchesList.Single(x => x.Course_Name.Equals(TrimedCourseName)).ToList();
+                List<ExamItemModel> CourseBatchList = CoursesBatchesList.Single(x => x.Course_Name != null && x.Course_Name.Equals(TrimedCourseName)).ToList();
                 string TrimedBatchName = coursebatchname.Split('-').Last();
                 TrimedBatchName = TrimedBatchName.Trim();
                 return CourseBatchList.Single(y => y.Batch_Name.Equals(TrimedBatchName)).Id;

@@ -114,7 +114,7 @@ namespace Velvetec.Views
 
             // Every group with the matching course name adds its batches, in list order, to the
             // tabs.
-            var data = CoursesBatchesList.Where(x => x.Course_Name.Equals(courseName)).ToList(); 
+            var data = CoursesBatchesList.Where(x => x.Course_Name != null && x.Course_Name.Equals(courseName)).ToList(); 
 
             for (int j = 0; j < data.Count(); j++)
             {
@@ -126,9 +126,9 @@ namespace Velvetec.Views
 
             if (isFromPopup)
             {
-                // Choosing a course in the popup always starts on that course's first batch; this
-                // throws if the course has no batches.
-                segment.ItemSelected = BatchNamesList[0];
+                // Choosing a course in the popup always starts on that course's first batch; a
+                // course with no batches selects no tab.
+                segment.ItemSelected = BatchNamesList.Count > 0 ? BatchNamesList[0] : "";
             }
             else
             {
@@ -265,7 +265,7 @@ namespace Velvetec.Views
                 // Single throws unless exactly one group has the shown course name; the catch
                 // turns that, or a batch name with no match, into an empty id, which is still sent
                 // to the server.
-                var result = CoursesBatchesList.Where(x => x.Course_Name.Equals(CourseName.Text)).Single().ToList().Where(y => y.Batch_Name.Equals(segment.ItemSelected)).SingleOrDefault();
+                var result = CoursesBatchesList.Where(x => x.Course_Name != null && x.Course_Name.Equals(CourseName.Text)).Single().ToList().Where(y => y.Batch_Name.Equals(segment.ItemSelected)).SingleOrDefault();
 
                 return result.Id;
             }
