@@ -294,6 +294,7 @@ namespace Velvetec.Views
                 }
 
                 _subjectId = int.Parse(arg.Id);
+                prevIndex = -1;
 
                 if (dictonary.Contains(arg.Id))
                 {
