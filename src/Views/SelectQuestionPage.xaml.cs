@@ -242,6 +242,14 @@ namespace Velvetec.Views
                         lblchapter.Text = ChapterList[0].Text;
                         GetTopicList(false, ChapterList[0].Id, MesTopicList);
                     }
+                    else
+                    {
+                        CloseLoadingIndicator();
+                    }
+                }
+                else
+                {
+                    CloseLoadingIndicator();
                 }
             });
 
@@ -258,6 +266,13 @@ namespace Velvetec.Views
                         lbltopic.Text = TopicList[0].Text;
 
                         GetQuestionList(false, _question_type, TopicList[0].Id, MesQuestionList);
+                    }
+                    else
+                    {
+                        lbltopic.Text = "";
+                        webViewStk.Children.Clear();
+                        QesList.Clear();
+                        CloseLoadingIndicator();
                     }
                 }
             });
@@ -342,6 +357,7 @@ namespace Velvetec.Views
             }
             else
             {
+                SelectedQuestionList.Clear();
                 for (int i = 0; i < QuestionList.Count; i++)
                 {
                     if (QuestionList[i].IsSelected)
