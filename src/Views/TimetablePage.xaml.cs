@@ -117,14 +117,18 @@ namespace Velvetec.Views
                                 }
                                 try
                                 {
-                                    // A day whose lessons fail to deserialize is silently left out
-                                    // of timetableList.
+                                    // A day whose lessons fail to deserialize gets an empty list in
+                                    // timetableList.
                                     var tmp = JsonConvert.DeserializeObject<List<TimetableModel>>(dayResult.ToString());
                                     timetableList.Add(day, tmp);
 
                                 }
                                 catch (Exception)
                                 {
+                                    if (!timetableList.ContainsKey(day))
+                                    {
+                                        timetableList.Add(day, new List<TimetableModel>());
+                                    }
                                 } 
                             }
 
@@ -262,8 +266,8 @@ namespace Velvetec.Views
                         // Cells are matched to a row by exact start_time string equality with the
                         // class timing, so a lesson whose start_time differs in any way (format,
                         // seconds) from the timing list never appears. Throws KeyNotFoundException
-                        // if a week day has no entry in timetableList, e.g. when its JSON failed
-                        // to deserialize and was skipped.
+                        // if a week day has no entry in timetableList, e.g. when the response
+                        // leaves it out of timetable_data.
                         TimetableModel timetableResult = timetableList[WeekDays[j]].FirstOrDefault(p => p.start_time == ClassTimings[i].start_time);
                         JObject jTimetableData = new JObject();
                         if (timetableResult != null)
