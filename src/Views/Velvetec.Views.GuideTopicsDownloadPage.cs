@@ -149,6 +149,7 @@ namespace Velvetec.Views
                 {
                     IsFileAlreadyExist = true;
                 }
+                item.IsDownloaded = !IsFileAlreadyExist;
             }
         }
         private void WebServiceCall(int webServiceNumber)
