@@ -65,11 +65,24 @@ namespace Velvetec.WebServices
                         // The cast throws if the reply has no "code" field or it is not numeric;
                         // that lands in the catch and shows the retry dialog.
                         int code = (int)response["code"];
-                        // A body code outside 200 to 204 sends nothing and shows no dialog, so the
-                        // subscriber just never hears back for this request.
+                        // A body code outside 200 to 204 sends nothing and asks the user to retry
+                        // instead.
                         if (code == 200 || code == 201 || code == 202 || code == 203 || code == 204)
                         {
                             MessagingCenter.Send(this, subcribedString, response);
+                        }
+                        else
+                        {
+                            if (shouldLoadingShow && !IsLoaderClose)
+                            {
+                                CloseLoadingIndicator();
+                            }
+
+                            var isYesResp = await Application.Current.MainPage.DisplayAlert("Alert!", "Something went wrong.", "Try Again", "Cancel");
+                            if (isYesResp)
+                            {
+                                wsCallGet(AppendUrl, subcribedString, shouldLoadingShow, IsLoaderClose);
+                            }
                         }
 
                     }
