@@ -173,7 +173,7 @@ namespace Velvetec.WebServices
                     parameter.Add("os", "1");
                     break;
                 case Device.iOS:
-                    parameter.Add("os", "0");
+                    parameter.Add("os", "2");
                     break;
                 default:
                     break;
