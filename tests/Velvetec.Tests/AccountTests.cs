@@ -24,12 +24,14 @@ namespace Velvetec.Tests
                 TypeOtp(Otp("9811111111", "register"));
                 Assert.StartsWith("== RegistrationPage", app.Do("tap SUBMIT"));
                 FillRegistration("pass1234");
+                // A city, like a name, may be of two words.
+                app.Do("type etLocation \"New Delhi\"");
                 var details = app.Do("tap REGISTER");
                 Assert.StartsWith("== UserRegistrationPage", details);
                 Assert.Contains("lblStandardName: A", details);
                 app.Do("tap registrationEdit");
                 app.Do("tap Gallery");
-                foreach (var c in new[] { "type etFirstname Asha", "type etMiddleName Ravi", "type etLastname Patil", "tap Female", "tap DOB", "date dpDOB 2010-05-01",
+                foreach (var c in new[] { "type etFirstname Asha", "type etMiddleName \"Ravi Kumar\"", "type etLastname Patil", "tap Female", "tap DOB", "date dpDOB 2010-05-01",
                     "type etContact1 9822222222", "type etContact2 9833333333" })
                     app.Do(c);
                 Assert.StartsWith("== ChangePasswordPage", app.Do("tap Submit"));
@@ -39,6 +41,7 @@ namespace Velvetec.Tests
                 Assert.StartsWith("== HomeUpgradationPage", app.Do("tap Submit"));
                 var user = User("username", "asha");
                 Assert.Equal(("Asha Patil", "F", "2010-05-01", "18.52", "9833333333", "2"), (S(user, "name"), S(user, "gender"), S(user, "dob"), S(user, "latitude"), S(user, "contact2"), S(user, "course_id")));
+                Assert.Equal(("New Delhi", "Ravi Kumar"), (S(user, "location"), S(user, "middlename")));
                 Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(photo)), S(user, "photo"));
                 Assert.StartsWith("== HomeUpgradationPage", app.LogIn("asha", "asha1234"));
                 Assert.Contains("Invalid username or password.", app.LogIn("9811111111", "pass1234"));

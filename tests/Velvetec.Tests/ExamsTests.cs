@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Velvetec.Tests
@@ -82,6 +83,26 @@ namespace Velvetec.Tests
             screen = app.Do("tap \"Online Exam\"");
             Assert.Contains("Standard 10 - A", screen);
             Assert.Contains("Marks", screen);
+        }
+
+        // A course with no batch yet is shown with no students.
+        [Fact]
+        public void ACourseWithNoBatchShowsNoStudents()
+        {
+            var course = new JsonObject { ["course_id"] = "3", ["course_name"] = "Standard 11" };
+            lock (app.Store.Lock) app.Store.Table("courses").Add(course);
+            try
+            {
+                app.LogIn("teacher", "teacher123");
+                app.Do("tap \"Students Profile\"");
+                app.Do("tap A#2");
+                app.Do("tap CourseName");
+                app.Do("row 3");
+                var screen = app.Do("tap BtnOk");
+                Assert.Contains("Label CourseName: Standard 11", screen);
+                Assert.DoesNotContain("Isha Mehta", screen);
+            }
+            finally { lock (app.Store.Lock) app.Store.Table("courses").Remove(course); }
         }
 
         [Fact]

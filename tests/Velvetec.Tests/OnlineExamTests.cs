@@ -110,6 +110,29 @@ namespace Velvetec.Tests
             screen = app.Do("tap completed_container");
             Assert.Contains($"row 1: Mathematics, Science | Syllabus | [ic_startdate.png] | {Day(-3)} | 10:00 AM | 11:00 AM", screen);
             Assert.DoesNotContain("row 2:", screen);
+            // Back from the performance page the list is fetched again and stays on the completed tab.
+            app.Do("tap Performance");
+            screen = app.Do("back");
+            Assert.Contains($"row 1: Mathematics, Science | Syllabus | [ic_startdate.png] | {Day(-3)} | 10:00 AM | 11:00 AM", screen);
+            Assert.DoesNotContain("row 2:", screen);
+        }
+
+        // An exam finished elsewhere since the list loaded is told, and the student is taken back to the list.
+        [Fact]
+        public void AnExamFinishedSinceTheListLoadedIsToldAndItsResultKept()
+        {
+            FreshTodaysExam();
+            StudentExams();
+            lock (app.Store.Lock)
+                app.Store.Table("exam_attempts").Add(new JsonObject { ["exam_id"] = "2", ["user_id"] = "2", ["status"] = "2", ["time_taken"] = "00:05:00", ["answers"] = new JsonArray() });
+            try
+            {
+                app.Do("tap Start");
+                Assert.Contains("Alert: Velvetec School: Exam already completed [OK]", app.Do("tap \"START TEST\""));
+                Assert.StartsWith("== OEForStudentPage", app.Do("answer OK"));
+                Assert.Equal("00:05:00", S(Attempt("2", "2")["time_taken"]));
+            }
+            finally { FreshTodaysExam(); }
         }
 
         [Fact]
@@ -369,6 +392,10 @@ namespace Velvetec.Tests
             app.Do("tap lblCourse");
             app.Do("row 2");
             app.Do("tap BtnOk");
+            // A batch ticked and then cancelled is not chosen.
+            app.Do("tap lblBatches");
+            app.Do("row 1");
+            Assert.Contains("Label lblBatches: Select Batch", app.Do("tap BtnCancel"));
             app.Requests.Clear();
             Assert.Contains("Alert: Velvetec School: Please select the batch. [OK]", app.Do("tap Publish"));
             Assert.DoesNotContain(app.Requests, r => r.Contains("createexam"));

@@ -157,6 +157,24 @@ namespace Velvetec.Tests
             Assert.DoesNotContain("Nutrition", screen);
         }
 
+        // A chapter opened in one subject does not stay open in a subject with fewer chapters.
+        [Fact]
+        public void AChapterOpenedInOneSubjectLeavesTheOtherSubjectsChaptersToOpen()
+        {
+            var chapter = new JsonObject { ["id"] = "9", ["subject_id"] = "4", ["chapter_name"] = "Statistics", ["language"] = "English", ["orderNo"] = 3 };
+            lock (app.Store.Lock) app.Store.Table("chapters").Add(chapter);
+            try
+            {
+                NewPaper(1, 1);
+                app.Do("type etBluePrintTitle Term Paper");
+                app.Do("tap Next");
+                app.Do("tap Statistics");
+                Pick("lblSubject", 2);
+                Assert.Contains("Nutrition", app.Do("tap Life Processes"));
+            }
+            finally { lock (app.Store.Lock) app.Store.Table("chapters").Remove(chapter); }
+        }
+
         [Fact]
         public void RefreshingWhenTheTopicHasNoOtherQuestionIsTold()
         {

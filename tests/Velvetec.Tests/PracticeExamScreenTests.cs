@@ -96,6 +96,21 @@ namespace Velvetec.Tests
             return app.Do("tap Save");
         }
 
+        /// <summary>From the hub: a new "For All Chapters" blueprint for Mathematics asking that many 2-mark questions a chapter, saved.</summary>
+        void CreateForAllChaptersBlueprint(string title, int twoMarks)
+        {
+            app.Do("tap Blueprint");
+            app.Do("tap [ic_add_homework.png]");
+            app.Do($"type etBluePrintTitle \"{title}\"");
+            app.Do("tap lblForAllChapters");
+            app.Do("row 1");
+            app.Do("tap Next");
+            app.Do("row 2");
+            for (int i = 0; i < twoMarks; i++) app.Do("tap [ic_add_homework.png]");
+            app.Do("tap OK");
+            app.Do("tap Save");
+        }
+
         /// <summary>From the blueprint list: back to the hub, Exam by blueprint, Mathematics and the blueprint of that title.</summary>
         void ChooseBlueprint(string title)
         {
@@ -321,17 +336,8 @@ namespace Velvetec.Tests
         {
             WithMathematics();
             var title = "All " + Guid.NewGuid().ToString("N")[..6];
-            app.Do("tap Blueprint");
-            app.Do("tap [ic_add_homework.png]");
-            app.Do($"type etBluePrintTitle \"{title}\"");
-            app.Do("tap lblForAllChapters");
-            app.Do("row 1");
-            app.Do("tap Next");
             // One 2-mark question a chapter; the bank's 2-mark questions are all of the level with id 1.
-            app.Do("row 2");
-            app.Do("tap [ic_add_homework.png]");
-            app.Do("tap OK");
-            app.Do("tap Save");
+            CreateForAllChaptersBlueprint(title, 1);
             ChooseBlueprint(title);
             app.Do("tap selectLevel");
             app.Do("row 2");
@@ -341,6 +347,39 @@ namespace Velvetec.Tests
             app.Do("tap [ic_check_box.png]#1");
             Assert.Contains("Alert: Velvetec School: Not enough wrong questions. [Ok]", app.Do("tap Next"));
             Assert.StartsWith("== PEExamSelectBluePrintQuestionPage", app.Do("answer Ok"));
+        }
+
+        [Fact]
+        public void DecliningFewerQuestionsThanAChapterNeedsLeavesItUnticked()
+        {
+            WithMathematics();
+            var title = "Two " + Guid.NewGuid().ToString("N")[..6];
+            // Two 2-mark questions a chapter; the first chapter holds one.
+            CreateForAllChaptersBlueprint(title, 2);
+            ChooseBlueprint(title);
+            app.Do("type timeduration 5");
+            app.Do("tap Next");
+            Assert.Contains("Alert: Velvetec School: Not enough questions. Do you want to continue with the available questions? [Yes] [No]", app.Do("tap [ic_check_box.png]#1"));
+            Assert.StartsWith("== PEExamSelectBluePrintQuestionPage", app.Do("answer No"));
+            Assert.StartsWith("== PEExamSelectBluePrintQuestionPage", app.Do("tap Next"));
+            Assert.DoesNotContain("Alert:", app.Console.Screen());
+        }
+
+        [Fact]
+        public void DecliningToFinishKeepsTheLastAnswerLocked()
+        {
+            WithMathematics();
+            var answer = Answer(Question(Start(1, 10, false, 1)));
+            app.Do($"tap gridOption{answer}");
+            app.Do("tap Lock");
+            Assert.Contains("[Yes] [No]", app.Do("tap Next"));
+            app.Do("answer No");
+            app.Do($"tap gridOption{answer}");
+            app.Do("tap Lock");
+            app.Do("tap Done");
+            var screen = app.Do("answer Yes");
+            Assert.StartsWith("== PEExamResultPage", screen);
+            Assert.Contains("Label attempQuestion: 1", screen);
         }
 
         [Fact]
