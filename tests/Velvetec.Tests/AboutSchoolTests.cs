@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 6: the guest "about school" pages, opened from the login page's About Us.</summary>
+    /// <summary>The guest "about school" pages, opened from the login page's About Us.</summary>
     [Collection("App")]
     public class AboutSchoolTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 4: sign up, forgot and reset password, change password from the menu.</summary>
+    /// <summary>Sign up, forgot and reset password, change password from the menu.</summary>
     [Collection("App")]
     public class AccountTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Velvetec.Tests
 {
     /// <summary>
-    /// Issue 14: app usage, the sessions MainActivity's lifecycle recorded (OnStart to OnStop), by date.
+    /// App usage, the sessions MainActivity's lifecycle recorded (OnStart to OnStop), by date.
     /// The page is reached from the upgrade home of the Velvetec school build (VELVETEC_SCHOOL_APP=1).
     /// </summary>
     [Collection("App")]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 9: school exams and results; students by batch and a student's profile.</summary>
+    /// <summary>School exams and results; students by batch and a student's profile.</summary>
     [Collection("App")]
     public class ExamsTests
     {

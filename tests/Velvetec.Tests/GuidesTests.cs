@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 14: study guides (subject, chapters, topics; a topic's PDF behind the device check).</summary>
+    /// <summary>Study guides (subject, chapters, topics; a topic's PDF behind the device check).</summary>
     [Collection("App")]
     public class GuidesTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 5: home, the side menu, logout, and the upgrade home's trial, paywall and payment.</summary>
+    /// <summary>Home, the side menu, logout, and the upgrade home's trial, paywall and payment.</summary>
     [Collection("App")]
     public class HomeTests
     {

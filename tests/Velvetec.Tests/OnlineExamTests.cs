@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 10: online exams, the student's (list, sitting one, report, review, results, performance) and the teacher's.</summary>
+    /// <summary>Online exams, the student's (list, sitting one, report, review, results, performance) and the teacher's.</summary>
     [Collection("App")]
     public class OnlineExamTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 13: the teacher's paper generator, through its screens.</summary>
+    /// <summary>The teacher's paper generator, through its screens.</summary>
     [Collection("App")]
     public class PaperGeneratorTests
     {

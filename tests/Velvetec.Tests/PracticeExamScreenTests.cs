@@ -6,7 +6,7 @@ using Xunit;
 namespace Velvetec.Tests
 {
     /// <summary>
-    /// Issues 11 and 12 through the screens, as the seeded students on the practice-exam hub:
+    /// Practice exams through the screens, as the seeded students on the practice-exam hub:
     /// question banks, practice and exam modes with their results and review, blueprints and the
     /// performance report.
     /// </summary>

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 3: the start and logging in, through the login page.</summary>
+    /// <summary>The start and logging in, through the login page.</summary>
     [Collection("App")]
     public class StartTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 7: the student's notifications, attendance calendar, timetable, fees, homework, syllabus and complaints.</summary>
+    /// <summary>The student's notifications, attendance calendar, timetable, fees, homework, syllabus and complaints.</summary>
     [Collection("App")]
     public class StudentTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Velvetec.Tests
 {
-    /// <summary>Issue 8: the teacher takes attendance and adds, edits, deletes and assesses homework.</summary>
+    /// <summary>The teacher takes attendance and adds, edits, deletes and assesses homework.</summary>
     [Collection("App")]
     public class TeacherTests
     {
