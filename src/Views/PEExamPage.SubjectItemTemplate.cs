@@ -45,7 +45,7 @@ namespace Velvetec.Views
         /// The subject list's row loader (InitializeComponent hands it to the row template): each
         /// row is CreateSubjectItemTemplate's cell.
         /// </summary>
-        class ep
+        class SubjectItemTemplate
         {
             public object[] parentValues;
             public PEExamPage root;

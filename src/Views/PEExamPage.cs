@@ -209,7 +209,7 @@ namespace Velvetec.Views
             SubjectsListview.ItemTapped += SubjectsListview_ItemTapped;
 
             var subjectTemplate = new DataTemplate();
-            var subjectTemplateLoader = new ep
+            var subjectTemplateLoader = new SubjectItemTemplate
             {
                 parentValues = new object[]
                 {

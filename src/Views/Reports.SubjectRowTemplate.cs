@@ -7,10 +7,10 @@ namespace Velvetec.Views
 {
     public partial class Reports : ContentPage
     {
-        /// <summary>The subject row template: each row is built by a fn whose root is this page.</summary>
-        private object LoadDataTemplate() => new fn { root = this }.LoadDataTemplate();
+        /// <summary>The subject row template: each row is built by a SubjectRowTemplate whose root is this page.</summary>
+        private object LoadDataTemplate() => new SubjectRowTemplate { root = this }.LoadDataTemplate();
 
-        private sealed partial class fn
+        private sealed partial class SubjectRowTemplate
         {
             internal Reports root;
 
