@@ -24,16 +24,18 @@ namespace Velvetec.Tests
                 TypeOtp(Otp("9811111111", "register"));
                 Assert.StartsWith("== RegistrationPage", app.Do("tap SUBMIT"));
                 FillRegistration("pass1234");
-                // A city, like a name, may be of two words.
+                // A city may be of two words.
                 app.Do("type etLocation \"New Delhi\"");
                 var details = app.Do("tap REGISTER");
                 Assert.StartsWith("== UserRegistrationPage", details);
                 Assert.Contains("lblStandardName: A", details);
                 app.Do("tap registrationEdit");
                 app.Do("tap Gallery");
-                foreach (var c in new[] { "type etFirstname Asha", "type etMiddleName \"Ravi Kumar\"", "type etLastname Patil", "tap Female", "tap DOB", "date dpDOB 2010-05-01",
+                foreach (var c in new[] { "type etFirstname Asha", "type etMiddleName Ravi", "type etLastname Patil", "tap Female", "tap DOB", "date dpDOB 2010-05-01",
                     "type etContact1 9822222222", "type etContact2 9833333333" })
                     app.Do(c);
+                // A name, like a city, may be of two words.
+                app.Do("type etMiddleName \"Ravi Kumar\"");
                 Assert.StartsWith("== ChangePasswordPage", app.Do("tap Submit"));
                 app.Do("type etUsername asha");
                 app.Do("type etPassword asha1234");
