@@ -119,10 +119,10 @@ namespace Velvetec.Helpers
             mergedDBConn.Close();
         }
 
-        public int GetExamId(exam_master aEmployee)
+        public int GetExamId(exam_master exam)
         {
             mergedDBConn = DependencyService.Get<ISQLite>().GetMergeDBConnectionForSelectedDB("");
-            mergedDBConn.Insert(aEmployee);
+            mergedDBConn.Insert(exam);
             // last_insert_rowid() is connection specific, so it has to run on this connection
             // right after the Insert and before Close.
             int examId = (int)mergedDBConn.CreateCommand("select last_insert_rowid()").ExecuteScalar<long>();

@@ -132,8 +132,8 @@ namespace Velvetec.Views
 
                 // Answers and texts are wrapped as HTML sources here, before SetUPDesign reads
                 // them.
-                listQuestions[j].GivenAnswer = GetAnswer(listQuestions[j]);
-                listQuestions[j].correctAnswer = GetAnswer1(listQuestions[j]);
+                listQuestions[j].GivenAnswer = GetGivenAnswer(listQuestions[j]);
+                listQuestions[j].correctAnswer = GetCorrectAnswer(listQuestions[j]);
 
                 // Status 0 means incorrect and 1 means correct. Any other value is shown as not
                 // attempted.
@@ -360,21 +360,19 @@ namespace Velvetec.Views
             callWebService.wsCallGet("/Onlineexam/examreview" + param, MesOEReviewPageWebCall, true, true);
         }
 
-        public HtmlWebViewSource GetAnswer(OnlineExamResult exam)
+        public HtmlWebViewSource GetGivenAnswer(OnlineExamResult exam)
         {
-            HtmlWebViewSource src = new HtmlWebViewSource
+            return new HtmlWebViewSource
             {
                 Html = (App.examResultUtil.generateHTMLString(exam.ans_given))
             };
-            return src;
         }
-        public HtmlWebViewSource GetAnswer1(OnlineExamResult exam)
+        public HtmlWebViewSource GetCorrectAnswer(OnlineExamResult exam)
         {
-            HtmlWebViewSource src = new HtmlWebViewSource
+            return new HtmlWebViewSource
             {
                 Html = (App.examResultUtil.generateHTMLString(exam.answer))
             };
-            return src;
         }
 
         /// <summary>
