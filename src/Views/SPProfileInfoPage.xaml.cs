@@ -25,7 +25,7 @@ namespace Velvetec.Views
         public static readonly string MesUserDetailsWebCall = "MesUserDetailsWebCall";
         List<string> childrenList = new List<string>();
         List<RootObject> carouselviewList;
-        RootObject rootObject, rt3, rt4;
+        RootObject rootObject, examResultPage, onlineExamPage;
         List<SpecialDate> selectedDates;
         ObservableCollection<ExamDetailDTO> subjectList;
         ObservableCollection<SelectionFromListModel> examNamesList;
@@ -89,7 +89,7 @@ namespace Velvetec.Views
                 if (jObj.Property("personal_details") != null)
                 {
                     // Personal Info is added whenever the property exists, even when it has no
-                    // values, because rt1 is always added to the carousel as the first page.
+                    // values, because personalDetailsPage is always added to the carousel as the first page.
                     childrenList.Add("Personal Info");
                     if (jObj["personal_details"] != null && jObj["personal_details"].HasValues)
                     {
@@ -102,7 +102,7 @@ namespace Velvetec.Views
                 if (jObj.Property("attendence_details") != null)
                 {
                     // The Attendance tab needs both data and the "attendance" permission; the same
-                    // test is repeated before rt2 is added so tab and page stay paired.
+                    // test is repeated before attendancePage is added so tab and page stay paired.
                     if (jObj["attendence_details"] != null && jObj["attendence_details"].HasValues && isAttendancePermission)
                     {
 
@@ -193,89 +193,89 @@ namespace Velvetec.Views
                 // not stop the deserialization.
                 rootObject = JsonConvert.DeserializeObject<RootObject>(jObj.ToString(), jsonSerializerSettings);
 
-                RootObject rt1 = new RootObject();
-                rt1.templateSelector = "1";
-                rt1.personal_details = rootObject.personal_details;
+                RootObject personalDetailsPage = new RootObject();
+                personalDetailsPage.templateSelector = "1";
+                personalDetailsPage.personal_details = rootObject.personal_details;
                 // Batch name is appended to the course, so "Class 5" and "A" give "Class 5 A".
-                rt1.personal_details.course_name = rt1.personal_details.course_name + " " + rt1.personal_details.batch_name;
+                personalDetailsPage.personal_details.course_name = personalDetailsPage.personal_details.course_name + " " + personalDetailsPage.personal_details.batch_name;
                 // After the concatenation above the string holds at least a space, so this check
                 // only catches a null or empty result in rare cases; blank values elsewhere are
                 // shown as "-".
-                if(String.IsNullOrEmpty(rt1.personal_details.course_name))
+                if(String.IsNullOrEmpty(personalDetailsPage.personal_details.course_name))
                 {
-                    rt1.personal_details.course_name = "-";
+                    personalDetailsPage.personal_details.course_name = "-";
                 }
-                if (String.IsNullOrEmpty(rt1.personal_details.class_roll_no))
+                if (String.IsNullOrEmpty(personalDetailsPage.personal_details.class_roll_no))
                 {
-                    rt1.personal_details.class_roll_no = "-";
+                    personalDetailsPage.personal_details.class_roll_no = "-";
                 }
-                if (String.IsNullOrEmpty(rt1.personal_details.blood_group))
+                if (String.IsNullOrEmpty(personalDetailsPage.personal_details.blood_group))
                 {
-                    rt1.personal_details.blood_group = "-";
+                    personalDetailsPage.personal_details.blood_group = "-";
                 }
-                rt1.attendence_details = rootObject.attendence_details;
-                rt1.exam_details = rootObject.exam_details;
-                rt1.online_exam_details = rootObject.online_exam_details;
-                carouselviewList.Add(rt1);
+                personalDetailsPage.attendence_details = rootObject.attendence_details;
+                personalDetailsPage.exam_details = rootObject.exam_details;
+                personalDetailsPage.online_exam_details = rootObject.online_exam_details;
+                carouselviewList.Add(personalDetailsPage);
 
-                RootObject rt2 = new RootObject();
-                rt2.templateSelector = "2";
-                rt2.personal_details = rootObject.personal_details;
-                rt2.attendence_details = rootObject.attendence_details;
+                RootObject attendancePage = new RootObject();
+                attendancePage.templateSelector = "2";
+                attendancePage.personal_details = rootObject.personal_details;
+                attendancePage.attendence_details = rootObject.attendence_details;
                 // All four page objects share the same attendence_details instance, so setting the
                 // dates here changes them for every page.
-                if (rt2.attendence_details != null) rt2.attendence_details.selectedDates = selectedDates;
-                rt2.online_exam_details = rootObject.online_exam_details;
-                if (rt2.attendence_details != null && !string.IsNullOrEmpty(rt2.attendence_details.start_date))
+                if (attendancePage.attendence_details != null) attendancePage.attendence_details.selectedDates = selectedDates;
+                attendancePage.online_exam_details = rootObject.online_exam_details;
+                if (attendancePage.attendence_details != null && !string.IsNullOrEmpty(attendancePage.attendence_details.start_date))
                 {
                     // The date is reformatted and parsed again, so "05/06/2020" becomes 5 June
                     // 2020 at midnight, the same value a direct parse of the day/month/year text
                     // would give.
                     string timeformat = DateTime.ParseExact(rootObject.attendence_details.start_date, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
-                    rt2.attendence_details.startDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
+                    attendancePage.attendence_details.startDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                 }
-                if (rt2.attendence_details != null && !string.IsNullOrEmpty(rt2.attendence_details.end_date))
+                if (attendancePage.attendence_details != null && !string.IsNullOrEmpty(attendancePage.attendence_details.end_date))
                 {
                     string timeformat = DateTime.ParseExact(rootObject.attendence_details.end_date, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
-                    rt2.attendence_details.endDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
+                    attendancePage.attendence_details.endDate = DateTime.ParseExact(timeformat, "M/d/yyyy h:mm:ss tt", CultureInfo.InvariantCulture);
                 }
-                rt2.exam_details = rootObject.exam_details;
+                attendancePage.exam_details = rootObject.exam_details;
                 // This repeats the test that added the Attendance tab, so the tab and its page
                 // appear together.
                 if (rootObject.attendence_details != null && jObj["attendence_details"].HasValues && isAttendancePermission)
                 {
-                    carouselviewList.Add(rt2);
+                    carouselviewList.Add(attendancePage);
                 }
 
-                rt3 = new RootObject();
-                rt3.templateSelector = "3";
-                rt3.personal_details = rootObject.personal_details;
-                rt3.attendence_details = rootObject.attendence_details;
-                rt3.exam_details = rootObject.exam_details;
-                rt3.online_exam_details = rootObject.online_exam_details;
+                examResultPage = new RootObject();
+                examResultPage.templateSelector = "3";
+                examResultPage.personal_details = rootObject.personal_details;
+                examResultPage.attendence_details = rootObject.attendence_details;
+                examResultPage.exam_details = rootObject.exam_details;
+                examResultPage.online_exam_details = rootObject.online_exam_details;
 
                 if (rootObject.exam_details != null && rootObject.exam_details.Count != 0 && isExaminationPermission)
                 {
-                    // rt3 must be assigned before this call because updateExamResults writes its
+                    // examResultPage must be assigned before this call because updateExamResults writes its
                     // name, percentage and visibility flags; the first exam in the list is the one
                     // shown initially.
                     updateExamResults(examNamesList[0].Text);
                     // The page holds the same subjectList instance, so later updateExamResults
                     // calls refresh the displayed marks without setting this again.
-                    rt3.exam_details_dto = subjectList;
-                    carouselviewList.Add(rt3);
+                    examResultPage.exam_details_dto = subjectList;
+                    carouselviewList.Add(examResultPage);
                 }
 
-                rt4 = new RootObject();
-                rt4.templateSelector = "4";
-                rt4.personal_details = rootObject.personal_details;
-                rt4.attendence_details = rootObject.attendence_details;
-                rt4.exam_details = rootObject.exam_details;
-                rt4.online_exam_details = rootObject.online_exam_details;
+                onlineExamPage = new RootObject();
+                onlineExamPage.templateSelector = "4";
+                onlineExamPage.personal_details = rootObject.personal_details;
+                onlineExamPage.attendence_details = rootObject.attendence_details;
+                onlineExamPage.exam_details = rootObject.exam_details;
+                onlineExamPage.online_exam_details = rootObject.online_exam_details;
                 if (rootObject.online_exam_details != null && rootObject.online_exam_details.Count != 0)
                 {
                     SetPercentageValue(rootObject.online_exam_details);
-                    carouselviewList.Add(rt4);
+                    carouselviewList.Add(onlineExamPage);
                 }
 
                 myCarouselView.ItemsSource = carouselviewList;
@@ -333,14 +333,14 @@ namespace Velvetec.Views
         {
             if (online_exam_details.Count == 0)
             {
-                rt4.IsListviewVisible = false;
-                rt4.IsNoRecordsFound = true;
+                onlineExamPage.IsListviewVisible = false;
+                onlineExamPage.IsNoRecordsFound = true;
 
             }
             else
             {
-                rt4.IsListviewVisible = true;
-                rt4.IsNoRecordsFound = false;
+                onlineExamPage.IsListviewVisible = true;
+                onlineExamPage.IsNoRecordsFound = false;
                 foreach (var exam in online_exam_details)
                 {
                     exam.course = exam.course + " - " + exam.batch;
@@ -423,7 +423,7 @@ namespace Velvetec.Views
         }
 
         /// <summary>
-        /// Fills subjectList and rt3 for the exam whose name matches the argument; it is called at
+        /// Fills subjectList and examResultPage for the exam whose name matches the argument; it is called at
         /// load time and after a choice in the exam popup.
         /// </summary>
         private void updateExamResults(string previousSelected)
@@ -432,12 +432,12 @@ namespace Velvetec.Views
             try
             {
 
-                rt3.ExamName = previousSelected;
+                examResultPage.ExamName = previousSelected;
                 // SingleOrDefault throws when two exams share a name. When no exam matches,
                 // examDetail is null and the next line throws; the catch below then leaves the
                 // previous results on screen.
                 ExamDetail examDetail = rootObject.exam_details.SingleOrDefault(x => x.examName.Equals(previousSelected));
-                rt3.ExamPercentage = examDetail.percent + "%";
+                examResultPage.ExamPercentage = examDetail.percent + "%";
 
                 subjectList.Clear();
                 foreach (var item in examDetail.subjects)
@@ -471,13 +471,13 @@ namespace Velvetec.Views
 
                 if (subjectList.Count == 0)
                 {
-                    rt3.IsListviewVisible = false;
-                    rt3.IsNoRecordsFound = true;
+                    examResultPage.IsListviewVisible = false;
+                    examResultPage.IsNoRecordsFound = true;
                 }
                 else
                 {
-                    rt3.IsListviewVisible = true;
-                    rt3.IsNoRecordsFound = false;
+                    examResultPage.IsListviewVisible = true;
+                    examResultPage.IsNoRecordsFound = false;
                 }
             }
             catch (Exception e)
