@@ -329,30 +329,24 @@ namespace Velvetec.Views
         bool IsAllSelected(int groupIndex)
         {
 
-            var isAllSelected = _AllGroupList[groupIndex].All(item => item.IsSelected);
-
-            return isAllSelected;
+            return _AllGroupList[groupIndex].All(item => item.IsSelected);
         }
 
         bool IsAnySelected(int groupIndex)
         {
 
-            var isAllSelected = _AllGroupList[groupIndex].Any(item => item.IsSelected);
-
-            return isAllSelected;
+            return _AllGroupList[groupIndex].Any(item => item.IsSelected);
         }
 
         bool IsAllHeadersSelected()
         {
-            var isAllSelected = _AllGroupList.All(item => item.IsSelected);
-            return isAllSelected;
+            return _AllGroupList.All(item => item.IsSelected);
         }
 
         bool IsAllTopicsSelected()
         {
             // Groups whose topics were never loaded are empty and pass this check vacuously.
-            var isAllSelected = _AllGroupList.All(x => x.All(y => y.IsSelected));
-            return isAllSelected;
+            return _AllGroupList.All(x => x.All(y => y.IsSelected));
         }
 
         /// <summary>
