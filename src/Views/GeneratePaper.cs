@@ -256,7 +256,7 @@ namespace Velvetec.Views {
 
 						// Rebuilds a QuestionData from the display model so _allList holds the new
 						// question for saving; only the id, metadata and raw option text are
-						// copied, not the HTML sources.
+						// copied, not the questionHtml sources.
 						global::Velvetec.Models.PaperQuestionsModel.QuestionData model =  new global::Velvetec.Models.PaperQuestionsModel.QuestionData();
 						model.id = NewQData[0].Qid;
 						model.language = NewQData[0].language;
@@ -562,7 +562,7 @@ namespace Velvetec.Views {
                         var view = (Velvetec.CustomControls.CustomStackLayout) sender;
                       
 						// The popup receives the display model, whose option text is already built
-						// as HTML.
+						// as questionHtml.
 						Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(new Velvetec.PopupPages.QuestionOptionsPopupPage("Options",Velvetec.Helpers.Constants.SelectQuestionOptions, question));
                     };
 				optionsStack.GestureRecognizers.Add(optionsTap);
@@ -622,7 +622,7 @@ namespace Velvetec.Views {
 		
 		public ObservableCollection<Velvetec.Models.SelectQuestionsModel> SetQuestionList(ObservableCollection<global::Velvetec.Models.PaperQuestionsModel.QuestionData> questionList)
 		{
-			ObservableCollection<Velvetec.Models.SelectQuestionsModel> questionList1 =  new ObservableCollection<Velvetec.Models.SelectQuestionsModel>();
+			ObservableCollection<Velvetec.Models.SelectQuestionsModel> questions =  new ObservableCollection<Velvetec.Models.SelectQuestionsModel>();
 
 
 				// Numbering starts at 1 and gives each model its position in this list.
@@ -639,38 +639,38 @@ namespace Velvetec.Views {
 					model.Count = item.count;
 				
 					model.ItemIndex = count.ToString();
-					HtmlWebViewSource HTML = new HtmlWebViewSource();
-                    HTML.Html = App.examResultUtil.generateHTMLString(item.question);
-					model.webQtitle = HTML;
+					HtmlWebViewSource questionHtml = new HtmlWebViewSource();
+                    questionHtml.Html = App.examResultUtil.generateHTMLString(item.question);
+					model.webQtitle = questionHtml;
 
-					HtmlWebViewSource HTML2 = new HtmlWebViewSource();
-                    HTML2.Html = App.examResultUtil.generateHTMLString(item.option1);
-					model.webOp1 = HTML2;
+					HtmlWebViewSource option1Html = new HtmlWebViewSource();
+                    option1Html.Html = App.examResultUtil.generateHTMLString(item.option1);
+					model.webOp1 = option1Html;
 
-					HtmlWebViewSource HTML3 = new HtmlWebViewSource();
-                    HTML3.Html = App.examResultUtil.generateHTMLString(item.option2);
-					model.webOp2 = HTML3;
+					HtmlWebViewSource option2Html = new HtmlWebViewSource();
+                    option2Html.Html = App.examResultUtil.generateHTMLString(item.option2);
+					model.webOp2 = option2Html;
 
-					HtmlWebViewSource HTML4 = new HtmlWebViewSource();
-                    HTML4.Html = App.examResultUtil.generateHTMLString(item.option3);
-					model.webOp3 = HTML4;
+					HtmlWebViewSource option3Html = new HtmlWebViewSource();
+                    option3Html.Html = App.examResultUtil.generateHTMLString(item.option3);
+					model.webOp3 = option3Html;
 
-					HtmlWebViewSource HTML5 = new HtmlWebViewSource();
-                    HTML5.Html = App.examResultUtil.generateHTMLString(item.option4);
-					model.webOp4 = HTML5;
+					HtmlWebViewSource option4Html = new HtmlWebViewSource();
+                    option4Html.Html = App.examResultUtil.generateHTMLString(item.option4);
+					model.webOp4 = option4Html;
 
 
-					questionList1.Add(model);
+					questions.Add(model);
 					count++;
 				}
-				return questionList1;
+				return questions;
 			
 		}
 
 		public List<Velvetec.Models.SelectQuestionsModel> SetQuestionList(Newtonsoft.Json.Linq.JObject jObj)
 		{
 			
-			List<Velvetec.Models.SelectQuestionsModel> questionList1 =  new List<Velvetec.Models.SelectQuestionsModel>();
+			List<Velvetec.Models.SelectQuestionsModel> questions =  new List<Velvetec.Models.SelectQuestionsModel>();
 
 				Newtonsoft.Json.Linq.JArray jArr = (Newtonsoft.Json.Linq.JArray)jObj ["result"];
 	
@@ -690,31 +690,31 @@ namespace Velvetec.Views {
 					model.Count = int.Parse((string)item ["count"]);
 				
 					model.ItemIndex = count.ToString();
-					HtmlWebViewSource HTML = new HtmlWebViewSource();
-                    HTML.Html = App.examResultUtil.generateHTMLString((string)item ["question"]);
-					model.webQtitle = HTML;
+					HtmlWebViewSource questionHtml = new HtmlWebViewSource();
+                    questionHtml.Html = App.examResultUtil.generateHTMLString((string)item ["question"]);
+					model.webQtitle = questionHtml;
 
-					HtmlWebViewSource HTML2 = new HtmlWebViewSource();
-                    HTML2.Html = App.examResultUtil.generateHTMLString((string)item ["option1"]);
-					model.webOp1 = HTML2;
+					HtmlWebViewSource option1Html = new HtmlWebViewSource();
+                    option1Html.Html = App.examResultUtil.generateHTMLString((string)item ["option1"]);
+					model.webOp1 = option1Html;
 
-					HtmlWebViewSource HTML3 = new HtmlWebViewSource();
-                    HTML3.Html = App.examResultUtil.generateHTMLString((string)item ["option2"]);
-					model.webOp2 = HTML3;
+					HtmlWebViewSource option2Html = new HtmlWebViewSource();
+                    option2Html.Html = App.examResultUtil.generateHTMLString((string)item ["option2"]);
+					model.webOp2 = option2Html;
 
-					HtmlWebViewSource HTML4 = new HtmlWebViewSource();
-                    HTML4.Html = App.examResultUtil.generateHTMLString((string)item ["option3"]);
-					model.webOp3 = HTML4;
+					HtmlWebViewSource option3Html = new HtmlWebViewSource();
+                    option3Html.Html = App.examResultUtil.generateHTMLString((string)item ["option3"]);
+					model.webOp3 = option3Html;
 
-					HtmlWebViewSource HTML5 = new HtmlWebViewSource();
-                    HTML5.Html = App.examResultUtil.generateHTMLString((string)item ["option4"]);
-					model.webOp4 = HTML5;
+					HtmlWebViewSource option4Html = new HtmlWebViewSource();
+                    option4Html.Html = App.examResultUtil.generateHTMLString((string)item ["option4"]);
+					model.webOp4 = option4Html;
 
 
-					questionList1.Add(model);
+					questions.Add(model);
 					count++;
 				}
-				return questionList1;
+				return questions;
 			
 			}
 		
