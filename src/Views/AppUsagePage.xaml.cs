@@ -136,7 +136,7 @@ namespace Velvetec.Views
             long packageInstallationTime = packageManager.GetPackageInfo(context.ApplicationInfo.PackageName, packageInfoFlags).FirstInstallTime;
             String date = App.AppUsageUtil.GetDateToTimeStamp(packageInstallationTime);
 
-            var DateCurrent = Convert.ToDateTime(DateTime.Now);
+            var DateCurrent = DateTime.Now;
             String date1 = DateCurrent.ToString("dd-MM-yyyy");
 
             string diff = App.AppUsageUtil.GetDateDiffInDays(date, date1);
