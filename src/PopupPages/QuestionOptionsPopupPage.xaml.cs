@@ -12,34 +12,33 @@ namespace Velvetec.PopupPages
     public partial class QuestionOptionsPopupPage : Rg.Plugins.Popup.Pages.PopupPage
     {
         readonly string _subscribedMessage;
-        SelectQuestionsModel qList;
-        public QuestionOptionsPopupPage(string subscribedMessage, string popUpTitle, SelectQuestionsModel Questionlist)
+        SelectQuestionsModel question;
+        public QuestionOptionsPopupPage(string subscribedMessage, string popUpTitle, SelectQuestionsModel questionModel)
         {
             InitializeComponent();
             _subscribedMessage = subscribedMessage;
-            qList = new SelectQuestionsModel();
-            qList = Questionlist;
-            string[] AB = { "A", "B", "C", "D" };
-            HtmlWebViewSource[] optons = {qList.webOp1,
-                                     qList.webOp2,
-                                         qList.webOp3,
-                                          qList.webOp4};
+            question = questionModel;
+            string[] optionLetters = { "A", "B", "C", "D" };
+            HtmlWebViewSource[] optionSources = {question.webOp1,
+                                     question.webOp2,
+                                         question.webOp3,
+                                          question.webOp4};
             // Builds the question title and the four answer rows. It must run after
             // InitializeComponent, because it adds children to stkQuestion and webViewStk, which
             // are only set after that call.
-            setDaynamicOptions(AB, optons);
+            setDaynamicOptions(optionLetters, optionSources);
         }
-        public void setDaynamicOptions(string[] srNo, HtmlWebViewSource[] Qoption)
+        public void setDaynamicOptions(string[] optionLetters, HtmlWebViewSource[] optionSources)
         {
-            ExtendedWebView lab = new ExtendedWebView();
-            lab.HorizontalOptions = LayoutOptions.Fill;
+            ExtendedWebView questionView = new ExtendedWebView();
+            questionView.HorizontalOptions = LayoutOptions.Fill;
             // A height of 20 is only a starting request. ExtendedWebView is expected to resize
             // itself once the HTML has loaded.
-            lab.HeightRequest = 20;
-            lab.Source = qList.webQtitle;
-            lab.VerticalOptions = LayoutOptions.StartAndExpand;
-            stkQuestion.Children.Add(lab);
-            // The count is fixed at 4 and is not taken from the arrays. Both srNo and Qoption must
+            questionView.HeightRequest = 20;
+            questionView.Source = question.webQtitle;
+            questionView.VerticalOptions = LayoutOptions.StartAndExpand;
+            stkQuestion.Children.Add(questionView);
+            // The count is fixed at 4 and is not taken from the arrays. Both optionLetters and optionSources must
             // therefore hold at least four items, or indexing throws IndexOutOfRangeException.
             for (int i = 0; i < 4; i++)
             {
@@ -62,27 +61,27 @@ namespace Velvetec.PopupPages
                 circle.HeightRequest = 36;
                 circle.WidthRequest = 36;
                 circle.FillColor = (Color)Application.Current.Resources["color_f2f4f5"];
-                Label lab2 = new Label();
-                lab2.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                lab2.VerticalOptions = LayoutOptions.CenterAndExpand;
-                lab2.HorizontalTextAlignment = TextAlignment.Center;
+                Label optionLetterLabel = new Label();
+                optionLetterLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                optionLetterLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
+                optionLetterLabel.HorizontalTextAlignment = TextAlignment.Center;
                 // SetDynamicResource keeps the style tied to the resource key, so a later change
                 // to that resource is picked up. The colours below are read once, and the cast
                 // throws if a key is missing or is not a Color.
-                lab2.SetDynamicResource(VisualElement.StyleProperty, "montserrat_regular_11_12");
-                lab2.TextColor = (Color)Application.Current.Resources["theme_primary"];
-                lab2.Text = srNo[i];
-                circle.Content = lab2;
+                optionLetterLabel.SetDynamicResource(VisualElement.StyleProperty, "montserrat_regular_11_12");
+                optionLetterLabel.TextColor = (Color)Application.Current.Resources["theme_primary"];
+                optionLetterLabel.Text = optionLetters[i];
+                circle.Content = optionLetterLabel;
                 imgGrid.Children.Add(circle, 0, 0);
 
-                ExtendedWebView lab3 = new ExtendedWebView();
-                lab3.HorizontalOptions = LayoutOptions.Fill;
-                lab3.HeightRequest = 20;
-                lab3.Margin = new Thickness(7, 10, 10, 10);
-                lab3.Source = Qoption[i];
-                lab3.VerticalOptions = LayoutOptions.StartAndExpand;
-                lab3.BackgroundColor = (Color)Application.Current.Resources["theme_primary"];
-                imgGrid.Children.Add(lab3, 1, 0);
+                ExtendedWebView optionView = new ExtendedWebView();
+                optionView.HorizontalOptions = LayoutOptions.Fill;
+                optionView.HeightRequest = 20;
+                optionView.Margin = new Thickness(7, 10, 10, 10);
+                optionView.Source = optionSources[i];
+                optionView.VerticalOptions = LayoutOptions.StartAndExpand;
+                optionView.BackgroundColor = (Color)Application.Current.Resources["theme_primary"];
+                imgGrid.Children.Add(optionView, 1, 0);
 
                 webViewStk.Children.Add(imgGrid);
             }
