@@ -155,12 +155,12 @@ namespace Velvetec.Views
 					int colnumber = 0;
 
 					rownumber = r / 3;
-					var remmer = r % 3;
-					if (remmer == 0)
+					var column = r % 3;
+					if (column == 0)
 					{
 						colnumber = 0;
 					}
-					else if (remmer == 1)
+					else if (column == 1)
 					{
 						colnumber = 1;
 					}

@@ -266,7 +266,7 @@ namespace Velvetec.Views
             ObservableCollection<ManagePaperModel> lst = new ObservableCollection<ManagePaperModel>();
             JArray jArray = (JArray)jObj["result"];
             // Reset after each paper, so subjects from one paper never carry over into the next.
-            string JOIN = "";
+            string subjectNames = "";
             
             foreach (var item in jArray)
             {
@@ -279,16 +279,16 @@ namespace Velvetec.Views
                 // give "Maths,Physics"; an empty array gives "".
                 for (int i = 0; i < subject.Count; i++)
                     if (i == 0)
-                        JOIN = (string)subject[i];
+                        subjectNames = (string)subject[i];
                     else
-                        JOIN = JOIN + "," + (string)subject[i];
-                obj.subject =JOIN;
+                        subjectNames = subjectNames + "," + (string)subject[i];
+                obj.subject =subjectNames;
                 obj.created_date =Utility.getDateForPaperGeneration((string)item["created_date"]);
                 obj.course = (string)item["course"];
                 obj.totalMarks = (string)item["totalMarks"];
                 obj.questionCount = (string)item["questionCount"];
                 lst.Add(obj);
-                JOIN = "";
+                subjectNames = "";
             }
             return lst;
         }
@@ -296,8 +296,8 @@ namespace Velvetec.Views
         #region WebServiceCall
         public   void GetStandardList(string msgCenter)
         {
-            CallWebService cwbc = new CallWebService();
-            cwbc.wsCallGet("/papergenerator/Getcourses", msgCenter,true,false);
+            CallWebService webService = new CallWebService();
+            webService.wsCallGet("/papergenerator/Getcourses", msgCenter,true,false);
         }
 
         public void GetSubjectList(bool isStartLoader, string standardId, string msgCenter,bool isStopLoader)

@@ -196,11 +196,11 @@ namespace Velvetec.Views
                 // The index of the nearest column matches the position in listSubjects because
                 // bars and category labels are added in list order; the details page gets the
                 // whole list plus that index.
-                var rst = series1.GetNearestPoint(e.Position, true);
-                if (rst != null)
+                var nearestPoint = series1.GetNearestPoint(e.Position, true);
+                if (nearestPoint != null)
                 {
 
-                    var item = Convert.ToInt32(rst.Index);
+                    var item = Convert.ToInt32(nearestPoint.Index);
                     Navigation.PushAsync(new OEPerformanceDetailsPage(listSubjects, item));
 
 

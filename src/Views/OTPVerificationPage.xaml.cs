@@ -58,11 +58,11 @@ namespace Velvetec.Views
         void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             var entry = sender as Xamarin.Forms.Entry;
-            var sLen = entry.Text;
+            var text = entry.Text;
             // Trimming fires TextChanged again, so this handler re-enters with the shortened text.
-            if (sLen.Length > 1)
+            if (text.Length > 1)
             {
-                entry.Text = TextChanged(sLen);
+                entry.Text = TextChanged(text);
             }
             // With the length checks above, the "<= 1" branches only run on empty text, moving
             // focus back after deletion. An empty first box keeps focus.

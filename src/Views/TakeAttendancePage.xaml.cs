@@ -237,14 +237,14 @@ namespace Velvetec.Views
             // Only absent students' Student_Id values are sent, so presence is implied by
             // omission. If everyone is present, an empty array is posted.
             var _tempList1 = _studentList.Where(x => !x.IsPresent);
-            List<TakeAttendanceModel> abcList = new List<TakeAttendanceModel>(_tempList1);
+            List<TakeAttendanceModel> absentStudents = new List<TakeAttendanceModel>(_tempList1);
 
-            JArray myTable = new JArray();
-            foreach (TakeAttendanceModel student in abcList)
+            JArray absentStudentIds = new JArray();
+            foreach (TakeAttendanceModel student in absentStudents)
             {
-                myTable.Add(student.Student_Id);
+                absentStudentIds.Add(student.Student_Id);
             }
-            WebServiceCalling(2, myTable);
+            WebServiceCalling(2, absentStudentIds);
         }
 
         private void AttendanceCheck_Tapped(object sender, EventArgs e)
