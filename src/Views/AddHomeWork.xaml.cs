@@ -431,9 +431,9 @@ namespace Velvetec.Views
             {
                 Utility.AddAttachmentWithDelete(refAttachmentStacklayout, imgList[i].Path, i, "");
             }
-            // Shows the "+" tile only while fewer than 5 images are attached. setAttachments
-            // limits the count separately with Constants.attachmentCount.
-            if (imgList.Count < 5)
+            // Shows the "+" tile only while fewer than Constants.attachmentCount images are
+            // attached; setAttachments checks the same limit.
+            if (imgList.Count < Constants.attachmentCount)
             {
                 addPlusImageContainer();
             }

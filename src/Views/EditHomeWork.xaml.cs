@@ -213,9 +213,9 @@ namespace Velvetec.Views
                 {
                     Utility.AddAttachmentWithDelete(refAttachmentStacklayout, imgList[i].Path, i);
                 }
-                // The add tile is appended only while fewer than five attachments exist. That
-                // removes the way to add more once the limit is reached.
-                if (imgList.Count < 5)
+                // The add tile is appended only while fewer than Constants.attachmentCount
+                // attachments exist. That removes the way to add more once the limit is reached.
+                if (imgList.Count < Constants.attachmentCount)
                 {
                     addPlusImageContainer();
 
