@@ -213,27 +213,27 @@ namespace Velvetec.Views {
                 examModel.exam_duration = (string)item["exam_duration"];
                 examModel.exam_datetime = examModel.examDate + " " + examModel.startTime;
                 Newtonsoft.Json.Linq.JArray syllabus = (Newtonsoft.Json.Linq.JArray)item["syllabus"];
-                System.Collections.Generic.List<string> perJArray = new System.Collections.Generic.List<string>();
+                System.Collections.Generic.List<string> subjectNames = new System.Collections.Generic.List<string>();
                 foreach (Newtonsoft.Json.Linq.JToken item1 in syllabus) {
                     // Keeps distinct subject names in first-seen order, so each subject heading
                     // appears once even when it has several chapters.
-                    if (!perJArray.Contains((string)item1["subject_name"])) {
-                        perJArray.Add((string)item1["subject_name"]);
+                    if (!subjectNames.Contains((string)item1["subject_name"])) {
+                        subjectNames.Add((string)item1["subject_name"]);
                     }
                 }
                 Syllabuslist = new System.Collections.ObjectModel.ObservableCollection<Velvetec.Models.Syllabus>();
-                for (int i = 0; i < perJArray.Count; i++) {
+                for (int i = 0; i < subjectNames.Count; i++) {
                     Velvetec.Models.Syllabus syllabusModel = new Velvetec.Models.Syllabus();
-                    syllabusModel.subject_name = perJArray[i];
+                    syllabusModel.subject_name = subjectNames[i];
                     foreach (Newtonsoft.Json.Linq.JToken item2 in syllabus) {
-                        Velvetec.Models.SyllabusChildModel modull = new Velvetec.Models.SyllabusChildModel();
+                        Velvetec.Models.SyllabusChildModel chapter = new Velvetec.Models.SyllabusChildModel();
                         // Only syllabus entries under the current subject become its children; for
                         // example, three entries over two subjects give two headings holding two
                         // and one chapters.
-                        if (perJArray[i].Equals((string)item2["subject_name"])) {
-                            modull.chapter_name = (string)item2["chapter_name"];
-                            modull.language = (string)item2["language"];
-                            syllabusModel.Add(modull);
+                        if (subjectNames[i].Equals((string)item2["subject_name"])) {
+                            chapter.chapter_name = (string)item2["chapter_name"];
+                            chapter.language = (string)item2["language"];
+                            syllabusModel.Add(chapter);
                         }
                     }
                     Syllabuslist.Add(syllabusModel);

@@ -484,8 +484,8 @@ namespace Velvetec.Views
                                 if (isWrongQuestions == 1)
                                 {
                                     selectedQueTopicWise = App.ExamDAUtil.GetWrongQuestionsList(selectedSubjectList[i].Id + ".sqlite", topicIndex.TopicMasterObj.topicId, topicIndex.TopicMasterObj.chapterId, int.Parse(selectedSubjectList[i].Id), int.Parse(levelid));
-                                    ExamBlueprintModel obj1 = new ExamBlueprintModel() { topic_id = topicIndex.TopicMasterObj.topicId, chapter_id = topicIndex.TopicMasterObj.chapterId, total_questions_of_topic = selectedQueTopicWise.Count, pkg_id = selectedSubjectList[i].Id, target_questions = 0 };
-                                    ExamBp.Add(obj1);
+                                    ExamBlueprintModel topicBlueprint = new ExamBlueprintModel() { topic_id = topicIndex.TopicMasterObj.topicId, chapter_id = topicIndex.TopicMasterObj.chapterId, total_questions_of_topic = selectedQueTopicWise.Count, pkg_id = selectedSubjectList[i].Id, target_questions = 0 };
+                                    ExamBp.Add(topicBlueprint);
                                     wrongQuestionsList.AddRange(selectedQueTopicWise);
                                 }
                                 else
@@ -493,13 +493,13 @@ namespace Velvetec.Views
                                     selectedQueTopicWise = App.ExamDAUtil.GetQuestionListForManualSelection(selectedSubjectList[i].Id + ".sqlite", topicIndex.TopicMasterObj.topicId, topicIndex.TopicMasterObj.chapterId, int.Parse(levelid));
                                     if (selectedQueTopicWise.Count != 0)
                                     {
-                                        ExamBlueprintModel obj1 = new ExamBlueprintModel();
-                                        obj1.topic_id = topicIndex.TopicMasterObj.topicId;
-                                        obj1.chapter_id = topicIndex.TopicMasterObj.chapterId;
-                                        obj1.total_questions_of_topic = selectedQueTopicWise.Count;
-                                        obj1.pkg_id = selectedSubjectList[i].Id;
-                                        obj1.target_questions = 0;
-                                        ExamBp.Add(obj1);
+                                        ExamBlueprintModel topicBlueprint = new ExamBlueprintModel();
+                                        topicBlueprint.topic_id = topicIndex.TopicMasterObj.topicId;
+                                        topicBlueprint.chapter_id = topicIndex.TopicMasterObj.chapterId;
+                                        topicBlueprint.total_questions_of_topic = selectedQueTopicWise.Count;
+                                        topicBlueprint.pkg_id = selectedSubjectList[i].Id;
+                                        topicBlueprint.target_questions = 0;
+                                        ExamBp.Add(topicBlueprint);
                                     }
                                 }
                             }

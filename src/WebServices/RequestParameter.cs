@@ -685,13 +685,13 @@ namespace Velvetec.WebServices
             if(isLogin)
             jsonrequest.Add("database", int.Parse(_databaseId));
 
-            JArray jArray = new JArray();
+            JArray subjectArray = new JArray();
 
             foreach(NumberofQuestionsModel model in subjectList)
             {
-                JObject obj1 = new JObject();
+                JObject subjectEntry = new JObject();
 
-                obj1.Add("number_of_que", model.NumberOfQuestions.ToString());
+                subjectEntry.Add("number_of_que", model.NumberOfQuestions.ToString());
 
                 List<PESelectQueGroupModel> gList = new List<PESelectQueGroupModel>();
                 List<string> selectedTopicList = new List<string>();
@@ -704,7 +704,7 @@ namespace Velvetec.WebServices
                 {
                     // The dictionary values must be List<PESelectQueGroupModel>, or the cast on
                     // the next line throws.
-                    obj1.Add("sub_id", model.IdOfSubject);
+                    subjectEntry.Add("sub_id", model.IdOfSubject);
                     
                     // A group counts when it is fully selected or partly selected. Inside each
                     // counted group, only the items marked IsSelected add their Id. For example, a
@@ -714,28 +714,28 @@ namespace Velvetec.WebServices
                     if (selectList.Count!=0)
                     {
                         
-                        foreach(PESelectQueGroupModel model1 in selectList)
+                        foreach(PESelectQueGroupModel topicGroup in selectList)
                         {
-                            foreach(PESelectQueItemModel model2 in model1 )
+                            foreach(PESelectQueItemModel topic in topicGroup )
                             {
-                                if (model2.IsSelected)
+                                if (topic.IsSelected)
                                 {
-                                    selectedTopicList.Add(model2.Id);
+                                    selectedTopicList.Add(topic.Id);
                                 }
                             }
                         }
                     }
                     JArray arrayTopicIds = new JArray();
-                    foreach(string str2 in selectedTopicList)
+                    foreach(string topicId in selectedTopicList)
                     {
-                        arrayTopicIds.Add(str2);
+                        arrayTopicIds.Add(topicId);
                     }
-                    obj1.Add("topic_ids", arrayTopicIds);
-                    jArray.Add(obj1);
+                    subjectEntry.Add("topic_ids", arrayTopicIds);
+                    subjectArray.Add(subjectEntry);
                 }
             }
 
-            jsonrequest.Add("subject_arr", jArray);
+            jsonrequest.Add("subject_arr", subjectArray);
 
 
 
