@@ -217,8 +217,7 @@ namespace Velvetec.Droid
         /// </summary>
         public string GetDatabasePath(string packageId)
         {
-            string test = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-            return test;
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
         }
     }
 }

@@ -55,8 +55,7 @@ namespace Velvetec.PopupPages
                 // Truncating means the label reads 100% only once every byte is in, e.g. 99.96
                 // shows as 99%.
                 var result = int.Parse(Math.Truncate(progressInPercentage).ToString());
-                var val = result.ToString() + "%";
-                _lblProgress.Text = val;
+                _lblProgress.Text = result.ToString() + "%";
             }
             catch (Exception)
             {

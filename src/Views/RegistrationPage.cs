@@ -95,8 +95,7 @@ namespace Velvetec.Views
         }
         public static async Task<bool> Alertshow()
         {
-            bool b = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Constants.project_name, "Your location service is disable.Please turn on for get your location.", "OK", "Maybe later");
-            return b;
+            return await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Constants.project_name, "Your location service is disable.Please turn on for get your location.", "OK", "Maybe later");
         }
         public static async void GetCurrentLocation()
         {
