@@ -31,15 +31,15 @@ namespace Velvetec.Views
             _subjectlist = new ObservableCollection<SelectionFromListModel>();
 
             datePicker.Unfocused += DatePicker_UnFocused;
-            lblboardname.Focused += Focous_board;
-            lblfirstname.Focused += first;
-            lbladdress.Focused += address;
-            lblinquirydate.Focused += date;
-            lblphonenumber.Focused += phonenumber;
-            lblpreviousschool.Focused += previousschool;
-            lblpresentschool.Focused += presentschool;
-            lblpreviousresult.Focused += previousresult;
-            lblinquiryremark.Focused += remark;
+            lblboardname.Focused += Board_Focused;
+            lblfirstname.Focused += FirstName_Focused;
+            lbladdress.Focused += Address_Focused;
+            lblinquirydate.Focused += InquiryDate_Focused;
+            lblphonenumber.Focused += PhoneNumber_Focused;
+            lblpreviousschool.Focused += PreviousSchool_Focused;
+            lblpresentschool.Focused += PresentSchool_Focused;
+            lblpreviousresult.Focused += PreviousResult_Focused;
+            lblinquiryremark.Focused += Remark_Focused;
 
 
         }
@@ -47,39 +47,39 @@ namespace Velvetec.Views
         /// Each Focused handler blanks only its own field's error label when the user returns to
         /// that field. The errors for the middle and last name fields have no handler of this kind.
         /// </summary>
-        private void Focous_board(object sender, FocusEventArgs e)
+        private void Board_Focused(object sender, FocusEventArgs e)
         {
             lblboardErrorMessage.Text = " ";
         }
-        private void first(object sender, FocusEventArgs e)
+        private void FirstName_Focused(object sender, FocusEventArgs e)
         {
             lblFirstNameErrorMessage.Text = " ";
         }
-        private void address(object sender, FocusEventArgs e)
+        private void Address_Focused(object sender, FocusEventArgs e)
         {
             lblAddressErrorMessage.Text = " ";
         }
-        private void date(object sender, FocusEventArgs e)
+        private void InquiryDate_Focused(object sender, FocusEventArgs e)
         {
             lblInquiryDateErrorMessage.Text = " ";
         }
-        private void phonenumber(object sender, FocusEventArgs e)
+        private void PhoneNumber_Focused(object sender, FocusEventArgs e)
         {
             lblPhoneNumberErrorMessage.Text = " ";
         }
-        private void previousschool(object sender, FocusEventArgs e)
+        private void PreviousSchool_Focused(object sender, FocusEventArgs e)
         {
             lblPreviousErrorMessage.Text = " ";
         }
-        private void presentschool(object sender, FocusEventArgs e)
+        private void PresentSchool_Focused(object sender, FocusEventArgs e)
         {
             lblPresentErrorMessage.Text = "";
         }
-        private void previousresult(object sender, FocusEventArgs e)
+        private void PreviousResult_Focused(object sender, FocusEventArgs e)
         {
             lblPreviousResultErrorMessage.Text = "";
         }
-        private void remark(object sender, FocusEventArgs e)
+        private void Remark_Focused(object sender, FocusEventArgs e)
         {
             lblRemarkErrorMessage.Text = "";
         }
