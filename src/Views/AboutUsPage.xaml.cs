@@ -17,14 +17,14 @@ namespace Velvetec.Views
         public const string MesAboutUs = "AboutUs";
         SitepagesMpdel sitepage;
         ObservableCollection<CommomModel> _allList;
-        string _value;
+        string _sitePageId;
         readonly List<View> _addedViews = new List<View>();
         public AboutUsPage(string value)
         {
                 
             InitializeComponent();
                 
-            _value = value;
+            _sitePageId = value;
             _allList = new ObservableCollection<CommomModel>();
 
         }
@@ -133,7 +133,7 @@ namespace Velvetec.Views
 
                 if (IsResponseSuccess)
                 {
-                    if (_value.Equals("1"))
+                    if (_sitePageId.Equals("1"))
                     {
                         // The banner goes above the text only for section "1"; every other section
                         // shows the text alone.
@@ -148,7 +148,7 @@ namespace Velvetec.Views
             }
             else
             {
-                if (_value.Equals("1"))
+                if (_sitePageId.Equals("1"))
                 {
                     // Inserting at index 0 places the banner above the no-data container that the
                     // XAML already holds.
@@ -200,37 +200,37 @@ namespace Velvetec.Views
 
             // Only the values "1", "2", "4", "5", "6", "9" and "13" start a request; any other
             // value leaves the page untitled and empty.
-            if (_value.Equals("1"))
+            if (_sitePageId.Equals("1"))
             {
                 Title = "About Us";
                 callWebSvr.wsCallPostWithoutInput("/website/aboutschool", MesAboutUs, true, true);
             }
-            else if (_value.Equals("2"))
+            else if (_sitePageId.Equals("2"))
             {
                 Title = "Vision & Mission";
                 callWebSvr.wsCallPostWithoutInput("/website/visionmission", MesAboutUs, true, true);
             }
-            else if (_value.Equals("4"))
+            else if (_sitePageId.Equals("4"))
             {
                 Title = "Admission";
                 callWebSvr.wsCallPostWithoutInput("/website/admission", MesAboutUs, true, true);
             }
-            else if (_value.Equals("5"))
+            else if (_sitePageId.Equals("5"))
             {
                 Title = "Academic Activities";
                 callWebSvr.wsCallPostWithoutInput("/website/academic", MesAboutUs, true, true);
             }
-            else if (_value.Equals("6"))
+            else if (_sitePageId.Equals("6"))
             {
                 Title = "Fees Structure";
                 callWebSvr.wsCallPostWithoutInput("/website/feesstructure", MesAboutUs, true, true);
             }
-            else if (_value.Equals("9"))
+            else if (_sitePageId.Equals("9"))
             {
                 Title = "Academic Results";
                 callWebSvr.wsCallPostWithoutInput("/website/results", MesAboutUs, true, true);
             }
-            else if (_value.Equals("13"))
+            else if (_sitePageId.Equals("13"))
             {
                 Title = "Recruitment";
                 callWebSvr.wsCallPostWithoutInput("/website/Recruitment", MesAboutUs, true, true);

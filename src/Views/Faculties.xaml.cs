@@ -18,11 +18,11 @@ namespace Velvetec.Views
         public const string MesFaculties = "Faculties";
         ObservableCollection<Facultieslist> _allList;
         FacultiesDataModel facultiesdata;
-        private string _value;
+        private string _sitePageId;
         public Faculties(string value)
         {
             InitializeComponent();
-            _value = value;
+            _sitePageId = value;
             _allList = new ObservableCollection<Facultieslist>();
         }
         protected override void OnAppearing()
@@ -52,12 +52,12 @@ namespace Velvetec.Views
             CallWebService webService = new CallWebService();
             // "7" selects teaching staff and "8" selects key persons. For any other value no
             // request is sent and the title stays unset.
-            if (_value.Equals("7"))
+            if (_sitePageId.Equals("7"))
             {
                 Title = "Faculties";
                 webService.wsCallPostWithoutInput("/website/faculties", MesFaculties,true,true);
             }
-            else if(_value.Equals("8"))
+            else if(_sitePageId.Equals("8"))
             {
                 Title = "Key Persons";
                 webService.wsCallPostWithoutInput("/website/keyperson", MesFaculties,true,true);
@@ -74,12 +74,12 @@ namespace Velvetec.Views
             {
                 // These flags choose which XAML sections each row shows. Teachers get experience,
                 // subjects and education. Key persons get only the description.
-                if (_value.Equals("7"))
+                if (_sitePageId.Equals("7"))
                 {
                     item.IsSubEdu = true;
                     item.IsExperiance = true;
                 }
-                else if (_value.Equals("8"))
+                else if (_sitePageId.Equals("8"))
                 {
                     item.IsDes = true;
                 }
