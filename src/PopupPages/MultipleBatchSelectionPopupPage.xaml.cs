@@ -17,7 +17,6 @@ namespace Velvetec.PopupPages
         private readonly ObservableCollection<SelectionFromListModel> _list;
         private readonly string _subscribedMessage;
         private SelectionFromListModel _selectedItem;
-        private SelectionFromListModel _selectedStartItem;
         private readonly List<SelectionFromListModel> _selectedStartItems = new List<SelectionFromListModel>();
 
         /// <summary>
@@ -56,14 +55,8 @@ namespace Velvetec.PopupPages
         //set the selected item to be selected at the first time when list displays
         private void setSelectedItem()
         {
-            // Every ticked item is remembered for Cancel; the first one is the start item.
+            // Every ticked item is remembered for Cancel.
             _selectedStartItems.AddRange(_list.Where(t => t.IsSelected));
-            foreach (var list in _list)
-                if (list.IsSelected)
-                {
-                    _selectedStartItem = list;
-                    break;
-                }
         }
 
         void listViewItems_ItemTapped(object sender, ItemTappedEventArgs e)
