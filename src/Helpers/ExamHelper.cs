@@ -291,15 +291,15 @@ namespace Velvetec.Helpers
                         }
 
                         // If a topic would go past its total, it is capped and the overflow goes
-                        // back into extraQuestions. With a target of 0, a total of 2 and x = 3,
-                        // the target becomes 2 and 1 is carried over. During one-at-a-time handout
+                        // back into extraQuestions. With a target of 1, a total of 2 and x = 3,
+                        // the target becomes 2 and 2 are carried over. During one-at-a-time handout
                         // a full topic is just skipped.
                         if ((x + ExamBp[i].target_questions) > ExamBp[i].total_questions_of_topic)
                         {
                             if (!isFoundTarget)
                             {
+                                extraQuestions = extraQuestions + (x + ExamBp[i].target_questions - ExamBp[i].total_questions_of_topic);
                                 ExamBp[i].target_questions = ExamBp[i].total_questions_of_topic;
-                                extraQuestions = extraQuestions + (x - ExamBp[i].total_questions_of_topic);
                             }
                         }
                         else
@@ -492,7 +492,7 @@ namespace Velvetec.Helpers
         /// <summary>
         /// Returns null as soon as any blueprint row has no matching questions, and records that
         /// row's subject in PEExamPage.SubIdForQuesNotFound for the caller. If every row matches,
-        /// each row gets a random draw of total_question questions.
+        /// each row gets a random draw of total_question questions, or all of its own if it has fewer.
         /// </summary>
         public List<exam_questions_master> GetQuestionListByBlueprint(List<blueprint_detail_master> BpDetail, int levelid)
         {
@@ -548,7 +548,8 @@ namespace Velvetec.Helpers
             List<exam_questions_master> examQuesLists = new List<exam_questions_master>();
             Random random = new Random();
             int x = 0;
-            while (x < totalQCount)
+            // A list shorter than the count gives all of its questions.
+            while (x < totalQCount && x < QList.Count)
             {
                 int i = random.Next(QList.Count);
                 question_master qMaster = QList[i];

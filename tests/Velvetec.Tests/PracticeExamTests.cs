@@ -93,13 +93,18 @@ namespace Velvetec.Tests
         }
 
         [Fact]
-        public void ABlueprintRowTheBankCannotFillStopsTheDrawAndNamesItsSubject()
+        public void ABlueprintRowWithNoQuestionStopsTheDrawAndOneWithTooFewGetsThoseItHas()
         {
             Ready();
             var row = new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-1", total_question = 2 };
             var none = new blueprint_detail_master { subject_id = 901, chapter_id = 2, question_type = "O-2", total_question = 1 };
             Assert.Null(App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { row, none }, 0));
             Assert.Equal("901", Views.PEExamPage.SubIdForQuesNotFound);
+            // A row asking more than its chapter holds gets what the chapter holds.
+            var more = new blueprint_detail_master { subject_id = 901, chapter_id = 1, question_type = "O-2", total_question = 3 };
+            var drawn = System.Threading.Tasks.Task.Run(() => App.ExamDAUtil.GetQuestionListByBlueprint(new System.Collections.Generic.List<blueprint_detail_master> { more }, 0));
+            Assert.True(drawn.Wait(5000));
+            Assert.Equal(new[] { 14 }, drawn.Result.Select(q => q.question_id));
         }
 
         [Fact]
@@ -107,6 +112,9 @@ namespace Velvetec.Tests
         {
             var topics = new[] { 2, 5, 5 }.Select(n => new Models.ExamBlueprintModel { total_questions_of_topic = n }).ToList();
             Assert.Equal(new[] { 2, 4, 4 }, App.ExamDAUtil.TargetQcountDistribution(10, topics).Select(t => t.target_questions));
+            // A topic filled in a later round carries over only what it could not take.
+            topics = new[] { 1, 5, 10 }.Select(n => new Models.ExamBlueprintModel { total_questions_of_topic = n }).ToList();
+            Assert.Equal(new[] { 1, 5, 8 }, App.ExamDAUtil.TargetQcountDistribution(14, topics).Select(t => t.target_questions));
         }
     }
 }
