@@ -9,7 +9,7 @@ namespace Velvetec.DBModels
     public class exam_questions_master
     {
         [PrimaryKey]
-        public int _id { get; set; }
+        public long _id { get; set; }
         public int exam_id { get; set; }
         public int question_id { get; set; }
         public int pkg_id { get; set; }

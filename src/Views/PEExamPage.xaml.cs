@@ -110,6 +110,7 @@ namespace Velvetec.Views
                     entry_no_of_question.Placeholder = "Enter No.";
 
                     lblselectSubject.Text = "Select All";
+                    isWrongQuestions = 0;
                     selectionBluePrintList.Clear();
                     // In manual mode the options are fixed: Id "0" for all questions and "1" for
                     // wrong questions only. That Id is parsed straight into isWrongQuestions.
@@ -330,8 +331,8 @@ namespace Velvetec.Views
 
             if(!_isBlueprintSelected){
                 // Only manual mode needs a typed question count, because blueprint mode fills it
-                // in from the blueprint.
-                if (string.IsNullOrEmpty(entry_no_of_question.Text) || string.IsNullOrWhiteSpace(entry_no_of_question.Text))
+                // in from the blueprint. A count that is not a whole number counts as none.
+                if (string.IsNullOrEmpty(entry_no_of_question.Text) || string.IsNullOrWhiteSpace(entry_no_of_question.Text) || !int.TryParse(entry_no_of_question.Text, out _))
                 {
                     // A single space, not an empty string, keeps these labels occupying their line
                     // while only the field error is shown.
@@ -350,7 +351,7 @@ namespace Velvetec.Views
                     return false;
             }
 
-             if (string.IsNullOrEmpty(timeduration.Text) || string.IsNullOrWhiteSpace(timeduration.Text))
+             if (string.IsNullOrEmpty(timeduration.Text) || string.IsNullOrWhiteSpace(timeduration.Text) || !int.TryParse(timeduration.Text, out _))
                 {
                     lblErrSelectoption.Text = " ";
                     lblErrSubjectSelection.Text = " ";
@@ -489,10 +490,10 @@ namespace Velvetec.Views
                     {
                         // The row id is the exam id's digits followed by the question id's six digits,
                         // so exam 12 with question 345 gives 12000345 (unpadded, exam 1 with question
-                        // 23 and exam 12 with question 3 clashed). A result too large for int
-                        // makes int.Parse throw, and the catch below then returns 0.
+                        // 23 and exam 12 with question 3 clashed). It is a long, as from exam 2148 on
+                        // it is past the int range.
                         var newId = ExamId.ToString() + examQuestList[i].question_id.ToString("D6");
-                        examQuestList[i]._id = int.Parse(newId);
+                        examQuestList[i]._id = long.Parse(newId);
                         examQuestList[i].exam_id = ExamId;
                         App.ExamDAUtil.AddExamQuestionsDetail(examQuestList[i]);
                     }
@@ -501,7 +502,7 @@ namespace Velvetec.Views
             }
             catch (Exception)
             {
-                return 0;
+                return -1;
             }
         }
 

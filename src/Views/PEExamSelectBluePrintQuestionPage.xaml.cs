@@ -431,10 +431,9 @@ namespace Velvetec.Views
                 for (int i = 0; i < finalQuestionIds.Count; i++)
                 {
                     // The row id is the exam id followed by the question id as six digits, e.g. exam
-                    // 12 with question 345 gives 12000345. int.Parse throws once the joined digits
-                    // exceed the int range.
+                    // 12 with question 345 gives 12000345, read as a long.
                     string tempid = ExamId.ToString() + finalQuestionIds[i].question_id.ToString("D6");
-                    finalQuestionIds[i]._id = int.Parse(tempid);
+                    finalQuestionIds[i]._id = long.Parse(tempid);
                     finalQuestionIds[i].exam_id = ExamId;
                     App.ExamDAUtil.AddExamQuestionsDetail(finalQuestionIds[i]);
                 }

@@ -558,10 +558,9 @@ namespace Velvetec.Views
             for (int i = 0; i < questionListFromDB.Count; i++)
             {
                 // The row id is the exam id and the six-digit question id joined as decimal text,
-                // e.g. exam 12 and question 345 give 12000345; int.Parse throws once the joined
-                // digits exceed int range.
+                // e.g. exam 12 and question 345 give 12000345, read as a long.
                 string id = ExamId.ToString() + questionListFromDB[i].question_id.ToString("D6");
-                questionListFromDB[i]._id = int.Parse(id);
+                questionListFromDB[i]._id = long.Parse(id);
                 questionListFromDB[i].exam_id = ExamId;
                 if (isWrongQuestions == 1)
                 {

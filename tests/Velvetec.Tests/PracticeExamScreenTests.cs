@@ -249,6 +249,56 @@ namespace Velvetec.Tests
             Assert.Contains("Label lblTotalQuestionCount: 6", screen);
         }
 
+        // Manual mode wants whole numbers: any other count or duration is told as missing.
+        [Fact]
+        public void ACountOrDurationThatIsNotAWholeNumberIsTold()
+        {
+            WithMathematics();
+            app.Do("tap Exam");
+            app.Do("row 1");
+            app.Do("type entry_no_of_question 1.5");
+            app.Do("type timeduration 10");
+            Assert.Contains("Label lblErrForTxtField: Please enter the number of questions.", app.Do("tap Next"));
+            app.Do("type entry_no_of_question 3");
+            app.Do("type timeduration 1.5");
+            Assert.Contains("Label lblErrForTxtField: Please enter the time duration.", app.Do("tap Next"));
+        }
+
+        [Fact]
+        public void WrongQuestionsChosenBeforeBlueprintModeAreNotKeptBackInManualMode()
+        {
+            WithMathematics();
+            app.Do("tap Exam");
+            app.Do("row 1");
+            app.Do("tap blueprintSelection");
+            app.Do("row 2");
+            app.Do("tap OK");
+            app.Do("tap blue_print_container");
+            app.Do("tap manual_selection_container");
+            app.Do("type entry_no_of_question 6");
+            app.Do("type timeduration 10");
+            app.Do("tap Next");
+            app.Do("tap [ic_check_box.png]#1");
+            var screen = app.Do("tap Next");
+            Assert.StartsWith("== PEExamPracticePage", screen);
+            Assert.Contains("Label lblTotalQuestionCount: 6", screen);
+        }
+
+        // A question row's id joins the exam id to the question id, so past exam 2147 it is beyond the int range.
+        [Fact]
+        public void AnExamSavedAfterThousandsOfOthersKeepsItsQuestions()
+        {
+            WithMathematics();
+            var db = Xamarin.Forms.DependencyService.Get<ISQLite>().GetConnection();
+            // The exam ids go on from the highest ever given.
+            db.Execute("INSERT INTO exam_master (exam_id) VALUES (?)", 2200);
+            db.Execute("DELETE FROM exam_master WHERE exam_id = ?", 2200);
+            db.Close();
+            var screen = Start(2, 10, false, 1);
+            Assert.StartsWith("== PEExamPracticePage", screen);
+            Assert.Contains("Label lblTotalQuestionCount: 2", screen);
+        }
+
         [Fact]
         public void ABlueprintIsCreatedWithItsTotalsEditedAndDeleted()
         {
