@@ -764,7 +764,7 @@ namespace Velvetec.WebServices
             JObject jsonrequest = new JObject();
             jsonrequest.Add("topic_id", topicId);
             jsonrequest.Add("ignore_ques", array);
-            jsonrequest.Add("level", "0");
+            jsonrequest.Add("level", level);
             if(isLogin)
             jsonrequest.Add("database", int.Parse(_databaseId));
 

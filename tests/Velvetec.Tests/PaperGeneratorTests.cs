@@ -1,4 +1,5 @@
 using System.Text.Json.Nodes;
+using Velvetec.Server;
 using Xunit;
 
 namespace Velvetec.Tests
@@ -83,9 +84,18 @@ namespace Velvetec.Tests
             Assert.Contains("totalmark: 4", screen);
             Assert.Contains("Web: The HCF of 135 and 225 is", screen);
             Assert.Contains("Web: In Euclid's division lemma", screen);
-            // The topic's one question not in the paper replaces the first.
-            screen = app.Do("tap Refresh#1");
-            Assert.Contains("Web: The HCF of 96 and 404 is", screen);
+            // The topic's one medium question not in the paper replaces the first.
+            JsonObject other;
+            lock (app.Store.Lock)
+            {
+                other = (JsonObject)School.Row(app.Store, "questions", "id", "3").DeepClone();
+                other["id"] = "99";
+                other["question"] = "The HCF of 12 and 18 is";
+                app.Store.Table("questions").Add(other);
+            }
+            try { screen = app.Do("tap Refresh#1"); }
+            finally { lock (app.Store.Lock) app.Store.Table("questions").Remove(other); }
+            Assert.Contains("Web: The HCF of 12 and 18 is", screen);
             Assert.Contains("totalQuestions: 2", screen);
             Assert.Contains("totalQuestions: 1", Pick("lblSubject", 2));
             screen = app.Do("tap Generate Paper");
@@ -101,7 +111,7 @@ namespace Velvetec.Tests
             Assert.Equal("2", (string)saved["course_id"]);
             Assert.Equal("6", (string)saved["total_marks"]);
             Assert.Equal(3, ids.Count);
-            Assert.Contains("1", ids);
+            Assert.Contains("99", ids);
             Assert.Single(ids, id => id is "2" or "3");
             Assert.Single(ids, id => id is "14" or "15" or "17" or "18");
             lock (app.Store.Lock)
@@ -175,18 +185,20 @@ namespace Velvetec.Tests
             finally { lock (app.Store.Lock) app.Store.Table("chapters").Remove(chapter); }
         }
 
+        // The topic's third question is of another level than the one chosen.
         [Fact]
-        public void RefreshingWhenTheTopicHasNoOtherQuestionIsTold()
+        public void RefreshingWhenTheTopicHasNoOtherQuestionAtTheLevelIsTold()
         {
-            NewPaper(3);
+            NewPaper(2);
             app.Do("type etBluePrintTitle Term Paper");
+            Pick("lblLevel", 3);
             app.Do("tap Next");
             app.Do("tap Real Numbers");
             app.Do("tap Euclid's Division Lemma");
-            Assert.Contains("totalQuestions: 3", app.Do("tap Next"));
+            Assert.Contains("totalQuestions: 2", app.Do("tap Next"));
             var screen = app.Do("tap Refresh#2");
             Assert.Contains("Alert: Alert: No other question of this topic is left in the question bank.", screen);
-            Assert.Contains("totalQuestions: 3", app.Do("answer Ok"));
+            Assert.Contains("totalQuestions: 2", app.Do("answer Ok"));
         }
     }
 }
