@@ -140,8 +140,13 @@ namespace Velvetec.Views
 
             MessagingCenter.Subscribe<CallWebService, JObject>(this, AddHomeWork.SaveHomeWork, async (sender, jobj) =>
             {
-                // Tells HomeworkPage it should call the server when it shows again. This is set
-                // for any save reply, whatever its code.
+                // Any reply but 200 is told, and the entered homework stays on the page.
+                if (!jobj.HasValues || (int)jobj["code"] != 200)
+                {
+                    await DisplayAlert(Constants.project_name, "Something went wrong.", "OK");
+                    return;
+                }
+                // Tells HomeworkPage it should call the server when it shows again.
                 HomeworkPage.IsWebServiceCall = true;            
                 await Navigation.PopAsync();
             });

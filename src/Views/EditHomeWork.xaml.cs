@@ -72,8 +72,8 @@ namespace Velvetec.Views
             base.OnAppearing();
 
             // Subscribed here and removed in OnDisappearing, so only a visible page reacts to the
-            // save reply. The page pops whatever the code is; the selected homework is refreshed
-            // only on a 200 reply with a homework array.
+            // save reply. The page pops on a 200 reply, and the selected homework is refreshed
+            // when it holds a homework array; any other reply is told and the edit stays.
             MessagingCenter.Subscribe<CallWebService, JObject>(this, SaveHomeWork, async (sender, jobj) =>
             {
                 if ((int)jobj["code"] == 200)
@@ -110,6 +110,11 @@ namespace Velvetec.Views
                         homework.due_formatted_date = Utility.getFormattedDateStr(homework.due_date);
                         HomeworkPage.selectedItem = homework;
                     }
+                }
+                else
+                {
+                    await DisplayAlert(Constants.project_name, "Something went wrong.", "OK");
+                    return;
                 }
                 await Navigation.PopAsync();
             });

@@ -163,7 +163,15 @@ namespace Velvetec.Tests
             Assert.StartsWith("== HomeWorkDetail", detail);
             Assert.Contains("lblHomeWorkDetailDescription: Acids, bases and salts", detail);
             Assert.NotNull(Homework("Acids, bases and salts"));
-            Assert.Contains("Acids, bases and salts | Science", Rows(app.Do("back")));
+            list = app.Do("back");
+            Assert.Contains("Acids, bases and salts | Science", Rows(list));
+            // A save the server refuses (the homework deleted meanwhile) is told, and the edit stays.
+            Open(list, "Acids, bases and salts");
+            app.Do("tap Edit");
+            lock (app.Store.Lock) app.Store.Table("homework").Remove(School.Rows(app.Store, "homework").First(h => (string)h["title"] == "Acids, bases and salts"));
+            app.Do("type lblWdithomeWorktitle Acids");
+            Assert.Contains("Alert: Velvetec School: Something went wrong. [OK]", app.Do("tap SAVE"));
+            Assert.Contains("lblWdithomeWorktitle: Acids", app.Do("answer OK"));
         }
 
         [Fact]
