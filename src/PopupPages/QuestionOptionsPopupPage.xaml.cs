@@ -47,10 +47,10 @@ namespace Velvetec.PopupPages
                 imgGrid.ColumnSpacing = 0;
                 imgGrid.BackgroundColor = Color.White;
                 imgGrid.Margin = new Thickness(0, 0, 0, 1);
-                // Column 0 is the star column, so it takes the remaining width. Column 1 is Auto,
-                // so it sizes to the web view. That makes the circle column the wide one.
-                imgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                // Column 0 is Auto, so it sizes to the circle. Column 1 is the star column, so the
+                // option's web view takes the remaining width.
                 imgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+                imgGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
                 imgGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
                 Circle circle = new Circle();
                 circle.HorizontalOptions = LayoutOptions.Start;

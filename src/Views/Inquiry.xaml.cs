@@ -170,6 +170,8 @@ namespace Velvetec.Views
         }
         private void standartdlistAdd()
         {
+            _standardList.Clear();
+            _subjectlist.Clear();
             string[] strings = new string[13];
             // Builds the ordinal labels for standards 1 to 12; index 0 of the array is never
             // filled or used. For example, 1 gives "1st", 2 gives "2nd", 3 gives "3rd" and 4 to 12

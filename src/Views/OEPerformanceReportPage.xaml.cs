@@ -64,9 +64,8 @@ namespace Velvetec.Views
             {
                 if (jObj.HasValues)
                 {
-                    // Only code 200 carries chart data. Code 201 (no results) redraws the chart
-                    // with no columns; every other code redraws it from whatever listSubjects
-                    // already holds.
+                    // Only code 200 carries chart data. Code 201 (no results) and every other code
+                    // redraw the chart with no columns.
                     if ((int)jObj["code"] == 200)
                     {
                         setAllData(jObj);
@@ -79,6 +78,7 @@ namespace Velvetec.Views
                     }
                     else
                     {
+                        listSubjects.Clear();
                         await Task.Delay(200);
                         SetUpBarChart();
                     }
