@@ -100,8 +100,16 @@ namespace Xamarin.Forms.Platform.Android
                 popup.SendAppearing();
             });
             PopupNavigation.Popped += (s, popup) => OnUi(popup.SendDisappearing);
-            MessagingCenter.Subscribe<Page, AlertArguments>(ui, "Xamarin.SendAlert", (p, a) => OnUi(() => Alerts.Add(a)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(ui, "Xamarin.ShowActionSheet", (p, a) => OnUi(() => Alerts.Add(a)));
+            MessagingCenter.Subscribe<Page, AlertArguments>(ui, "Xamarin.SendAlert", (p, a) => OnUi(() => { if (!OfFinishedActivity(p)) Alerts.Add(a); }));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(ui, "Xamarin.ShowActionSheet", (p, a) => OnUi(() => { if (!OfFinishedActivity(p)) Alerts.Add(a); }));
+        }
+
+        /// <summary>A page of an earlier activity (its timer may still tick): Android shows its alerts in no window.</summary>
+        static bool OfFinishedActivity(Element page)
+        {
+            while (page.Parent != null)
+                page = page.Parent;
+            return page is Application && page != app;
         }
 
         internal static FormsAppCompatActivity Activity { get; private set; }
